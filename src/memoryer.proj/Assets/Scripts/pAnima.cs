@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class pAnima : MonoBehaviour
+{
+    public Animator aAnima;
+
+    void OnEnable()
+    {
+        aAnima.Play("study_character_fall");
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class pPoint : MonoBehaviour
+{
+    public Animator aPoint;
+
+    void OnEnable()
+    {
+        aPoint.Play("study_point_fade");
+    }
+}
