@@ -648,7 +648,7 @@ public class exammem : MonoBehaviour
 	}
 	void SaveUserMemTestData()
 	{
-		Global.User.MemoryTestTime = AppData.MemoryerNow;
+		Global.User.MemoryTestTime = AppData.BelvotoNow;
 		double WordRate = 0;
 		if(WordTotalTimes != 0)
 		{

@@ -81,7 +81,7 @@ public class exam : MonoBehaviour {
 		//如果记忆率测试未超过6个月不允许测试
 		if (Global.User.MemoryTestTime!=System.DateTime.MinValue){//当时间为DateTime.MinValue时代书用户未做过测试	
 			System.DateTime ExpireMemTime=Global.User.MemoryTestTime.AddDays(180);
-			if (ExpireMemTime>AppData.MemoryerNow.Date){
+			if (ExpireMemTime>AppData.BelvotoNow.Date){
 				modalPanel.ChoiceOne ("您上次测试时间为"+Global.User.MemoryTestTime.ToString("yyyy-MM-dd")+"，6个月内不能够再次测试。","确定",ClosePanel);
 				return;
 			}

@@ -59,6 +59,13 @@ public class Init : MonoBehaviour
             {
                 Global.DebugMode = 1;
             }
+            foreach (string line in str.Split('\n'))
+            {
+                if (line.Trim().StartsWith("WEBSERVER="))
+                {
+                    Global.WebServer = line.Trim().Substring(10);
+                }
+            }
         }
     }
 

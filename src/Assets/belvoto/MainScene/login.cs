@@ -1499,7 +1499,7 @@ public class login : MonoBehaviour
                 Global.Log("CurrentLessonId : " + Global.User.CurrentLesson.LessonId);
             }
             Global.User.HasLogin = true;
-            if (Global.User.IsFirstLogin)
+            if (Global.IsFirstLogin == 1)
             {
                 UnityEngine.Application.LoadLevel("exammem");
             }

@@ -676,11 +676,11 @@ public class main : MonoBehaviour
 
 		if (Global.User.CurrentLesson.WordQueue != string.Empty)
 		{
-        	WordSort.InitWord(Global.User.CurrentLesson, isNew: false, trueMemEngine: Global.User.TrueMemoryEngine);
+        	WordSort.InitWord(Global.User.CurrentLesson, isFirst: false, memoryEngine: Global.User.TrueMemoryEngine);
 		}
 		else
 		{
-			WordSort.InitWord(Global.User.CurrentLesson, isNew: true, trueMemEngine: Global.User.TrueMemoryEngine);
+			WordSort.InitWord(Global.User.CurrentLesson, isFirst: true, memoryEngine: Global.User.TrueMemoryEngine);
 		}
 
         if (Global.User.CurrentLesson.LessonId != 0)

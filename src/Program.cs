@@ -1,0 +1,42 @@
+using System;
+using UnityEngine;
+
+// The start: the scene table that the Unity project's scene files would hold, then the player.
+public class Program
+{
+    const string Panel = "ModalPanel.modalPanelObject>Message,yesButton,noButton,cancelButton,yesButtonText,noButtonText,cancelButtonText ";
+    const string Waitting = "ModalWaitting.modalPanelObject>tMsg ";
+    const string HidePanel = " ModalPanel.modalPanelObject";
+    const string HideWaitting = " ModalWaitting.modalPanelObject";
+
+    public static void Main(string[] args)
+    {
+        Engine.AddScene("login", new[] { typeof(Init), typeof(login), typeof(ModalPanel), typeof(ModalWaitting) },
+            hide: "pReg pForget pTerm pActive" + HidePanel + HideWaitting,
+            nest: Panel + Waitting + "pReg>iRegName,iRegPhone,bRegVcode,iRegVcode,iRegPwd,iRegPwd2,toTerm,bTerm,bRegOk,bRegBack " +
+                "pForget>iForgetName,bForgetReg,iForgetReg,iForgetPwd,iForgetPwd2,bForgetOk,bForgetBack pTerm>bTermOk " +
+                "pActive>tPhone,bActiveSend,iCode,bActiveOk,bActiveNext");
+        Engine.AddScene("main", new[] { typeof(main), typeof(ModalWaitting) },
+            add: "EndAudio:AudioSource",
+            hide: "pTip pHelp pContinue pQuit pWord" + HideWaitting,
+            nest: Waitting + "PanelLogin>tLoginTip,tLoginTipDay,tScore,bCloseTip pBox>bWhite,bYellow,bGreen,bBlue,bPurple " +
+                "pMain>vLesson,vWord,tLesson,bStart,bMainClose pWord>tWordWord,tWordIpa,tWordExplain,tWordSen1,tWordSen2,bWordOk " +
+                "pQuit>tQuit1,tQuit2,iQcode,bQuitYes,bQuitNo pHelp>tHelp,bCloseHelp pTip>bTipOk pContinue>bContinueYes,bContinueNo");
+        Engine.AddScene("study", new[] { typeof(study), typeof(ModalPanel), typeof(ModalWaitting) },
+            add: "pPoint:Animator,pPoint pWord:Button tWord:Button sA:Animator",
+            hide: HidePanel.Trim() + HideWaitting, nest: Panel + Waitting);
+        Engine.AddScene("exam", new[] { typeof(exam), typeof(ModalPanel), typeof(ModalWaitting) },
+            hide: HidePanel.Trim() + HideWaitting, nest: Panel + Waitting);
+        Engine.AddScene("book", new[] { typeof(book), typeof(ModalPanel), typeof(ModalWaitting) },
+            hide: HidePanel.Trim() + HideWaitting, nest: Panel + Waitting);
+        Engine.AddScene("user", new[] { typeof(user), typeof(ModalWaitting) }, hide: HideWaitting, nest: Waitting);
+        Engine.AddScene("examword", new[] { typeof(examword) });
+        Engine.AddScene("exammem", new[] { typeof(exammem) });
+        Engine.AddScene("assistant", new[] { typeof(assistant) });
+        Engine.AddScene("dict", new[] { typeof(dict) });
+        Engine.AddScene("setting", new[] { typeof(setting) });
+        Engine.AddScene("intro", new[] { typeof(intro) });
+        Engine.AddScene("test", new[] { typeof(test), typeof(LogClick) }, add: "LogButton:Button pDrag:MouseClickMove");
+        Player.Run(args.Length > 0 ? args[0] : "login", Console.In);
+    }
+}

@@ -1,0 +1,90 @@
+using System.Diagnostics;
+using System.Net.Http;
+using System.Reflection;
+using System.Text;
+
+// Runs the program as the README starts it, with its own config.txt and settings folder, against
+// the server stand-in started once in this test process.
+public sealed class Client : IDisposable
+{
+    static readonly Lazy<string> server = new Lazy<string>(() =>
+    {
+        var app = MemoryerServer.Build(new[] { "--urls", "http://127.0.0.1:0" });
+        app.StartAsync().Wait();
+        return app.Urls.First() + "/api/word/";
+    });
+    public static string Server { get { return server.Value; } }
+
+    static readonly string Program = typeof(Client).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "Memoryer").Value;
+    readonly Process process;
+    readonly StringBuilder output = new StringBuilder();
+    public readonly string Home;
+
+    public Client(string scene = null, string webServer = null, string home = null)
+    {
+        Home = home ?? Directory.CreateTempSubdirectory("memoryer").FullName;
+        File.WriteAllText(Path.Combine(Home, "config.txt"), "DEBUGMODE=1\nWEBSERVER=" + (webServer ?? Server) + "\n");
+        var start = new ProcessStartInfo("dotnet") { WorkingDirectory = Home, RedirectStandardInput = true, RedirectStandardOutput = true };
+        start.ArgumentList.Add(Program);
+        if (scene != null) start.ArgumentList.Add(scene);
+        start.Environment["HOME"] = Home;
+        start.Environment["XDG_CONFIG_HOME"] = Path.Combine(Home, ".config");
+        process = Process.Start(start);
+        process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+        process.BeginOutputReadLine();
+    }
+
+    public Client Send(string commands)
+    {
+        foreach (var line in commands.Split('\n')) process.StandardInput.WriteLine(line.Trim());
+        process.StandardInput.Flush();
+        return this;
+    }
+
+    // The SMS code that the server last printed for a phone, once it differs from `before`.
+    public static string Code(string phone, string before = null)
+    {
+        for (int i = 0; i < 300; i++)
+        {
+            var code = MemoryerServer.LastCode(phone);
+            if (code != null && code != before) return code;
+            Thread.Sleep(50);
+        }
+        throw new TimeoutException("no SMS to " + phone);
+    }
+
+    // Runs the rest of the commands and returns everything the program printed.
+    public string End(string commands = "")
+    {
+        Send(commands);
+        process.StandardInput.Close();
+        if (!process.WaitForExit(120000)) process.Kill();
+        process.WaitForExit();
+        lock (output) return output.ToString();
+    }
+
+    // The last `show` of the output.
+    public static string LastShow(string output) { return output.Substring(output.LastIndexOf("== show")); }
+
+    public void Dispose() { if (!process.HasExited) process.Kill(); }
+
+    // An account made through the service's own acts, active unless asked otherwise.
+    public static void Account(string name, string password, string phone, bool active = true)
+    {
+        Post("userreg.php", "act", "send", "username", name, "vcode", "123456", "phone", phone);
+        Post("userreg.php", "act", "reg", "username", name, "pwd", password, "phone", phone, "vcode", "123456", "from", "soft");
+        if (active)
+        {
+            var id = Post("userinfo.php", "act", "check", "name", name).Split("\"id\":")[1].Split(',')[0];
+            Post("userreg.php", "act", "active", "id", id, "username", name, "phone", phone, "vcode", "123456");
+        }
+    }
+
+    public static string Post(string page, params string[] pairs)
+    {
+        var fields = new List<KeyValuePair<string, string>>();
+        for (int i = 0; i < pairs.Length; i += 2) fields.Add(new KeyValuePair<string, string>(pairs[i], pairs[i + 1]));
+        using var http = new HttpClient();
+        return http.PostAsync(Server + page, new FormUrlEncodedContent(fields)).Result.Content.ReadAsStringAsync().Result;
+    }
+}
