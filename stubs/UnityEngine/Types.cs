@@ -137,7 +137,7 @@ namespace UnityEngine
         static Dictionary<string, string> prefs;
         static string FilePath
         {
-            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Memoryer", "PlayerPrefs.txt"); }
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "Memoryer", "PlayerPrefs.txt"); }
         }
         static Dictionary<string, string> Prefs
         {

@@ -68,15 +68,19 @@ public sealed class Client : IDisposable
 
     public void Dispose() { if (!process.HasExited) process.Kill(); }
 
-    // An account made through the service's own acts, active unless asked otherwise.
-    public static void Account(string name, string password, string phone, bool active = true)
+    // An account made through the service's own acts: active and used once before (logged in and
+    // out), unless asked otherwise.
+    public static void Account(string name, string password, string phone, bool active = true, bool used = true)
     {
         Post("userreg.php", "act", "send", "username", name, "vcode", "123456", "phone", phone);
         Post("userreg.php", "act", "reg", "username", name, "pwd", password, "phone", phone, "vcode", "123456", "from", "soft");
-        if (active)
+        var check = SimpleJSON.JSON.Parse(Post("userinfo.php", "act", "check", "name", name));
+        string id = check["id"].Value, pwd = Global.Md5(Global.Md5(password) + check["salt"].Value);
+        if (active) Post("userreg.php", "act", "active", "id", id, "username", name, "phone", phone, "vcode", "123456");
+        if (used)
         {
-            var id = Post("userinfo.php", "act", "check", "name", name).Split("\"id\":")[1].Split(',')[0];
-            Post("userreg.php", "act", "active", "id", id, "username", name, "phone", phone, "vcode", "123456");
+            Post("userinfo.php", "act", "login", "id", id, "pwd", pwd);
+            Post("userinfo.php", "act", "logout", "id", id, "pwd", pwd, "book_id", "30001");
         }
     }
 
