@@ -18,9 +18,9 @@ public class Program
                 "pActive>tPhone,bActiveSend,iCode,bActiveOk,bActiveNext");
         Engine.AddScene("main", new[] { typeof(main), typeof(ModalWaitting) },
             add: "EndAudio:AudioSource",
-            hide: "pTip pHelp pContinue pQuit pWord" + HideWaitting,
+            hide: "PanelLogin pTip pHelp pContinue pQuit pWord" + HideWaitting,
             nest: Waitting + "PanelLogin>tLoginTip,tLoginTipDay,tScore,bCloseTip pBox>bWhite,bYellow,bGreen,bBlue,bPurple " +
-                "pMain>vLesson,vWord,tLesson,bStart,bMainClose pWord>tWordWord,tWordIpa,tWordExplain,tWordSen1,tWordSen2,bWordOk " +
+                "pMain>vLesson,vWord,tLesson,bStart,bHelp,bMainClose pWord>tWordWord,tWordIpa,tWordExplain,tWordSen1,tWordSen2,bWordOk " +
                 "pQuit>tQuit1,tQuit2,iQcode,bQuitYes,bQuitNo pHelp>tHelp,bCloseHelp pTip>bTipOk pContinue>bContinueYes,bContinueNo");
         Engine.AddScene("study", new[] { typeof(study), typeof(ModalPanel), typeof(ModalWaitting) },
             add: "pPoint:Animator,pPoint pWord:Button tWord:Button sA:Animator",

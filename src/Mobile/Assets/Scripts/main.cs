@@ -1172,6 +1172,7 @@ public class main : MonoBehaviour
 			aMenu.Play("main_menu_fold");
             pBox.gameObject.SetActive(true);
             pMain.gameObject.SetActive(false);
+			bWhite.interactable = true;
 			if (YellowLesson != 0)
 			{
 				bYellow.interactable = true;
