@@ -29,14 +29,17 @@ public class Program
             hide: HidePanel.Trim() + HideWaitting, nest: Panel + Waitting);
         Engine.AddScene("book", new[] { typeof(book), typeof(ModalPanel), typeof(ModalWaitting) },
             hide: HidePanel.Trim() + HideWaitting, nest: Panel + Waitting);
-        Engine.AddScene("user", new[] { typeof(user), typeof(ModalWaitting) }, hide: HideWaitting, nest: Waitting);
+        Engine.AddScene("user", new[] { typeof(user), typeof(ModalWaitting) }, hide: HideWaitting, nest: Waitting +
+            "pToday>tTodayDays,tTodayPoint,tTodayEffi,tTodayStudy,tTodayStudyAve,tTodayComplete,tTodayCompleteAve,iBarEffi," +
+            "cStudyWord,cCompleteWord,cStudyLesson,cCompleteLesson pTotal>tTotal1,tTotal2");
         Engine.AddScene("examword", new[] { typeof(examword) });
         Engine.AddScene("exammem", new[] { typeof(exammem) });
         Engine.AddScene("assistant", new[] { typeof(assistant) });
-        Engine.AddScene("dict", new[] { typeof(dict) });
-        Engine.AddScene("setting", new[] { typeof(setting) });
+        Engine.AddScene("dict", new[] { typeof(dict) }, nest: "pWord>tWord,tIpa,tExplain,tSen1,tSen2");
+        Engine.AddScene("setting", new[] { typeof(setting) }, add: "tgIpa:ToggleGroup tgVoice:ToggleGroup", hide: "pAbout to3 to4",
+            nest: "tgIpa>toIpaUk,toIpaUs tgVoice>to0,to1,to2,to3,to4 pAbout>tAboutSen1,bAboutOk pWaitting>tWaitting");
         Engine.AddScene("intro", new[] { typeof(intro) });
-        Engine.AddScene("test", new[] { typeof(test), typeof(LogClick) }, add: "LogButton:Button pDrag:MouseClickMove");
+        Engine.AddScene("test", new[] { typeof(Init), typeof(test), typeof(LogClick) }, add: "LogButton:Button pDrag:MouseClickMove");
         Player.Run(args.Length > 0 ? args[0] : "login", Console.In);
     }
 }

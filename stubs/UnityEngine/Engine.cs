@@ -48,7 +48,7 @@ namespace UnityEngine
                     var panel = Must(p[0], objects);
                     foreach (var c in p[1].Split(','))
                     {
-                        var child = Must(c, (panel.transform.parent ?? panel.transform).SelfAndDescendants());
+                        var child = Must(c, panel.transform.parent != null ? panel.transform.parent.SelfAndDescendants() : objects);
                         child.transform.SetParent(panel.transform);
                         if (panel.GetComponent<ToggleGroup>() != null) child.GetComponent<Toggle>().group = panel.GetComponent<ToggleGroup>();
                     }
