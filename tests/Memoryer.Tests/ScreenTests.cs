@@ -1,0 +1,186 @@
+using UnityEngine;
+
+// The other screens: book, assistant, settings, user page, dictionary, intro, the test scene, and the
+// user page's ring and the sprite-hiding animator state.
+public class ScreenTests
+{
+    // Logs an account made for the test in, from the login screen, to main.
+    static Client LoggedIn(string name, string phone)
+    {
+        Client.Account(name, "secret1", phone);
+        return new Client().Send("wait 1\ntype iUserName " + name + "\ntype iPassword secret1\nclick bLogin\nwait 2");
+    }
+
+    // ---- book ----
+    [Fact]
+    public void BookChosenLoadsItsLessonsInMain()
+    {
+        var output = LoggedIn("screen01", "13740000001").End(
+            "click bBook\nshow\nclick item1\nclick bOk\nwait 1\nclick bCloseTip\nclick bWhite\nshow");
+        var book = output.Substring(output.IndexOf("== show book"));
+        Assert.Contains("item1 [off]\n      Label \"常用颜色词速记\"", book);
+        Assert.Contains("bCet4 [button] disabled", book);
+        Assert.Contains("LoadAndQuit Return:{\"error\":0", output);
+        var main = Client.LastShow(output);
+        Assert.Contains("Name \"颜色\"", main);
+        Assert.Contains("Label \"red\"", main);
+    }
+
+    [Fact]
+    public void BoughtLexiconOpensAndCancelKeepsTheBook()
+    {
+        Client.Account("screen02", "secret1", "13740000002");
+        Assert.True(MemoryerServer.GrantBook("screen02", 40001));
+        var output = new Client().End("wait 1\ntype iUserName screen02\ntype iPassword secret1\nclick bLogin\nwait 2\n" +
+            "click bBook\nclick bCet4\nshow\nclick bCancel\nclick bCloseTip\nclick bWhite\nshow");
+        var book = output.Substring(output.IndexOf("== show book"));
+        Assert.Contains("bCet4 [button] sprite=book/bookcet4_select", book);
+        Assert.Contains("bCet6 [button] disabled", book);
+        Assert.Contains("item0 [on]\n      Label \"大学英语四级词汇\"", book);
+        Assert.Contains("Name \"水果\"", Client.LastShow(output));
+    }
+
+    // ---- assistant ----
+    [Fact]
+    public void AssistantOkKeepsTheChoiceAndCancelDoesNot()
+    {
+        var show = Client.LastShow(LoggedIn("screen03", "13740000003").End(
+            "click bAssistant\nclick b3\nclick bOK\nclick bAssistant\nclick b2\nclick bCancel\nclick bAssistant\nshow"));
+        Assert.Contains("tAssistantName \"Lily\"", show);
+        Assert.Contains("iMain sprite=assistant/LilyBig", show);
+    }
+
+    // ---- settings ----
+    [Fact]
+    public void SettingsSavedComeBackAtTheNextLogin()
+    {
+        var first = LoggedIn("screen04", "13740000004");
+        var output = first.End("click bSetting\nclick bSound\nclick bDivide\nclick toIpaUs\nclick to2\nshow\n" +
+            "click bOk\nwait 1\nclick bQuit\nclick bQuitYes\nwait 5");
+        var before = Client.LastShow(output);
+        Assert.Contains("bSound [button] sprite=setting/sbOff", before);
+        Assert.Contains("toIpaUk [off]", before);
+        Assert.Contains("to0 [off]", before);
+        Assert.Contains("Application.Quit", output);
+        var show = Client.LastShow(new Client(home: first.Home).End(
+            "wait 1\ntype iPassword secret1\nclick bLogin\nwait 2\nclick bSetting\nshow"));
+        Assert.Contains("bSound [button] sprite=setting/sbOff", show);
+        Assert.Contains("bAnima [button] sprite=setting/sbOn", show);
+        Assert.Contains("toIpaUs [on]", show);
+        Assert.Contains("to2 [on]", show);
+    }
+
+    [Fact]
+    public void SettingsCancelKeepsTheOldValuesAndAboutShowsTheVersion()
+    {
+        var output = LoggedIn("screen05", "13740000005").End(
+            "click bSetting\nclick bAbout\nshow\nclick bAboutOk\nclick bMem\nclick to1\nclick bCancel\nclick bSetting\nshow");
+        Assert.Contains("tAboutSen1 \"记忆者 v4.9.10 / Memoryer v4.9.10 DEBUG MODE\"", output);
+        var show = Client.LastShow(output);
+        Assert.DoesNotContain("pAbout", show);
+        Assert.Contains("bMem [button] sprite=setting/sbOn", show);
+        Assert.Contains("to0 [on]", show);
+        Assert.Contains("to1 [off]", show);
+    }
+
+    // ---- user page ----
+    [Fact]
+    public void UserPageShowsTheAccountAndLoadsItsData()
+    {
+        var output = LoggedIn("screen06", "13740000006").End("click bUser\nwait 1\nshow\nclick bBack\nshow");
+        var user = output.Substring(output.IndexOf("== show user"));
+        Assert.Contains("tName \"screen06\"", user);
+        Assert.Contains("tNick \"screen06\"", user);
+        Assert.Contains("tBirthday \"0001/01/01\"", user);
+        Assert.DoesNotContain("modalPanelObject", user.Substring(0, user.IndexOf("> click bBack")));
+        Assert.DoesNotContain("SaveUserTotalStatistic error", output);
+        Assert.Contains("Load Today UserData return : {\"error\":0", output);
+        Assert.StartsWith("== show main", Client.LastShow(output));
+    }
+
+    // ---- dictionary ----
+    [Fact]
+    public void DictFindsAWordInAnyCase()
+    {
+        var show = Client.LastShow(LoggedIn("screen07", "13740000007").End("click bDict\ntype iWord Apple\nclick bSearch\nshow"));
+        Assert.Contains("tWord \"apple\"", show);
+        Assert.Contains("tIpa \"[ˈæpl] [ˈæpl]\"", show);
+        Assert.Contains("tExplain \"n. 苹果\"", show);
+        Assert.Contains("tSen1 \"I eat an [apple] every day.\\n我每天吃一个苹果。\"", show);
+        Assert.Contains("tSen2 \"This apple is red and sweet.\\n这个苹果又红又甜。\"", show);
+    }
+
+    [Fact]
+    public void DictReturnOnAnUnknownWordSaysNotFound()
+    {
+        var show = Client.LastShow(LoggedIn("screen08", "13740000008").End(
+            "click bDict\ntype iWord apple\nkey Return\ntype iWord zzzz\nkey Return\nshow"));
+        Assert.Contains("tTip \"没有找到\"", show);
+        Assert.DoesNotContain("pWord", show);
+    }
+
+    // ---- intro and the test scene ----
+    [Fact]
+    public void IntroStepsBackHelpsAndLeaves()
+    {
+        var output = new Client("intro").End("click bNext\nclick bPrev\nshow\nclick bHelp\nclick bBack\nshow");
+        var intro = output.Substring(output.IndexOf("== show intro"));
+        Assert.DoesNotContain("bPrev", intro.Substring(0, intro.IndexOf("> click bHelp")));
+        Assert.Contains("sprite=intro/Intro001", intro);
+        Assert.Contains("OpenURL: http://www.wordtrainer.example", output);
+        Assert.StartsWith("== show main", Client.LastShow(output));
+    }
+
+    [Fact]
+    public void TestSceneSoundFailsQuietlyAndLogButtonLogs()
+    {
+        var output = new Client("test").End("click bTest\nwait 1\nclick LogButton\nshow");
+        Assert.Contains("Log Click!", output);
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("\n  aWord\n", Client.LastShow(output));
+    }
+}
+
+[Collection("static")]
+public class ScreenPartTests
+{
+    [Fact]
+    public void PanelDragsByTheMouseUntilRelease()
+    {
+        var stdin = Console.In;
+        Engine.Stopped = false;
+        try
+        {
+            Console.SetIn(new StringReader("mouse move 10 20\nmouse down pDrag\nmouse move 50 80\nwait 0.1\nmouse up\nmouse move 200 200\nwait 0.1"));
+            Program.Main(new[] { "test" });
+        }
+        finally { Console.SetIn(stdin); }
+        var at = Engine.FindLive("pDrag").GetComponent<RectTransform>().anchoredPosition;
+        Assert.Equal((40f, 60f), (at.x, at.y));
+    }
+
+    [Fact]
+    public void CircleBuildsOneQuadPerDegreeFilledOrAsARing()
+    {
+        var circle = new GameObject("circle").AddComponent<UICircle>();
+        circle.SetPercent(25);
+        Assert.Equal(90 * 4, circle.mesh.currentVertCount);
+        var center = circle.mesh.vertices[6].position;
+        Assert.Equal((0f, 0f), (center.x, center.y));
+        circle.fill = false;
+        circle.SetPercent(50);
+        Assert.Equal(180 * 4, circle.mesh.currentVertCount);
+        var inner = circle.mesh.vertices[6].position;
+        Assert.Equal(45, Math.Sqrt(inner.x * inner.x + inner.y * inner.y), 3);
+    }
+
+    [Fact]
+    public void SpriteHideHidesItsAnimatorsObjectOnEnter()
+    {
+        var go = new GameObject("sprite");
+        var animator = go.AddComponent<Animator>();
+        animator.behaviours.Add(new SpriteHide());
+        animator.Play("hide");
+        Assert.False(go.activeSelf);
+    }
+}
