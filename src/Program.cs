@@ -26,11 +26,13 @@ public class Program
             add: "pPoint:Animator,pPoint pWord:Button tWord:Button sA:Animator",
             hide: HidePanel.Trim() + HideWaitting, nest: Panel + Waitting);
         Engine.AddScene("exam", new[] { typeof(exam), typeof(ModalPanel), typeof(ModalWaitting) },
-            hide: HidePanel.Trim() + HideWaitting, nest: Panel + Waitting);
+            hide: HidePanel.Trim() + HideWaitting, nest: Panel + Waitting + "pMain>bMem,bBook,bLesson,bBack " +
+                "pBook>bBookStart,bBookBack,bFree,bPrimary,bJunior,bSenior,bCet4,bCet6,bToefl,bPost,bIelts,tBook1,tBook2,vBook,tgBook " +
+                "pLesson>bLessonStart,bLessonBack,tLesson1,tLesson2,vLesson,tgLesson");
         Engine.AddScene("book", new[] { typeof(book), typeof(ModalPanel), typeof(ModalWaitting) },
             hide: HidePanel.Trim() + HideWaitting, nest: Panel + Waitting);
         Engine.AddScene("user", new[] { typeof(user), typeof(ModalWaitting) }, hide: HideWaitting, nest: Waitting);
-        Engine.AddScene("examword", new[] { typeof(examword) });
+        Engine.AddScene("examword", new[] { typeof(examword) }, hide: "pQuit");
         Engine.AddScene("exammem", new[] { typeof(exammem) });
         Engine.AddScene("assistant", new[] { typeof(assistant) });
         Engine.AddScene("dict", new[] { typeof(dict) });

@@ -1,0 +1,179 @@
+using System.Text.RegularExpressions;
+
+// The exam scene and its two test screens (exammem, examword), reached from the login as a user would.
+public class ExamTests
+{
+    const string Pw = "exam_pw1";
+
+    static string Login(string name) { return "wait 1\ntype iUserName " + name + "\ntype iPassword " + Pw + "\nclick bLogin\nwait 3"; }
+
+    // every `show` of a run, in order
+    static string[] Shows(string output) { return output.Split("== show").Skip(1).ToArray(); }
+
+    static string Lines(IEnumerable<string> lines) { return string.Join("\n", lines); }
+
+    // ---- memory test (exammem) ----
+
+    // each group of words: the seconds of its timed pages, then the answer of its spelling or choice page
+    static readonly (int Sec, string Answer)[] Groups =
+        { (15, "circe"), (15, "oceanus"), (15, "surplus"), (15, "impregnable"), (14, "metis"), (14, "thanatos"), (18, "1"), (18, "2"), (18, "1") };
+
+    // From the first intro page to the end page: answers every page (sums with the arrows, F and J, the first
+    // spelling mended with Backspace), or lets every question time out.
+    static string MemoryTest(bool answer)
+    {
+        var c = new List<string> { "key Space", "key Space", "key Space", "wait 105.5" };
+        string[] sums = { "LeftArrow", "RightArrow", "F", "J", "F" };
+        for (int g = 0; g < Groups.Length; g++)
+        {
+            c.Add("wait " + Groups[g].Sec + ".5");
+            c.Add("key Space");
+            if (!answer) { c.Add("wait " + (25 + (g < 6 ? 12 : 10)) + ".5"); continue; }
+            foreach (string k in sums) { c.Add("key " + k); c.Add("wait 3.1"); }
+            if (g == 0) c.AddRange(new[] { "keys cirx", "key Backspace", "show", "keys ce", "show" });
+            else c.Add("keys " + Groups[g].Answer);
+            c.Add("wait 2.1");
+        }
+        c.Add("key Space");
+        if (answer) foreach (char a in "2231") { c.Add("keys " + a); c.Add("wait 2.1"); }
+        else c.Add("wait 40.5");
+        c.AddRange(new[] { "show", "key Space", "show" });
+        return Lines(c);
+    }
+
+    [Fact]
+    public void MemoryTestOnFirstLoginNamesTheEngineAndEscapeGoesToMain()
+    {
+        Client.Account("exam01", Pw, "13730000001", used: false);
+        var shows = Shows(new Client().End(Login("exam01") + "\nshow\n" + MemoryTest(true) + "\nkey Escape\nwait 1\nshow"));
+        Assert.StartsWith(" exammem", shows[0]);
+        Assert.Contains("第一次使用Memoryer背单词软件的用户", shows[0]);
+        Assert.Contains("tAnswer \"cir__\"", shows[1]);
+        Assert.Contains("tIntro \"正确\\n正确答案是:\\ncirce\"", shows[2]);
+        Assert.Contains("单词正确率为 100.0", shows[3]);
+        Assert.Matches("您将要使用的是 (A01|B03|C04|D05|EV06) 号记忆引擎", shows[4]);
+        Assert.StartsWith(" main", shows[5]);
+    }
+
+    [Fact]
+    public void MemoryTestFromBMemAllTimedOutThenRefusedWithinSixMonths()
+    {
+        Client.Account("exam02", Pw, "13730000002");
+        var shows = Shows(new Client().End(Login("exam02") + "\nclick bExam\nclick bMem\nshow\n" + MemoryTest(false) +
+            "\nkey Escape\nwait 1\nclick bExam\nclick bMem\nshow"));
+        Assert.StartsWith(" exammem", shows[0]);
+        Assert.Contains("单词正确率为 0.0", shows[1]);
+        Assert.Matches("您将要使用的是 (Q18|R12|SK2|TO6|U911) 号记忆引擎", shows[2]);
+        Assert.Contains("Message \"您上次测试时间为" + DateTime.Now.ToString("yyyy-MM-dd") + "，6个月内不能够再次测试。\"", shows[3]);
+        Assert.StartsWith(" exam", shows[3]);
+    }
+
+    [Fact]
+    public void MemoryTestEscapeAsksToQuitNGoesOnYLeavesUntested()
+    {
+        Client.Account("exam03", Pw, "13730000003");
+        var shows = Shows(new Client().End(Login("exam03") + "\nclick bExam\nclick bMem\nkey Space\nkey Space\nkey Space\nwait 2\n" +
+            "key Escape\nshow\nwait 20\nshow\nkey N\nwait 1.5\nshow\nkey Escape\nkey Y\nwait 1\nclick bExam\nclick bMem\nshow"));
+        string sec = Regex.Match(shows[0], "tSec \"(\\d+)\"").Groups[1].Value;
+        Assert.Contains("pQuit", shows[0]);
+        Assert.Contains("pQuit", shows[1]);
+        Assert.Contains("tSec \"" + sec + "\"", shows[1]);
+        Assert.Contains("sprite=exam/zeus", shows[1]);
+        Assert.DoesNotContain("pQuit", shows[2]);
+        Assert.Contains("tSec \"" + (int.Parse(sec) - 2) + "\"", shows[2]);
+        Assert.StartsWith(" exammem", shows[3]);
+        Assert.Contains("第一次使用Memoryer背单词软件的用户", shows[3]);
+    }
+
+    // ---- book test (exam's bBook, examword) ----
+
+    const string Start = "\nclick bBookStart\nwait 2\nkey Space";
+    const string Wrong = "\nkeys qqqqqqqqqqqq", Next = "\nwait 3.2";
+    const string Again = "\nkey Space\nwait 1\nclick bExam\nclick bBook\nwait 1";
+
+    [Fact]
+    public void BookTestOfAPaidBookIsSavedShownAndNotAllowedAgain()
+    {
+        Client.Account("exam04", Pw, "13730000004");
+        var shows = Shows(new Client().End(Login("exam04") + "\nclick bExam\nclick bBook\nwait 1\nshow\nclick bCet4\nshow" + Start +
+            "\nshow" + Wrong + "\nshow" + Next + string.Concat(Enumerable.Repeat(Wrong + Next, 4)) + "\nshow" +
+            Again + "\nclick bCet4\nshow"));
+        Assert.Contains("tBook1 \"该课本还没有进行过测试，可以测试！\"", shows[0]);
+        Assert.Contains("Label \"基础英语入门\"", shows[0]);
+        Assert.Contains("Label \"大学英语四级词汇\"", shows[1]);
+        Assert.Contains("bBookStart [button]\n", shows[1].Replace("\r", ""));
+        Assert.Contains("tCount \"题目 - 1/5\"", shows[2]);
+        Assert.Contains("tSec \"15\"", shows[2]);
+        Assert.Matches("tWord \"[^\"]*_[^\"]*\"", shows[2]);
+        Assert.Contains("tIntro \"错误！正确答案是：", shows[3]);
+        Assert.DoesNotContain("_", Regex.Match(shows[3], "tWord \"[^\"]*\"").Value);
+        Assert.Contains("总计测试单词数量为：5个\\n其中正确数量为：0个", shows[4]);
+        Assert.StartsWith(" exam", shows[5]);
+        Assert.Matches("tBook1 \"第一次测试   时间:\\d{4}-\\d\\d-\\d\\d \\d\\d:\\d\\d   正确率:0%\"", shows[5]);
+        Assert.Contains("tBook2 \"您没有开通该课本权限，已经进行过一次测试，无法再次测试\"", shows[5]);
+        Assert.Contains("bBookStart [button] not-interactable", shows[5]);
+    }
+
+    [Fact]
+    public void BookTestCountsRightAnswersAndAFreeBookStaysOpen()
+    {
+        // book 30002's words; a page takes the first of the same length (green before black: black is wrong)
+        string page = string.Concat(new[] { "red", "blue", "green", "black" }.Select(w =>
+            "\nkeys " + w + string.Concat(Enumerable.Repeat("\nkey Backspace", w.Length)))) + "\nkeys yellow\nwait 3.2";
+        Client.Account("exam05", Pw, "13730000005");
+        var shows = Shows(new Client().End(Login("exam05") + "\nclick bExam\nclick bBook\nwait 1\nclick item1" + Start +
+            string.Concat(Enumerable.Repeat(page, 5)) + "\nshow" + Again + "\nclick item1\nshow"));
+        Assert.Contains("总计测试单词数量为：5个\\n其中正确数量为：4个\\n正确率为：80.0", shows[0]);
+        Assert.Matches("tBook1 \"第一次测试   时间:[^\"]*正确率:80%\"", shows[1]);
+        Assert.Contains("tBook2 \"您开通了该课本的权限，可以测试\"", shows[1]);
+        Assert.DoesNotContain("bBookStart [button] not-interactable", shows[1]);
+    }
+
+    [Fact]
+    public void BookTestOfAGrantedPaidBookIsAllowedAgain()
+    {
+        Client.Account("exam06", Pw, "13730000006");
+        var check = SimpleJSON.JSON.Parse(Client.Post("userinfo.php", "act", "check", "name", "exam06"));
+        Client.Post("userexam.php", "act", "savebook", "id", check["id"].Value, "pwd", Global.Md5(Global.Md5(Pw) + check["salt"].Value),
+            "book_id", "40001", "test_id", "0", "test_time", "2026-01-02 03:04:05", "listen_num", "5", "listen_right", "3");
+        Assert.True(MemoryerServer.GrantBook("exam06", 40001));
+        var show = Client.LastShow(new Client().End(Login("exam06") + "\nclick bExam\nclick bBook\nwait 1\nclick bCet4\nshow"));
+        Assert.Contains("tBook1 \"第一次测试   时间:2026-01-02 03:04   正确率:60%\"", show);
+        Assert.Contains("tBook2 \"您开通了该课本的权限，可以测试\"", show);
+        Assert.DoesNotContain("bBookStart [button] not-interactable", show);
+    }
+
+    [Fact]
+    public void BookTestEscapeAsksToQuitNGoesOnYLeavesUnsaved()
+    {
+        Client.Account("exam07", Pw, "13730000007");
+        var shows = Shows(new Client().End(Login("exam07") + "\nclick bExam\nclick bBook\nwait 1" + Start + "\nwait 2\nkey Escape\nshow\n" +
+            "wait 20\nshow\nkey N\nwait 1.5\nshow\nkey Escape\nkey Y\nwait 1\nclick bExam\nclick bBook\nwait 1\nshow"));
+        string sec = Regex.Match(shows[0], "tSec \"(\\d+)\"").Groups[1].Value;
+        Assert.Contains("pQuit", shows[0]);
+        Assert.Contains("tSec \"" + sec + "\"", shows[1]);
+        Assert.Contains("tCount \"题目 - 1/17\"", shows[1]);
+        Assert.DoesNotContain("pQuit", shows[2]);
+        Assert.Contains("tSec \"" + (int.Parse(sec) - 2) + "\"", shows[2]);
+        Assert.Contains("tBook1 \"该课本还没有进行过测试，可以测试！\"", shows[3]);
+    }
+
+    // ---- lesson test (exam's bLesson, examword) ----
+
+    [Fact]
+    public void LessonTestListsTheBooksLessonsAndSavesWithSavelesson()
+    {
+        Client.Account("exam08", Pw, "13730000008");
+        var shows = Shows(new Client().End(Login("exam08") + "\nclick bExam\nclick bLesson\nwait 1\nshow\nclick item1\n" +
+            "click bLessonStart\nwait 2\nkey Space\nshow\nwait 15.1\nshow\nwait 75.5\nshow\nkey Escape\nwait 1\n" +
+            "click bExam\nclick bLesson\nwait 1\nshow\nclick item1\nshow"));
+        Assert.Contains("item0 [on]\n        Label \"基础英语入门 - 水果\"", shows[0].Replace("\r", ""));
+        Assert.Contains("Label \"基础英语入门 - 第3课\"", shows[0]);
+        Assert.Contains("tLesson1 \"本课你还没有进行过测试\"", shows[0]);
+        Assert.Contains("tCount \"题目 - 1/5\"", shows[1]);
+        Assert.Contains("tIntro \"超时！正确答案是：", shows[2]);
+        Assert.Contains("总计测试单词数量为：5个\\n其中正确数量为：0个", shows[3]);
+        Assert.Contains("tLesson1 \"本课你还没有进行过测试\"", shows[4]);
+        Assert.Matches("tLesson1 \"第一次测试时间:\\d{4}-\\d\\d-\\d\\d \\d\\d:\\d\\d正确率:0%\"", shows[5]);
+    }
+}
