@@ -65,7 +65,7 @@ public class ExamTests
         Assert.Contains("单词正确率为 0.0", shows[1]);
         Assert.Matches("您将要使用的是 (Q18|R12|SK2|TO6|U911) 号记忆引擎", shows[2]);
         Assert.Contains("Message \"您上次测试时间为" + DateTime.Now.ToString("yyyy-MM-dd") + "，6个月内不能够再次测试。\"", shows[3]);
-        Assert.StartsWith(" exam", shows[3]);
+        Assert.StartsWith(" exam at", shows[3]);
     }
 
     [Fact]
@@ -108,7 +108,7 @@ public class ExamTests
         Assert.Contains("tIntro \"错误！正确答案是：", shows[3]);
         Assert.DoesNotContain("_", Regex.Match(shows[3], "tWord \"[^\"]*\"").Value);
         Assert.Contains("总计测试单词数量为：5个\\n其中正确数量为：0个", shows[4]);
-        Assert.StartsWith(" exam", shows[5]);
+        Assert.StartsWith(" exam at", shows[5]);
         Assert.Matches("tBook1 \"第一次测试   时间:\\d{4}-\\d\\d-\\d\\d \\d\\d:\\d\\d   正确率:0%\"", shows[5]);
         Assert.Contains("tBook2 \"您没有开通该课本权限，已经进行过一次测试，无法再次测试\"", shows[5]);
         Assert.Contains("bBookStart [button] not-interactable", shows[5]);
