@@ -101,6 +101,7 @@ public class ExamTests
         Assert.Contains("tBook1 \"该课本还没有进行过测试，可以测试！\"", shows[0]);
         Assert.Contains("Label \"基础英语入门\"", shows[0]);
         Assert.Contains("Label \"大学英语四级词汇\"", shows[1]);
+        Assert.DoesNotContain("bMem", shows[1]);
         Assert.Contains("bBookStart [button]\n", shows[1].Replace("\r", ""));
         Assert.Contains("tCount \"题目 - 1/5\"", shows[2]);
         Assert.Contains("tSec \"15\"", shows[2]);
