@@ -189,6 +189,18 @@ public class MainTests
     }
 
     [Fact]
+    public void QuitReportHasTheTotalsOnADayWithNoStudyYet()
+    {
+        var output = Login("main14", "13710000014", (id, pwd) =>
+        {
+            Client.Post("userstatistic.php", "act", "save", "day", "oldday", "id", id, "pwd", pwd, "study_sec", "1200", "valid_sec", "600");
+            Client.Post("userstatistic.php", "act", "save_total", "id", id, "pwd", pwd);
+        }).End("click bCloseTip\nclick bQuit\nshow");
+        Assert.Contains("tQuit1 \"您今日学习时间为<Color=#20a1e1ff>0</Color>分", output);
+        Assert.Contains("tQuit2 \"您总计学习时间为<Color=#20a1e1ff>20</Color>分\\n\\n您总计有效学习时间为<Color=#20a1e1ff>10</Color>分", output);
+    }
+
+    [Fact]
     public void QuitYesSavesLogsOutAndKeepsTheBook()
     {
         var output = Login("main13", "13710000013", (id, pwd) => Client.Post("userstatistic.php", "act", "save", "day", "today", "id", id, "pwd", pwd, "study_sec", "600"))

@@ -1272,7 +1272,7 @@ public class login : MonoBehaviour
                 Global.User.TodayNoClick        = LoginJson["statistic"]["no_click"].AsInt;
                 Global.User.TodayPassClick      = LoginJson["statistic"]["pass_click"].AsInt;
                 Global.User.TodayCantSpellClick = LoginJson["statistic"]["cantspell_click"].AsInt;
-
+            }
                 Global.User.TotalConvertWord    = LoginJson["statistic_total"]["convert_word"].AsInt;
                 Global.User.TotalLearnWord      = LoginJson["statistic_total"]["learn_word"].AsInt;
                 Global.User.TotalShowWord       = LoginJson["statistic_total"]["show_word"].AsInt;
@@ -1280,7 +1280,6 @@ public class login : MonoBehaviour
                 Global.User.TotalCompleteWord   = LoginJson["statistic_total"]["complete_word"].AsInt;
                 Global.User.TotalValidSec       = LoginJson["statistic_total"]["valid_sec"].AsInt;
                 Global.User.TotalStudySec       = LoginJson["statistic_total"]["study_sec"].AsInt;
-            }
 
             ShowMsg("正在配置个性化多核记忆引擎IMME");
             LoadBook();            
