@@ -24,7 +24,12 @@ public class Program
                 "pQuit>tQuit1,tQuit2,iQcode,bQuitYes,bQuitNo pHelp>tHelp,bCloseHelp pTip>bTipOk pContinue>bContinueYes,bContinueNo");
         Engine.AddScene("study", new[] { typeof(study), typeof(ModalPanel), typeof(ModalWaitting) },
             add: "pPoint:Animator,pPoint pWord:Button tWord:Button sA:Animator",
-            hide: HidePanel.Trim() + HideWaitting, nest: Panel + Waitting);
+            hide: "pInfo pMem pMemShow pMemShowN pMemShowU sA" + HidePanel + HideWaitting,
+            nest: Panel + Waitting + "pShow>bYes,bNo pExplain>bRight,bWrong pPass>tPass,bPass pSpell>tSpell,bSpell " +
+                "pMain>tIpa,tSen1,bSpeak1,tSen2,bSpeak2,bFocus pInfo>bInfoBack pEnd>tEndTip,bEndBack,tEndBack,bContinue,tContinue " +
+                "pBoard>bBoard,tBoard,aBoard,bA,bB,bC,bD,bE,bF,bG,bH,bI,bJ,bK,bL,bM,bN,bO,bP,bQ,bR,bS,bT,bU,bV,bW,bX,bY,bZ,bBackspace,bKeySound " +
+                "pMem>bMem,tMem,aMem,bMemH,tMemH,bMemC,tMemC,bMemM,tMemM,bMemA,tMemA,bMemN,bMemU pMemShow>tMemTitle,tMemTip " +
+                "pMemShowN>vMem,tgMem,bNUse,bNClose pMemShowU>iMemU,toMemU,bUPost,bUUse,bUClose sA>tTalk");
         Engine.AddScene("exam", new[] { typeof(exam), typeof(ModalPanel), typeof(ModalWaitting) },
             hide: HidePanel.Trim() + HideWaitting, nest: Panel + Waitting);
         Engine.AddScene("book", new[] { typeof(book), typeof(ModalPanel), typeof(ModalWaitting) },
