@@ -51,17 +51,18 @@ public class StudyTests
     [Fact]
     public void WhiteBoxRunsToTheEndSavesTheLessonInYellowAndContinuesThere()
     {
-        // first word: yes, sentence 1, focus, wrong, next; the rest (that word twice more): yes, right
-        var shows = Shows(Start("study01", "13720000001", "bWhite").End("wait 3\nkey LeftArrow\nkey Alpha1\nclick bFocus\nshow\n" +
+        // first word: yes, sentence 1, focus (and unfocus and again), wrong, next; the rest (that word twice more): yes, right
+        var shows = Shows(Start("study01", "13720000001", "bWhite").End("wait 3\nkey LeftArrow\nkey Alpha1\nclick bFocus\nshow\nclick bFocus\nshow\nclick bFocus\n" +
             "key RightArrow\nshow\nkey Space\n" + Repeat("wait 3\nkey LeftArrow\nkey LeftArrow\n", 8) + "show\nclick bContinue\nwait 1.5\nshow"));
         Assert.Contains("  pExplain\n    bRight [button]\n    bWrong [button]", shows[0]);
         Assert.Contains("bFocus [button] sprite=study/focused", shows[0]);
         Assert.Matches("Sen1Source clip=\\S+_1.ogg playing", shows[0]);
-        Assert.Contains("  pPass\n    tPass \"请仔细记忆这个单词\"\n    bPass [button]", shows[1]);
-        Assert.Contains("  pEnd\n    tEndTip \"您今日学习时间为", shows[2]);
-        Assert.Contains("    bContinue [button]", shows[2]);
-        Assert.DoesNotContain("bEndBack", shows[2]);
-        Assert.Contains("  pSpell\n    tSpell \"请正确拼写单词\"", shows[3]);
+        Assert.Contains("bFocus [button] sprite=study/focus\n", shows[1]);
+        Assert.Contains("  pPass\n    tPass \"请仔细记忆这个单词\"\n    bPass [button]", shows[2]);
+        Assert.Contains("  pEnd\n    tEndTip \"您今日学习时间为", shows[3]);
+        Assert.Contains("    bContinue [button]", shows[3]);
+        Assert.DoesNotContain("bEndBack", shows[3]);
+        Assert.Contains("  pSpell\n    tSpell \"请正确拼写单词\"", shows[4]);
 
         var record = Record("study01", 3000101);
         Assert.Equal(3, record["box_id"].AsInt);
