@@ -63,8 +63,23 @@ public sealed class Client : IDisposable
         lock (output) return output.ToString();
     }
 
-    // The last `show` of the output.
-    public static string LastShow(string output) { return output.Substring(output.LastIndexOf("== show")); }
+    // Each `show` of the output, up to the next command.
+    public static string[] Shows(string output)
+    {
+        return output.Split("== show").Skip(1).Select(s => s.IndexOf("\n> ") < 0 ? s : s.Substring(0, s.IndexOf("\n> "))).ToArray();
+    }
+
+    public static string LastShow(string output) { return Shows(output).Last(); }
+
+    // The commands that log an account in from the login screen.
+    public static string Login(string name, string password) { return "wait 1\ntype iUserName " + name + "\ntype iPassword " + password + "\nclick bLogin\nwait 3\n"; }
+
+    // The id and the salted password that the service's acts take for an account.
+    public static string[] Auth(string name, string password)
+    {
+        var check = SimpleJSON.JSON.Parse(Post("userinfo.php", "act", "check", "name", name));
+        return new[] { check["id"].Value, Global.Md5(Global.Md5(password) + check["salt"].Value) };
+    }
 
     public void Dispose() { if (!process.HasExited) process.Kill(); }
 
@@ -74,8 +89,8 @@ public sealed class Client : IDisposable
     {
         Post("userreg.php", "act", "send", "username", name, "vcode", "123456", "phone", phone);
         Post("userreg.php", "act", "reg", "username", name, "pwd", password, "phone", phone, "vcode", "123456", "from", "soft");
-        var check = SimpleJSON.JSON.Parse(Post("userinfo.php", "act", "check", "name", name));
-        string id = check["id"].Value, pwd = Global.Md5(Global.Md5(password) + check["salt"].Value);
+        var a = Auth(name, password);
+        string id = a[0], pwd = a[1];
         if (active) Post("userreg.php", "act", "active", "id", id, "username", name, "phone", phone, "vcode", "123456");
         if (used)
         {

@@ -5,10 +5,8 @@ public class ExamTests
 {
     const string Pw = "exam_pw1";
 
-    static string Login(string name) { return "wait 1\ntype iUserName " + name + "\ntype iPassword " + Pw + "\nclick bLogin\nwait 3"; }
+    static string Login(string name) { return Client.Login(name, Pw); }
 
-    // every `show` of a run, in order
-    static string[] Shows(string output) { return output.Split("== show").Skip(1).ToArray(); }
 
     static string Lines(IEnumerable<string> lines) { return string.Join("\n", lines); }
 
@@ -45,7 +43,7 @@ public class ExamTests
     public void MemoryTestOnFirstLoginNamesTheEngineAndEscapeGoesToMain()
     {
         Client.Account("exam01", Pw, "13730000001", used: false);
-        var shows = Shows(new Client().End(Login("exam01") + "\nshow\n" + MemoryTest(true) + "\nkey Escape\nwait 1\nshow"));
+        var shows = Client.Shows(new Client().End(Login("exam01") + "\nshow\n" + MemoryTest(true) + "\nkey Escape\nwait 1\nshow"));
         Assert.StartsWith(" exammem", shows[0]);
         Assert.Contains("第一次使用Memoryer背单词软件的用户", shows[0]);
         Assert.Contains("tAnswer \"cir__\"", shows[1]);
@@ -59,7 +57,7 @@ public class ExamTests
     public void MemoryTestFromBMemAllTimedOutThenRefusedWithinSixMonths()
     {
         Client.Account("exam02", Pw, "13730000002");
-        var shows = Shows(new Client().End(Login("exam02") + "\nclick bExam\nclick bMem\nshow\n" + MemoryTest(false) +
+        var shows = Client.Shows(new Client().End(Login("exam02") + "\nclick bExam\nclick bMem\nshow\n" + MemoryTest(false) +
             "\nkey Escape\nwait 1\nclick bExam\nclick bMem\nshow"));
         Assert.StartsWith(" exammem", shows[0]);
         Assert.Contains("单词正确率为 0.0", shows[1]);
@@ -72,7 +70,7 @@ public class ExamTests
     public void MemoryTestEscapeAsksToQuitNGoesOnYLeavesUntested()
     {
         Client.Account("exam03", Pw, "13730000003");
-        var shows = Shows(new Client().End(Login("exam03") + "\nclick bExam\nclick bMem\nkey Space\nkey Space\nkey Space\nwait 2\n" +
+        var shows = Client.Shows(new Client().End(Login("exam03") + "\nclick bExam\nclick bMem\nkey Space\nkey Space\nkey Space\nwait 2\n" +
             "key Escape\nshow\nwait 20\nshow\nkey N\nwait 1.5\nshow\nkey Escape\nkey Y\nwait 1\nclick bExam\nclick bMem\nshow"));
         string sec = Regex.Match(shows[0], "tSec \"(\\d+)\"").Groups[1].Value;
         Assert.Contains("pQuit", shows[0]);
@@ -95,7 +93,7 @@ public class ExamTests
     public void BookTestOfAPaidBookIsSavedShownAndNotAllowedAgain()
     {
         Client.Account("exam04", Pw, "13730000004");
-        var shows = Shows(new Client().End(Login("exam04") + "\nclick bExam\nclick bBook\nwait 1\nshow\nclick bCet4\nshow" + Start +
+        var shows = Client.Shows(new Client().End(Login("exam04") + "\nclick bExam\nclick bBook\nwait 1\nshow\nclick bCet4\nshow" + Start +
             "\nshow" + Wrong + "\nshow" + Next + string.Concat(Enumerable.Repeat(Wrong + Next, 4)) + "\nshow" +
             Again + "\nclick bCet4\nshow"));
         Assert.Contains("tBook1 \"该课本还没有进行过测试，可以测试！\"", shows[0]);
@@ -122,7 +120,7 @@ public class ExamTests
         string page = string.Concat(new[] { "red", "blue", "green", "black" }.Select(w =>
             "\nkeys " + w + string.Concat(Enumerable.Repeat("\nkey Backspace", w.Length)))) + "\nkeys yellow\nwait 3.2";
         Client.Account("exam05", Pw, "13730000005");
-        var shows = Shows(new Client().End(Login("exam05") + "\nclick bExam\nclick bBook\nwait 1\nclick item1" + Start +
+        var shows = Client.Shows(new Client().End(Login("exam05") + "\nclick bExam\nclick bBook\nwait 1\nclick item1" + Start +
             string.Concat(Enumerable.Repeat(page, 5)) + "\nshow" + Again + "\nclick item1\nshow"));
         Assert.Contains("总计测试单词数量为：5个\\n其中正确数量为：4个\\n正确率为：80.0", shows[0]);
         Assert.Matches("tBook1 \"第一次测试   时间:[^\"]*正确率:80%\"", shows[1]);
@@ -148,7 +146,7 @@ public class ExamTests
     public void BookTestEscapeAsksToQuitNGoesOnYLeavesUnsaved()
     {
         Client.Account("exam07", Pw, "13730000007");
-        var shows = Shows(new Client().End(Login("exam07") + "\nclick bExam\nclick bBook\nwait 1" + Start + "\nwait 2\nkey Escape\nshow\n" +
+        var shows = Client.Shows(new Client().End(Login("exam07") + "\nclick bExam\nclick bBook\nwait 1" + Start + "\nwait 2\nkey Escape\nshow\n" +
             "wait 20\nshow\nkey N\nwait 1.5\nshow\nkey Escape\nkey Y\nwait 1\nclick bExam\nclick bBook\nwait 1\nshow"));
         string sec = Regex.Match(shows[0], "tSec \"(\\d+)\"").Groups[1].Value;
         Assert.Contains("pQuit", shows[0]);
@@ -165,7 +163,7 @@ public class ExamTests
     public void LessonTestListsTheBooksLessonsAndSavesWithSavelesson()
     {
         Client.Account("exam08", Pw, "13730000008");
-        var shows = Shows(new Client().End(Login("exam08") + "\nclick bExam\nclick bLesson\nwait 1\nshow\nclick item1\n" +
+        var shows = Client.Shows(new Client().End(Login("exam08") + "\nclick bExam\nclick bLesson\nwait 1\nshow\nclick item1\n" +
             "click bLessonStart\nwait 2\nkey Space\nshow\nwait 15.1\nshow\nwait 75.5\nshow\nkey Escape\nwait 1\n" +
             "click bExam\nclick bLesson\nwait 1\nshow\nclick item1\nshow"));
         Assert.Contains("item0 [on]\n        Label \"基础英语入门 - 水果\"", shows[0].Replace("\r", ""));

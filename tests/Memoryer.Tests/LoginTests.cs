@@ -13,14 +13,13 @@ public class LoginTests
         inactiveMade = Stopwatch.StartNew();
     }
 
-    static string[] Shows(string output) { return output.Split("== show").Skip(1).ToArray(); }
     static string Line(string show, string name) { return show.Split('\n').Select(l => l.Trim()).First(l => l.StartsWith(name + " ")); }
     static string Message(string text) { return "Message \"" + text + "\""; }
 
     [Fact]
     public void StartShowsTheLoginFieldsAndButtons()
     {
-        var shows = Shows(new Client().End("wait 1\nshow\ntype iUserName login12\nshow\ntype iPassword secret12\nshow"));
+        var shows = Client.Shows(new Client().End("wait 1\nshow\ntype iUserName login12\nshow\ntype iPassword secret12\nshow"));
         Assert.Contains("tVer \"Version 4.9.10\"", shows[0]);
         foreach (var name in new[] { "iUserName input \"\"", "iPassword input \"\"", "bReg [button]", "bForget [button]", "bQuit [button]" })
             Assert.Contains(name, shows[0]);
@@ -35,7 +34,7 @@ public class LoginTests
         using var client = new Client();
         client.Send("wait 1\nclick bReg\ntype iRegName login09\ntype iRegPhone 13700000009\nclick bRegVcode\nwait 2\nshow");
         string code = Client.Code("13700000009");
-        var shows = Shows(client.End("click yesButton\ntype iRegVcode " + code + "\ntype iRegPwd secret09\ntype iRegPwd2 secret09\n" +
+        var shows = Client.Shows(client.End("click yesButton\ntype iRegVcode " + code + "\ntype iRegPwd secret09\ntype iRegPwd2 secret09\n" +
             "click toTerm\nclick bRegOk\nshow"));
         Assert.Contains(Message("验证码发送成功"), shows[0]);
         Assert.Matches("bRegVcode \\[button\\] not-interactable\\s+Text \"5\\d\"", shows[0]);
@@ -47,7 +46,7 @@ public class LoginTests
     public void RegisterMistakesGiveTheirMessages()
     {
         Client.Account("login10", "secret10", "13700000010");
-        var shows = Shows(new Client().End("wait 1\nclick bReg\ntype iRegPhone 13700000011\ntype iRegName login\nclick bRegVcode\nshow\n" +
+        var shows = Client.Shows(new Client().End("wait 1\nclick bReg\ntype iRegPhone 13700000011\ntype iRegName login\nclick bRegVcode\nshow\n" +
             "click yesButton\ntype iRegName login10\nclick bRegVcode\nshow\nclick yesButton\ntype iRegName login11\nclick bRegVcode\nclick yesButton\n" +
             "type iRegVcode 000000\ntype iRegPwd secret11\ntype iRegPwd2 secret12\nclick toTerm\nclick bRegOk\nshow\n" +
             "click yesButton\ntype iRegPwd2 secret11\nclick bRegOk\nshow"));
@@ -66,7 +65,7 @@ public class LoginTests
         client.Send("wait 1\ntype iUserName login03\ntype iPassword secret03\nclick bLogin\nshow\nclick bActiveSend\nwait 1");
         string code = Client.Code("13700000003", "123456");
         var output = client.End("click yesButton\ntype iCode " + code + "\nclick bActiveOk\nshow\nclick yesButton\nwait 1");
-        var shows = Shows(output);
+        var shows = Client.Shows(output);
         Assert.Contains("tPhone \"注册手机号:13700000003\"", shows[0]);
         Assert.Contains(Message("激活成功!"), shows[1]);
         Assert.Contains("== scene exammem", output);
@@ -78,7 +77,7 @@ public class LoginTests
         Client.Account("login04", "secret04", "13700000004", active: false);
         var output = new Client().End("wait 1\ntype iUserName login04\ntype iPassword secret04\nclick bLogin\nclick bActiveSend\nshow\n" +
             "click yesButton\nclick bActiveNext\nwait 1");
-        Assert.Contains(Message("验证码60秒内已发送过请等待一段时间再尝试"), Shows(output)[0]);
+        Assert.Contains(Message("验证码60秒内已发送过请等待一段时间再尝试"), Client.Shows(output)[0]);
         Assert.Contains("== scene main", output);
     }
 
@@ -93,7 +92,7 @@ public class LoginTests
         Client.Post("userstudy.php", "act", "save", "id", id, "pwd", pwd, "book_id", "30001", "lesson_id", "3000102", "box_id", "3", "study_loop", "1", "complete_word", "all");
         var output = new Client().End("wait 1\ntype iUserName login01\ntype iPassword secret01\nkey Return\nwait 1\n" +
             "click bCloseTip\nclick bQuit\nshow\nclick bQuitNo\nclick bSetting\nwait 1\nshow");
-        var shows = Shows(output);
+        var shows = Client.Shows(output);
         Assert.Contains("iBanner sprite=" + Client.Server.Replace("api/word/", "welcome.png"), shows[0]);
         Assert.Equal("bYellow [button]", Line(shows[0], "bYellow"));
         Assert.Contains("您今日学习时间为<Color=#20a1e1ff>10</Color>分", shows[0]);
@@ -126,9 +125,9 @@ public class LoginTests
         Assert.Contains("== scene main", first.End("wait 1\ntype iUserName login05\ntype iPassword secret05\nclick bLogin\nwait 1"));
         Thread.Sleep(1000);                                  // login times are kept to the second
         var second = new Client(home: first.Home).End("wait 1\nshow\nclick bRight\ntype iUserName login06\ntype iPassword secret06\nclick bLogin\nwait 1");
-        Assert.Contains("tUserName \"login05\"", Shows(second)[0]);
+        Assert.Contains("tUserName \"login05\"", Client.Shows(second)[0]);
         Assert.Contains("== scene main", second);
-        var shows = Shows(new Client(home: first.Home).End("wait 1\nshow\nclick bRight\nshow\nclick bRight\nshow\nclick bRight\nshow\nclick bLeft\nshow"));
+        var shows = Client.Shows(new Client(home: first.Home).End("wait 1\nshow\nclick bRight\nshow\nclick bRight\nshow\nclick bRight\nshow\nclick bLeft\nshow"));
         Assert.Contains("bLeft [button]", shows[0]);
         Assert.Contains("bRight [button]", shows[0]);
         Assert.Contains("tUserName \"login06\"", shows[0]);
@@ -148,7 +147,7 @@ public class LoginTests
         string code = Client.Code("13700000007", "123456");
         var output = client.End("click yesButton\ntype iForgetReg " + code + "\ntype iForgetPwd newpw07\ntype iForgetPwd2 newpw07\nclick bForgetOk\nshow\n" +
             "click yesButton\ntype iUserName login07\ntype iPassword secret07\nclick bLogin\nwait 1\nshow\nclick yesButton\ntype iPassword newpw07\nclick bLogin\nwait 1");
-        var shows = Shows(output);
+        var shows = Client.Shows(output);
         Assert.Contains(Message("重置密码成功！"), shows[0]);
         Assert.Contains(Message("密码错误(id:10304)，请重新尝试"), shows[1]);
         Assert.Contains("== scene main", output);
@@ -158,7 +157,7 @@ public class LoginTests
     public void ForgottenPasswordMistakesGiveTheirMessages()
     {
         Client.Account("login08", "secret08", "13700000008");
-        var shows = Shows(new Client().End("wait 1\nclick bForget\nclick bForgetReg\nshow\nclick yesButton\nclick bForgetOk\nshow\nclick yesButton\n" +
+        var shows = Client.Shows(new Client().End("wait 1\nclick bForget\nclick bForgetReg\nshow\nclick yesButton\nclick bForgetOk\nshow\nclick yesButton\n" +
             "type iForgetPwd newpw08\nclick bForgetOk\nshow\nclick yesButton\ntype iForgetReg 000000\nclick bForgetOk\nshow\nclick yesButton\n" +
             "type iForgetName login08\ntype iForgetPwd2 newpw09\nclick bForgetOk\nshow\nclick yesButton\ntype iForgetPwd2 newpw08\nclick bForgetOk\nshow"));
         Assert.Contains(Message("请输入您的用户名"), shows[0]);

@@ -11,14 +11,8 @@ public class MainTests
     static Client Login(string name, string phone, Action<string, string> before = null)
     {
         Client.Account(name, Password, phone);
-        if (before != null) { var a = Auth(name); before(a[0], a[1]); }
-        return new Client().Send("wait 1\ntype iUserName " + name + "\ntype iPassword " + Password + "\nclick bLogin\nwait 3");
-    }
-
-    static string[] Auth(string name)
-    {
-        var check = JSON.Parse(Client.Post("userinfo.php", "act", "check", "name", name));
-        return new[] { check["id"].Value, Global.Md5(Global.Md5(Password) + check["salt"].Value) };
+        if (before != null) { var a = Client.Auth(name, Password); before(a[0], a[1]); }
+        return new Client().Send(Client.Login(name, Password));
     }
 
     static void Record(string id, string pwd, string book, string lesson, string box, string complete)
@@ -27,14 +21,13 @@ public class MainTests
             "box_id", box, "study_loop", "0", "complete_word", complete);
     }
 
-    static string[] Shows(string output) { return output.Split("== show").Skip(1).ToArray(); }
 
     // ---- 1. sign-in panel, boxes, lessons and words ----
 
     [Fact]
     public void SignInPanelThenWhiteBoxListsLessonsAndWords()
     {
-        var shows = Shows(Login("main01", "13710000001").End("show\nclick bCloseTip\nclick bWhite\nshow"));
+        var shows = Client.Shows(Login("main01", "13710000001").End("show\nclick bCloseTip\nclick bWhite\nshow"));
         Assert.Contains("PanelLogin\n    tLoginTip \"\"\n    tLoginTipDay \"1\"\n    tScore \"1\"", shows[0]);
         Assert.DoesNotContain("pBox", shows[0]);
         Assert.Contains("lesson0 [on]", shows[1]);
@@ -51,7 +44,7 @@ public class MainTests
     [Fact]
     public void ChosenLessonListsItsWordsAndAWordShowsItsCard()
     {
-        var shows = Shows(Login("main02", "13710000002").End("click bCloseTip\nclick bWhite\nclick lesson1\nclick word1/Button\nshow\nclick bWordOk\nshow"));
+        var shows = Client.Shows(Login("main02", "13710000002").End("click bCloseTip\nclick bWhite\nclick lesson1\nclick word1/Button\nshow\nclick bWordOk\nshow"));
         Assert.Contains("word0 [on]\n        Label \"cat\"", shows[0]);
         Assert.Contains("pWord\n    tWordWord \"dog\"\n    tWordIpa \"[dɒɡ]\"\n    tWordExplain \"n. 狗\"\n" +
             "    tWordSen1 \"My dog wakes me up every morning.\\n我的狗每天早上叫醒我。\"\n" +
@@ -64,7 +57,7 @@ public class MainTests
     {
         var output = Login("main03", "13710000003", (id, pwd) => Record(id, pwd, "30001", "3000102", "4", "all"))
             .End("click bCloseTip\nclick bYellow\nclick bGreen\nshow\nclick bMainClose\nshow");
-        var shows = Shows(output);
+        var shows = Client.Shows(output);
         Assert.Contains("bYellow is not interactable", output);
         Assert.Contains("bGreen [button] not-interactable", shows[0]);
         Assert.Contains("bBlue [button] not-interactable", shows[0]);
@@ -78,7 +71,7 @@ public class MainTests
     [Fact]
     public void InterruptedLessonIsListedFirstAndHoldsTheOthers()
     {
-        var shows = Shows(Login("main04", "13710000004", (id, pwd) => Record(id, pwd, "30001", "3000102", "2", "7,8,"))
+        var shows = Client.Shows(Login("main04", "13710000004", (id, pwd) => Record(id, pwd, "30001", "3000102", "2", "7,8,"))
             .End("click bCloseTip\nclick bWhite\nshow\nclick lesson1\nclick bHelp\nshow\nclick bCloseHelp\nshow"));
         Assert.Contains("lesson0 [on]\n        Background\n          Checkmark\n        Name \"动物\"", shows[0]);
         Assert.Contains("tLesson \"您中断了本课的学习，点击开始继续学习\"\n    bStart [button]", shows[0]);
@@ -91,7 +84,7 @@ public class MainTests
     [Fact]
     public void BoughtBookLessonWaitsForItsDay()
     {
-        var shows = Shows(Login("main05", "13710000005", (id, pwd) =>
+        var shows = Client.Shows(Login("main05", "13710000005", (id, pwd) =>
         {
             MemoryerServer.GrantBook("main05", 40001);
             Client.Post("userinfo.php", "act", "logout", "id", id, "pwd", pwd, "book_id", "40001");
@@ -107,7 +100,7 @@ public class MainTests
     [Fact]
     public void MenuFoldsAndUnfoldsAndGivesTheWhiteBoxBack()
     {
-        var shows = Shows(Login("main06", "13710000006").End("click bCloseTip\nclick bWhite\nclick bMenu\nshow\nclick bMenu\nshow"));
+        var shows = Client.Shows(Login("main06", "13710000006").End("click bCloseTip\nclick bWhite\nclick bMenu\nshow\nclick bMenu\nshow"));
         Assert.Contains("aMenu animator=main_menu_unfold", shows[0]);
         Assert.DoesNotContain("pBox", shows[0]);
         Assert.DoesNotContain("pMain", shows[0]);
@@ -133,7 +126,7 @@ public class MainTests
         var output = Login("main08", "13710000008").End("click bCloseTip\nclick bLogo\nclick bLink\nclick bTip\nshow\nclick bTipOk\nshow");
         Assert.Contains("OpenURL: http://www.belvoto.com\n", output);
         Assert.Contains("OpenURL: http://www.belvoto.com/article-251.html", output);
-        var shows = Shows(output);
+        var shows = Client.Shows(output);
         Assert.Contains("pTip\n    bTipOk [button]", shows[0]);
         Assert.DoesNotContain("pTip", shows[1]);
     }
@@ -144,7 +137,7 @@ public class MainTests
     public void StartLoadsMnemonicsAndAudioThenStudy()
     {
         var output = Login("main09", "13710000009").End("click bCloseTip\nclick bWhite\nclick bStart\nshow\nwait 2");
-        Assert.Contains("tMsg \"正在加载数据...\"", Shows(output)[0]);
+        Assert.Contains("tMsg \"正在加载数据...\"", Client.Shows(output)[0]);
         Assert.Contains("LoadWordMem return - {\"error\":0,\"word_list\":[{\"id\":", output);
         Assert.Equal(2, output.Split("LoadNetAudio ").Length - 1);
         Assert.True(output.LastIndexOf("LoadNetAudio ") < output.IndexOf("== scene study"));
@@ -164,7 +157,7 @@ public class MainTests
     {
         var output = Login("main11", "13710000011", (id, pwd) => Record(id, pwd, "30001", "3000103", "6", "all"))
             .End("click bCloseTip\nclick bPurple\nclick bStart\nshow\nclick bContinueNo\nshow\nclick bStart\nclick bContinueYes\nwait 2");
-        var shows = Shows(output);
+        var shows = Client.Shows(output);
         Assert.Contains("tLesson \"该课已进入紫盒子，点击开始学习第2遍\\n", shows[0]);
         Assert.Contains("pContinue\n    bContinueYes [button]", shows[0]);
         Assert.DoesNotContain("pContinue", shows[1]);
@@ -178,7 +171,7 @@ public class MainTests
     {
         var output = Login("main12", "13710000012", (id, pwd) => Client.Post("userstatistic.php", "act", "save", "day", "today", "id", id, "pwd", pwd,
             "study_sec", "600", "valid_sec", "300", "complete_word", "7")).End("click bCloseTip\nclick bQuit\nshow\nclick bQuitNo\nshow");
-        var shows = Shows(output);
+        var shows = Client.Shows(output);
         Assert.Contains("tQuit1 \"您今日学习时间为<Color=#20a1e1ff>10</Color>分\\n\\n您今日有效学习时间为<Color=#20a1e1ff>5</Color>分\\n\\n" +
             "您今日掌握单词为<Color=#20a1e1ff>7</Color>个\\n\\n您今日专注度为<Color=#20a1e1ff>50</Color>", shows[0]);
         Assert.Contains("tQuit2 \"您总计学习时间为<Color=#20a1e1ff>10</Color>分\\n\\n您总计有效学习时间为<Color=#20a1e1ff>5</Color>分\\n\\n" +
@@ -205,13 +198,13 @@ public class MainTests
     {
         var output = Login("main13", "13710000013", (id, pwd) => Client.Post("userstatistic.php", "act", "save", "day", "today", "id", id, "pwd", pwd, "study_sec", "600"))
             .End("click bBook\nwait 1\nclick bFree\nclick item1\nclick bOk\nwait 1\nclick bWhite\nshow\nclick bQuit\nclick bQuitYes\nshow\nwait 2\nshow\nwait 1");
-        var shows = Shows(output);
+        var shows = Client.Shows(output);
         Assert.Contains("Name \"颜色\"", shows[0]);
         Assert.Contains("tMsg \"正在保存数据.....\"", shows[1]);
         Assert.DoesNotContain("pQuit", shows[1]);
         Assert.True(output.IndexOf("Application.Quit") > output.LastIndexOf("== show"));
         Assert.Equal(0, JSON.Parse(Client.Post("userinfo.php", "act", "check", "name", "main13"))["online"].AsInt);
-        var a = Auth("main13");
+        var a = Client.Auth("main13", Password);
         var login = JSON.Parse(Client.Post("userinfo.php", "act", "login", "id", a[0], "pwd", a[1]));
         Assert.Equal(30002, login["book_id"].AsInt);
         Assert.Equal(600, login["statistic_total"]["study_sec"].AsInt);

@@ -8,7 +8,7 @@ public class ScreenTests
     static Client LoggedIn(string name, string phone)
     {
         Client.Account(name, "secret1", phone);
-        return new Client().Send("wait 1\ntype iUserName " + name + "\ntype iPassword secret1\nclick bLogin\nwait 2");
+        return new Client().Send(Client.Login(name, "secret1"));
     }
 
     // ---- book ----
@@ -95,7 +95,7 @@ public class ScreenTests
         Assert.DoesNotContain("modalPanelObject", user.Substring(0, user.IndexOf("> click bBack")));
         Assert.DoesNotContain("SaveUserTotalStatistic error", output);
         Assert.Contains("Load Today UserData return : {\"error\":0", output);
-        Assert.StartsWith("== show main", Client.LastShow(output));
+        Assert.StartsWith(" main", Client.LastShow(output));
     }
 
     // ---- dictionary ----
@@ -128,7 +128,7 @@ public class ScreenTests
         Assert.DoesNotContain("bPrev", intro.Substring(0, intro.IndexOf("> click bHelp")));
         Assert.Contains("sprite=intro/Intro001", intro);
         Assert.Contains("OpenURL: http://www.wordtrainer.example", output);
-        Assert.StartsWith("== show main", Client.LastShow(output));
+        Assert.StartsWith(" main", Client.LastShow(output));
     }
 
     [Fact]

@@ -18,14 +18,13 @@ public class StudyTests
             var r = record.Split(' ');
             Post(name, "userstudy.php", "save", "book_id", "30001", "lesson_id", lesson, "box_id", r[0], "study_loop", "0", "word_queue", r[1], "complete_word", r[2]);
         }
-        return new Client().Send("wait 1\ntype iUserName " + name + "\ntype iPassword " + Password + "\nclick bLogin\nwait 3\nclick bCloseTip\n" +
-            "click " + open + "\nclick bStart");
+        return new Client().Send(Client.Login(name, Password) + "click bCloseTip\nclick " + open + "\nclick bStart");
     }
 
     static JSONNode Post(string name, string page, string act, params string[] pairs)
     {
-        var check = JSON.Parse(Client.Post("userinfo.php", "act", "check", "name", name));
-        var all = new List<string> { "act", act, "id", check["id"].Value, "pwd", Global.Md5(Global.Md5(Password) + check["salt"].Value) };
+        var a = Client.Auth(name, Password);
+        var all = new List<string> { "act", act, "id", a[0], "pwd", a[1] };
         all.AddRange(pairs);
         return JSON.Parse(Client.Post(page, all.ToArray()));
     }
@@ -38,12 +37,6 @@ public class StudyTests
         return null;
     }
 
-    // Each `show`, up to the next command.
-    static string[] Shows(string output)
-    {
-        return output.Split("== show").Skip(1).Select(s => s.IndexOf("\n> ") < 0 ? s : s.Substring(0, s.IndexOf("\n> "))).ToArray();
-    }
-
     static string Repeat(string commands, int times) { return string.Concat(Enumerable.Repeat(commands, times)); }
 
     // ---- 1. white box ----
@@ -52,7 +45,7 @@ public class StudyTests
     public void WhiteBoxRunsToTheEndSavesTheLessonInYellowAndContinuesThere()
     {
         // first word: yes, sentence 1, focus (and unfocus and again), wrong, next; the rest (that word twice more): yes, right
-        var shows = Shows(Start("study01", "13720000001", "bWhite").End("wait 3\nkey LeftArrow\nkey Alpha1\nclick bFocus\nshow\nclick bFocus\nshow\nclick bFocus\n" +
+        var shows = Client.Shows(Start("study01", "13720000001", "bWhite").End("wait 3\nkey LeftArrow\nkey Alpha1\nclick bFocus\nshow\nclick bFocus\nshow\nclick bFocus\n" +
             "key RightArrow\nshow\nkey Space\n" + Repeat("wait 3\nkey LeftArrow\nkey LeftArrow\n", 8) + "show\nclick bContinue\nwait 1.5\nshow"));
         Assert.Contains("  pExplain\n    bRight [button]\n    bWrong [button]", shows[0]);
         Assert.Contains("bFocus [button] sprite=study/focused", shows[0]);
@@ -74,7 +67,7 @@ public class StudyTests
     [Fact]
     public void DividedWordFallsInLettersUntilAKeyThenTheCountdownShowsTheAnswer()
     {
-        var shows = Shows(Start("study02", "13720000002", "bWhite", "2 6, 1,2,3,4,5,", "3000101").End("wait 2\nshow\nkey Space\nshow\nwait 5.1\nshow"));
+        var shows = Client.Shows(Start("study02", "13720000002", "bWhite", "2 6, 1,2,3,4,5,", "3000101").End("wait 2\nshow\nkey Space\nshow\nwait 5.1\nshow"));
         Assert.Contains("  pAnima\n    Anima0 animator=study_character_fall\n", shows[0]);
         Assert.Contains("    Anima1 animator=study_character_up_fall\n      StudyChar(Clone) \"a\"", shows[0]);
         Assert.DoesNotContain("pShow", shows[0]);
@@ -91,7 +84,7 @@ public class StudyTests
     public void YellowBoxSpellsWithTheBoardAndKeysThenGoesToGreen()
     {
         // cat: three wrong on the board, then twice right by keys ("ca" fills "__t", else "at" fills "c__")
-        var shows = Shows(Start("study03", "13720000003", "bYellow", "3 " + Cat + " " + Others).End("wait 1.5\nshow\n" +
+        var shows = Client.Shows(Start("study03", "13720000003", "bYellow", "3 " + Cat + " " + Others).End("wait 1.5\nshow\n" +
             Repeat("click bQ\nclick bQ\n", 3) + "show\nkey Space\nwait 1.5\nkeys ca\nkeys at\nshow\nkey Space\nwait 1.5\nkeys ca\nkeys at\n" +
             "key Space\nwait 1\nshow\nclick bEndBack\nwait 2\nclick bGreen\nshow"));
         Assert.Matches("tWord \"(c__|__t)\"", shows[0]);
@@ -113,7 +106,7 @@ public class StudyTests
     [Fact]
     public void GreenBoxBlanksEveryLetterAndOnlyAThirdWrongTryFailsTheWord()
     {
-        var shows = Shows(Start("study04", "13720000004", "bGreen", "4 " + Cat + " " + Others).End("wait 1.5\nshow\n" +
+        var shows = Client.Shows(Start("study04", "13720000004", "bGreen", "4 " + Cat + " " + Others).End("wait 1.5\nshow\n" +
             "keys qqq\nshow\nkeys qqq\nshow\nkeys cq\nclick bBackspace\nshow\nkeys at\nshow\nkey Space\nwait 1\nclick bEndBack\nwait 2\nshow"));
         Assert.Contains("tWord \"___\"", shows[0]);
         Assert.Contains("tSpell \"错误一次,请正确拼写\"", shows[1]);
@@ -132,7 +125,7 @@ public class StudyTests
     [Fact]
     public void BlueBoxFillsTheSentenceThenPurpleStartsTheNextRoundInWhite()
     {
-        var shows = Shows(Start("study05", "13720000005", "bBlue", "5 " + Cat + " " + Others).End("wait 1.5\nshow\nkeys cat\nshow\n" +
+        var shows = Client.Shows(Start("study05", "13720000005", "bBlue", "5 " + Cat + " " + Others).End("wait 1.5\nshow\nkeys cat\nshow\n" +
             "key Space\nwait 1\nclick bEndBack\nwait 2\nclick bPurple\nclick bStart\nshow\nclick bContinueYes\nwait 3\nshow\n" +
             "key LeftArrow\nclick bBack\nwait 2\nclick bWhite\nshow"));
         Assert.Contains("tExplain \"这只猫在椅子上睡觉。\"", shows[0]);
@@ -181,7 +174,7 @@ public class StudyTests
     {
         var output = Start("study06", "13720000006", "bWhite\nclick lesson1").End("wait 3\nkey LeftArrow\nkey LeftArrow\nwait 3\nkey LeftArrow\n" +
             "click bBack\nwait 2\nclick bWhite\nshow\nclick bStart\nwait 3\nshow");
-        var shows = Shows(output);
+        var shows = Client.Shows(output);
         Assert.Contains("lesson0 [on]", shows[0]);
         Assert.Contains("Name \"动物\"", shows[0].Substring(0, shows[0].IndexOf("lesson1")));
 
@@ -201,7 +194,7 @@ public class StudyTests
         Client.Account("study07x", Password, "13720000070");
         foreach (var word in new[] { "apple", "banana", "orange", "grape", "pear", "pineapple" })
             Post("study07x", "wordmem.php", "post", "word", word, "context", "shared tip " + word, "is_shared", "1");
-        var shows = Shows(Start("study07", "13720000007", "bWhite").End("wait 3\nkey LeftArrow\nclick bMem\n" +
+        var shows = Client.Shows(Start("study07", "13720000007", "bWhite").End("wait 3\nkey LeftArrow\nclick bMem\n" +
             "click bMemH\nshow\nclick bMemC\nshow\nclick bMemM\nshow\nclick bMemA\nshow\nclick bMemN\nshow\nclick bNUse\nshow\n" +
             "click bMemU\ntype iMemU my own tip\nclick bUPost\nwait 1\nclick bUUse\nshow\nkey LeftArrow\nwait 1"));
         Assert.Contains("tMem \"隐藏助记法\"\n    aMem animator=study_pmem_up", shows[0]);
@@ -230,7 +223,7 @@ public class StudyTests
     [Fact]
     public void AssistantWelcomesThenSixtyIdleSecondsPauseTheTimerUntilOk()
     {
-        var shows = Shows(Start("study08", "13720000008", "bWhite").End("wait 25\nshow\nwait 40\nshow\nclick yesButton\nshow"));
+        var shows = Client.Shows(Start("study08", "13720000008", "bWhite").End("wait 25\nshow\nwait 40\nshow\nclick yesButton\nshow"));
         Assert.Contains("  sA animator=dance\n    tTalk \"欢迎回来，study08！波波已经等你好久啦！\"", shows[0]);
         Assert.DoesNotContain("modalPanelObject", shows[0]);
         Assert.Contains("Message \"您长时间没有操作，计时暂停\"\n    yesButton [button]\n    yesButtonText \"确定\"", shows[1]);
