@@ -85,14 +85,15 @@ public class LoginTests
     public void LogInReachesMainWithTheAccountsSettingsStatisticsAndRecords()
     {
         Client.Account("login01", "secret01", "13700000001");
-        var check = SimpleJSON.JSON.Parse(Client.Post("userinfo.php", "act", "check", "name", "login01"));
-        string id = check["id"].Value, pwd = Global.Md5(Global.Md5("secret01") + check["salt"].Value);
+        var a = Client.Auth("login01", "secret01");
+        string id = a[0], pwd = a[1];
         Client.Post("userconfig.php", "act", "save", "id", id, "pwd", pwd, "is_enable_autoplan", "0");
         Client.Post("userstatistic.php", "act", "save", "id", id, "pwd", pwd, "study_sec", "600", "valid_sec", "300", "complete_word", "7");
         Client.Post("userstudy.php", "act", "save", "id", id, "pwd", pwd, "book_id", "30001", "lesson_id", "3000102", "box_id", "3", "study_loop", "1", "complete_word", "all");
         var output = new Client().End("wait 1\ntype iUserName login01\ntype iPassword secret01\nkey Return\nwait 1\n" +
             "click bCloseTip\nclick bQuit\nshow\nclick bQuitNo\nclick bSetting\nwait 1\nshow");
         var shows = Client.Shows(output);
+        foreach (var load in new[] { "load word :27", "load book : 3", "load lesson : 5" }) Assert.Contains(load, output);
         Assert.Contains("iBanner sprite=" + Client.Server.Replace("api/word/", "welcome.png"), shows[0]);
         Assert.Equal("bYellow [button]", Line(shows[0], "bYellow"));
         Assert.Contains("您今日学习时间为<Color=#20a1e1ff>10</Color>分", shows[0]);
