@@ -76,7 +76,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get { return Engine.Time; } }
-        public static float deltaTime { get { return Engine.FrameTime; } }
     }
 
     public struct Resolution { public int width, height; }
@@ -118,7 +117,6 @@ namespace UnityEngine
         public static string inputString = "";
         public static Vector3 mousePosition;
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return down.Contains(key); }
         public static bool anyKey { get { return down.Count > 0 || typed; } }
         public static bool anyKeyDown { get { return anyKey; } }
         public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
@@ -164,10 +162,9 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Rect textureRect;
-        public Texture2D texture;
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { name = texture.name, texture = texture, textureRect = rect };
+            return new Sprite { name = texture.name, textureRect = rect };
         }
     }
 
@@ -182,7 +179,6 @@ namespace UnityEngine
             this.width = width; this.height = height; pixels = new Color[width * height];
         }
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
         public void Apply() { }
     }
 
@@ -261,7 +257,6 @@ namespace UnityEngine
         static HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         public string url, error;
         public byte[] bytes = new byte[0];
-        public bool isDone = true;
 
         public WWW(string url) : this(url, (WWWForm)null) { }
         public WWW(string url, WWWForm form)

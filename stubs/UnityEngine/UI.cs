@@ -15,7 +15,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveListener(UnityAction call) { calls.Remove(call); }
         public void RemoveAllListeners() { calls.Clear(); }
         public void Invoke() { foreach (var c in calls.ToList()) Engine.Run(() => c()); }
     }
@@ -24,7 +23,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
         public void RemoveAllListeners() { calls.Clear(); }
         public void Invoke(T0 arg) { foreach (var c in calls.ToList()) Engine.Run(() => c(arg)); }
     }
@@ -50,9 +48,7 @@ namespace UnityEngine.UI
         protected virtual void OnPopulateMesh(VertexHelper vh) { vh.Clear(); }
     }
 
-    public class MaskableGraphic : Graphic { }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text = "";
         public int fontSize = 14;
@@ -60,7 +56,7 @@ namespace UnityEngine.UI
         public float preferredWidth { get { return text.Sum(ch => ch < 0x2E80 ? fontSize * 0.5f : fontSize); } }
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite;
         public Sprite overrideSprite;

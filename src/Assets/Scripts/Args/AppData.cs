@@ -134,20 +134,9 @@ public class AppData
         public int total_exam_sec;
     }
 
-    public class LessonTestInfo
+    public class LessonTestInfo : BookTestInfo
     {
-        public int book_id;
         public int lesson_id;
-        public int test_id;
-        public DateTime test_time;
-        public int word_num;
-        public int word_right;
-        public int explain_num;
-        public int explain_right;
-        public int listen_num;
-        public int listen_right;
-        public int valid_exam_sec;
-        public int total_exam_sec;
     }
     #endregion
 
