@@ -35,7 +35,6 @@ namespace UnityEngine
         }
 
         public static Object FindObjectOfType(Type type) { return Engine.Live().SelectMany(g => g.components).FirstOrDefault(type.IsInstanceOfType); }
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
     }
 
     public class GameObject : Object
@@ -45,7 +44,6 @@ namespace UnityEngine
         internal string prefab;           // descriptor path when this is a prefab template
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) { this.name = name; AddComponent<RectTransform>(); Engine.Register(this); }
 
         public Transform transform { get { return (Transform)components[0]; } }
@@ -82,7 +80,7 @@ namespace UnityEngine
                 .SelectMany(g => g.components).OfType<T>().ToArray();
         }
 
-        public static GameObject Find(string name) { return Engine.Find(name); }
+        public static GameObject Find(string name) { return Engine.FindLive(name); }
         public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.Live().Where(g => g.tag == tag).ToArray(); }
     }
 
@@ -91,11 +89,9 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform { get { return gameObject.transform; } }
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
-        public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
         internal virtual void Attached() { }
 
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
     }
@@ -107,7 +103,7 @@ namespace UnityEngine
         public Vector3 localScale = new Vector3(1, 1, 1);
         public Vector3 position;
 
-        public Transform parent { get { return _parent; } set { SetParent(value); } }
+        public Transform parent { get { return _parent; } }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 
         public void SetParent(Transform p, bool worldPositionStays = true)

@@ -61,7 +61,6 @@ namespace UnityEngine
 
         internal static void Register(GameObject g) { if (!template) { objects.Add(g); g.inScene = true; } }
         internal static List<GameObject> Live() { return objects.Where(g => !g.destroyed && g.activeInHierarchy).ToList(); }
-        internal static GameObject Find(string name) { return Resolve(name, Live()); }
         public static GameObject FindLive(string path) { return Resolve(path, Live()); }
         public static IEnumerable<GameObject> Roots() { return objects.Where(g => g.transform.parent == null).ToList(); }
 
@@ -331,12 +330,7 @@ namespace UnityEngine
         public static void LoadScene(string name) { nextScene = name; }
         public static void Quit() { Console.WriteLine("Application.Quit"); Stopped = true; }
 
-        public static void Start(string scene)
-        {
-            Load(scene);
-        }
-
-        static void Load(string name)
+        public static void Load(string name)
         {
             foreach (var g in Roots()) Kill(g);
             objects.Clear(); coroutines.Clear(); destroying.Clear();

@@ -13,7 +13,7 @@ namespace UnityEngine
     {
         public static void Run(string scene, TextReader input)
         {
-            Engine.Start(scene);
+            Engine.Load(scene);
             Step(0);
             string line;
             while (!Engine.Stopped && (line = input.ReadLine()) != null)

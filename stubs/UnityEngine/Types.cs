@@ -49,7 +49,6 @@ namespace UnityEngine
     {
         public byte r, g, b, a;
         public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
     }
 
     public struct Rect
@@ -276,15 +275,7 @@ namespace UnityEngine
         }
 
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
-        public Texture2D texture
-        {
-            get
-            {
-                bool png = bytes.Length > 24 && bytes[1] == 'P' && bytes[2] == 'N' && bytes[3] == 'G';
-                Func<int, int> be = i => bytes[i] << 24 | bytes[i + 1] << 16 | bytes[i + 2] << 8 | bytes[i + 3];
-                return new Texture2D(png ? be(16) : 8, png ? be(20) : 8) { name = url };
-            }
-        }
+        public Texture2D texture { get { return new Texture2D(8, 8) { name = url }; } }
         public AudioClip GetAudioClip() { return error == null ? new AudioClip { name = url } : null; }
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
     }

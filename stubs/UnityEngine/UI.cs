@@ -23,7 +23,6 @@ namespace UnityEngine.Events
     {
         List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
         public void Invoke(T0 arg) { foreach (var c in calls.ToList()) Engine.Run(() => c(arg)); }
     }
 }
@@ -64,7 +63,7 @@ namespace UnityEngine.UI
 
     public struct SpriteState
     {
-        public Sprite highlightedSprite, pressedSprite, disabledSprite;
+        public Sprite disabledSprite;
     }
 
     public class Selectable : UIBehaviour
@@ -121,20 +120,18 @@ namespace UnityEngine.UI
         internal List<Toggle> toggles = new List<Toggle>();
         public void NotifyToggleOn(Toggle toggle)
         {
-            foreach (var t in toggles.ToList()) if (t != toggle && t) { allowSwitchOff = true; try { t.isOn = false; } finally { allowSwitchOff = false; } }
+            foreach (var t in toggles.ToList()) if (t != toggle && t) t.isOn = false;
         }
     }
 
     public class InputField : Selectable
     {
-        public class OnChangeEvent : UnityEvent<string> { }
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
         string _text = "";
         internal static InputField focused;
         public string text
         {
             get { return _text; }
-            set { value = value ?? ""; if (_text == value) return; _text = value; onValueChanged.Invoke(value); }
+            set { _text = value ?? ""; }
         }
         public bool isFocused { get { return focused == this; } }
         public void Select() { focused = this; }

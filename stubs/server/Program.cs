@@ -4,7 +4,6 @@
 // on its console, and serves a blank welcome banner and blank voice files.
 // Start: dotnet run --project stubs/server -- --urls http://127.0.0.1:5080
 using System.Globalization;
-using System.IO.Compression;
 using System.Net;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -18,8 +17,9 @@ public static class MemoryerServer
     const string TimeFormat = "yyyy-MM-dd HH:mm:ss";
 
     static readonly JsonSerializerOptions Json = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-    static readonly byte[] BannerPng = MakePng(640, 160);
-    static readonly byte[] BlankOgg = MakeOgg();
+    // blank placeholder media: a transparent 1x1 PNG, and a few bytes for any voice file
+    static readonly byte[] BannerPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAAC0lEQVR42mNgAAIAAAUAAen63NgAAAAASUVORK5CYII=");
+    static readonly byte[] BlankOgg = "OggS"u8.ToArray();
 
     public static void Main(string[] args) => Build(args).Run();
 
@@ -243,7 +243,7 @@ public static class MemoryerServer
     {
         int e = Auth(f, out var u);
         if (e != 0) return Err(e);
-        if (I(f, "book_id", 0) > 0) { u.BookId = I(f, "book_id", u.BookId); u.LexiconId = I(f, "lexicon_id", u.BookId / 10000); }
+        SaveBook(f, u);
         u.LoggedIn = false;
         return Ok();
     }
@@ -261,8 +261,16 @@ public static class MemoryerServer
         u.AutoPlan = I(f, "is_enable_autoplan", u.AutoPlan);
         u.Mem = I(f, "is_enable_mem", u.Mem);
         u.Ipa = I(f, "ipa", u.Ipa);
-        if (I(f, "book_id", 0) > 0) { u.BookId = I(f, "book_id", u.BookId); u.LexiconId = I(f, "lexicon_id", u.BookId / 10000); }
+        SaveBook(f, u);
         return Ok();
+    }
+
+    // the account's book; a free book (lexicon 3) that it saves goes into its books
+    static void SaveBook(IFormCollection f, User u)
+    {
+        if (I(f, "book_id", 0) <= 0) return;
+        u.BookId = I(f, "book_id", u.BookId);
+        if (u.BookId / 10000 == 3 && !u.Books.Contains(u.BookId)) u.Books.Add(u.BookId);
     }
 
     // ---- userstudy.php ----
@@ -428,60 +436,5 @@ public static class MemoryerServer
         var d = new Dictionary<string, object> { ["error"] = 0 };
         foreach (var (k, v) in fields) d[k] = v;
         return d;
-    }
-
-    // ---- blank placeholder media ----
-    static byte[] MakePng(int w, int h)
-    {
-        var raw = new byte[(w * 4 + 1) * h];                 // filter 0, RGBA all zero: transparent
-        using var z = new MemoryStream();
-        using (var zs = new ZLibStream(z, CompressionLevel.Optimal)) zs.Write(raw);
-        var ms = new MemoryStream();
-        ms.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
-        var ihdr = new byte[13];
-        BE(ihdr, 0, (uint)w); BE(ihdr, 4, (uint)h);
-        ihdr[8] = 8; ihdr[9] = 6;                            // 8 bits, RGBA
-        Chunk(ms, "IHDR", ihdr);
-        Chunk(ms, "IDAT", z.ToArray());
-        Chunk(ms, "IEND", Array.Empty<byte>());
-        return ms.ToArray();
-    }
-
-    static void Chunk(Stream s, string type, byte[] data)
-    {
-        var buf = new byte[12 + data.Length];
-        BE(buf, 0, (uint)data.Length);
-        for (int i = 0; i < 4; i++) buf[4 + i] = (byte)type[i];
-        Array.Copy(data, 0, buf, 8, data.Length);
-        uint crc = 0xFFFFFFFF;                               // CRC-32 over type and data
-        for (int i = 4; i < 8 + data.Length; i++)
-        {
-            crc ^= buf[i];
-            for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-        }
-        BE(buf, 8 + data.Length, ~crc);
-        s.Write(buf);
-    }
-
-    static void BE(byte[] b, int at, uint v)
-    {
-        b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v;
-    }
-
-    // one empty Ogg page (first and last of its stream, no packets)
-    static byte[] MakeOgg()
-    {
-        var p = new byte[27];
-        "OggS"u8.CopyTo(p);
-        p[5] = 0x06;                                         // beginning and end of stream
-        p[14] = 1;                                           // stream serial number 1
-        uint crc = 0;                                        // Ogg CRC: poly 0x04C11DB7, not reflected
-        foreach (byte b in p)
-        {
-            crc ^= (uint)b << 24;
-            for (int k = 0; k < 8; k++) crc = (crc & 0x80000000) != 0 ? (crc << 1) ^ 0x04C11DB7 : crc << 1;
-        }
-        p[22] = (byte)crc; p[23] = (byte)(crc >> 8); p[24] = (byte)(crc >> 16); p[25] = (byte)(crc >> 24);
-        return p;
     }
 }

@@ -18,8 +18,8 @@ public class User
     // settings (userconfig.php save, logout)
     public int Sound = 1, Assistant = 1, Anima = 1, Mem = 1, AutoPlan = 1, Ipa = 1;
     public string Voice = "bridget", AssistantName = "AssistantBobo";
-    public int BookId = 30001, LexiconId = 3;
-    public readonly List<int> Books = new();                 // bought books: only MemoryerServer.GrantBook adds
+    public int BookId = 30001;
+    public readonly List<int> Books = new();                 // bought books (only MemoryerServer.GrantBook) and saved free ones
     public readonly Dictionary<DateTime, Dictionary<string, int>> Days = new();   // userstatistic.php save
     public readonly Dictionary<string, int> Totals = new();  // userstatistic.php save_total
     public readonly Dictionary<(int Book, int Lesson), Dictionary<string, object>> Study = new();

@@ -114,6 +114,18 @@ public class ExamTests
     }
 
     [Fact]
+    public void EveryLexiconButtonListsItsBook()
+    {
+        Client.Account("exam09", Pw, "13730000009");
+        var buttons = new[] { "bFree", "bPrimary", "bJunior", "bSenior", "bCet4", "bCet6", "bToefl", "bPost", "bIelts" };
+        var books = new[] { "基础英语入门", "小学英语词汇", "初中英语词汇", "高中英语词汇", "大学英语四级词汇", "大学英语六级词汇", "托福词汇", "考研英语词汇", "雅思词汇" };
+        var output = new Client().End(Login("exam09") + "\nclick bExam\nclick bBook\nwait 1" + string.Concat(buttons.Select(b => "\nclick " + b + "\nshow")));
+        var shows = Client.Shows(output);
+        for (int i = 0; i < buttons.Length; i++) Assert.Contains("item0 [on]\n        Label \"" + books[i] + "\"", shows[i].Replace("\r", ""));
+        Assert.DoesNotContain("Exception", output);
+    }
+
+    [Fact]
     public void BookTestCountsRightAnswersAndAFreeBookStaysOpen()
     {
         // book 30002's words; a page takes the first of the same length (green before black: black is wrong)

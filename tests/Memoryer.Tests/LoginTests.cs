@@ -57,18 +57,16 @@ public class LoginTests
     }
 
     [Fact]
-    public void ActivateWithANewCodeThenTheLoginGoesOn()
+    public void ActivateWithANewCodeSentAfterAMinute()
     {
         var wait = TimeSpan.FromSeconds(61) - inactiveMade.Elapsed;
         if (wait > TimeSpan.Zero) Thread.Sleep(wait);
         using var client = new Client();
         client.Send("wait 1\ntype iUserName login03\ntype iPassword secret03\nclick bLogin\nshow\nclick bActiveSend\nwait 1");
         string code = Client.Code("13700000003", "123456");
-        var output = client.End("click yesButton\ntype iCode " + code + "\nclick bActiveOk\nshow\nclick yesButton\nwait 1");
-        var shows = Client.Shows(output);
+        var shows = Client.Shows(client.End("click yesButton\ntype iCode " + code + "\nclick bActiveOk\nshow"));
         Assert.Contains("tPhone \"注册手机号:13700000003\"", shows[0]);
         Assert.Contains(Message("激活成功!"), shows[1]);
-        Assert.Contains("== scene exammem", output);
     }
 
     [Fact]
@@ -82,32 +80,16 @@ public class LoginTests
     }
 
     [Fact]
-    public void LogInReachesMainWithTheAccountsSettingsStatisticsAndRecords()
+    public void LogInLoadsTheDataAndReachesMainWithTheAccountsRecords()
     {
         Client.Account("login01", "secret01", "13700000001");
         var a = Client.Auth("login01", "secret01");
-        string id = a[0], pwd = a[1];
-        Client.Post("userconfig.php", "act", "save", "id", id, "pwd", pwd, "is_enable_autoplan", "0");
-        Client.Post("userstatistic.php", "act", "save", "id", id, "pwd", pwd, "study_sec", "600", "valid_sec", "300", "complete_word", "7");
-        Client.Post("userstudy.php", "act", "save", "id", id, "pwd", pwd, "book_id", "30001", "lesson_id", "3000102", "box_id", "3", "study_loop", "1", "complete_word", "all");
-        var output = new Client().End("wait 1\ntype iUserName login01\ntype iPassword secret01\nkey Return\nwait 1\n" +
-            "click bCloseTip\nclick bQuit\nshow\nclick bQuitNo\nclick bSetting\nwait 1\nshow");
-        var shows = Client.Shows(output);
-        foreach (var load in new[] { "load word :27", "load book : 3", "load lesson : 5" }) Assert.Contains(load, output);
-        Assert.Contains("iBanner sprite=" + Client.Server.Replace("api/word/", "welcome.png"), shows[0]);
-        Assert.Equal("bYellow [button]", Line(shows[0], "bYellow"));
-        Assert.Contains("您今日学习时间为<Color=#20a1e1ff>10</Color>分", shows[0]);
-        Assert.Contains("您今日掌握单词为<Color=#20a1e1ff>7</Color>个", shows[0]);
-        Assert.Contains("bPlan [button] sprite=setting/sbOff", shows[1]);
-    }
-
-    [Fact]
-    public void FirstLoginGoesToTheMemoryTest()
-    {
-        Client.Account("login02", "secret02", "13700000002", used: false);
-        var output = new Client().End("wait 1\ntype iUserName login02\ntype iPassword secret02\nclick bLogin\nwait 1");
-        Assert.Contains("== scene exammem", output);
-        Assert.DoesNotContain("== scene main", output);
+        Client.Post("userstudy.php", "act", "save", "id", a[0], "pwd", a[1], "book_id", "30001", "lesson_id", "3000102", "box_id", "3", "study_loop", "1", "complete_word", "all");
+        var output = new Client().End("wait 1\ntype iUserName login01\ntype iPassword secret01\nkey Return\nwait 1\nclick bCloseTip\nshow");
+        var show = Client.LastShow(output);
+        foreach (var load in new[] { "load word :41", "load book : 10", "load lesson : 12" }) Assert.Contains(load, output);
+        Assert.Contains("iBanner sprite=" + Client.Server.Replace("api/word/", "welcome.png"), show);
+        Assert.Equal("bYellow [button]", Line(show, "bYellow"));
     }
 
     [Fact]

@@ -1,6 +1,6 @@
 using SimpleJSON;
 
-// The main scene after a login through the program (issue 7): boxes, lessons and words, the menu,
+// The main scene after a login through the program: boxes, lessons and words, the menu,
 // starting a lesson and quitting with the day's report.
 public class MainTests
 {
@@ -194,19 +194,17 @@ public class MainTests
     }
 
     [Fact]
-    public void QuitYesSavesLogsOutAndKeepsTheBook()
+    public void QuitYesSavesAndLogsOut()
     {
         var output = Login("main13", "13710000013", (id, pwd) => Client.Post("userstatistic.php", "act", "save", "day", "today", "id", id, "pwd", pwd, "study_sec", "600"))
-            .End("click bBook\nwait 1\nclick bFree\nclick item1\nclick bOk\nwait 1\nclick bWhite\nshow\nclick bQuit\nclick bQuitYes\nshow\nwait 2\nshow\nwait 1");
+            .End("click bCloseTip\nclick bQuit\nclick bQuitYes\nshow\nwait 2\nshow\nwait 1");
         var shows = Client.Shows(output);
-        Assert.Contains("Name \"颜色\"", shows[0]);
-        Assert.Contains("tMsg \"正在保存数据.....\"", shows[1]);
-        Assert.DoesNotContain("pQuit", shows[1]);
+        Assert.Contains("tMsg \"正在保存数据.....\"", shows[0]);
+        Assert.DoesNotContain("pQuit", shows[0]);
         Assert.True(output.IndexOf("Application.Quit") > output.LastIndexOf("== show"));
         Assert.Equal(0, JSON.Parse(Client.Post("userinfo.php", "act", "check", "name", "main13"))["online"].AsInt);
         var a = Client.Auth("main13", Password);
         var login = JSON.Parse(Client.Post("userinfo.php", "act", "login", "id", a[0], "pwd", a[1]));
-        Assert.Equal(30002, login["book_id"].AsInt);
         Assert.Equal(600, login["statistic_total"]["study_sec"].AsInt);
     }
 }

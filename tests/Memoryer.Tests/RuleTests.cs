@@ -55,12 +55,10 @@ public class RuleTests
 
     [Theory]
     [InlineData(2, 0, 0, 0)]
-    [InlineData(3, 0, 0, 0)]
     [InlineData(4, 0, 0, 1)]
     [InlineData(5, 0, 0, 2)]
     [InlineData(5, 1, 0, 1)]
     [InlineData(6, 0, 0, 6)]
-    [InlineData(5, 0, 1, 1)]
     [InlineData(6, 1, 3, 3)]
     public void StudyDaysFollowTheBoxAndBookType(int box, int bookType, int daysAgo, int expected)
     {

@@ -13,17 +13,24 @@ public class ScreenTests
 
     // ---- book ----
     [Fact]
-    public void BookChosenLoadsItsLessonsInMain()
+    public void BookChosenLoadsItsLessonsInMainAndIsTheBookAtTheNextLogin()
     {
-        var output = LoggedIn("screen01", "13740000001").End(
-            "click bBook\nshow\nclick item1\nclick bOk\nwait 1\nclick bCloseTip\nclick bWhite\nshow");
-        var book = output.Substring(output.IndexOf("== show book"));
-        Assert.Contains("item1 [off]\n      Label \"常用颜色词速记\"", book);
-        Assert.Contains("bCet4 [button] disabled", book);
+        // a paid book that is not bought, saved as the account's book, is replaced by 30001 at the login
+        Client.Account("screen01", "secret1", "13740000001");
+        var a = Client.Auth("screen01", "secret1");
+        Client.Post("userconfig.php", "act", "save", "id", a[0], "pwd", a[1], "book_id", "40001");
+        var first = new Client();
+        var output = first.Send(Client.Login("screen01", "secret1")).End("click bCloseTip\nclick bWhite\nshow\n" +
+            "click bBook\nshow\nclick item1\nclick bOk\nwait 1\nclick bWhite\nshow\nclick bQuit\nclick bQuitYes\nwait 5");
+        var shows = Client.Shows(output);
+        Assert.Contains("Name \"水果\"", shows[0]);
+        Assert.Contains("item1 [off]\n      Label \"常用颜色词速记\"", shows[1]);
+        Assert.Contains("bCet4 [button] disabled", shows[1]);
         Assert.Contains("LoadAndQuit Return:{\"error\":0", output);
-        var main = Client.LastShow(output);
-        Assert.Contains("Name \"颜色\"", main);
-        Assert.Contains("Label \"red\"", main);
+        Assert.Contains("Name \"颜色\"", shows[2]);
+        Assert.Contains("Label \"red\"", shows[2]);
+        var next = Client.LastShow(new Client(home: first.Home).End("wait 1\ntype iPassword secret1\nclick bLogin\nwait 2\nclick bCloseTip\nclick bWhite\nshow"));
+        Assert.Contains("Name \"颜色\"", next);
     }
 
     [Fact]

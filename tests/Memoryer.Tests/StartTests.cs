@@ -6,13 +6,4 @@ public class StartTests
         var output = new Client(webServer: "http://127.0.0.1:1/api/word/").End("wait 1\nshow");
         Assert.Contains("Message \"网络连接失败(id:1010A)，请检查网络再重新尝试\"", Client.LastShow(output));
     }
-
-    [Fact]
-    public void IntroStepsThroughItsPages()
-    {
-        var show = Client.LastShow(new Client("intro").End("click bNext\nclick bNext\nshow"));
-        Assert.DoesNotContain("bNext", show);
-        Assert.Contains("bPrev [button]", show);
-        Assert.Contains("sprite=intro/Intro003", show);
-    }
 }

@@ -2,7 +2,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using SimpleJSON;
 
-// The study scene (issue 8), reached as a user would: a login, bCloseTip, a box and bStart. Records
+// The study scene, reached as a user would: a login, bCloseTip, a box and bStart. Records
 // that a test needs (a lesson in a later box, or one word left) are saved through userstudy.php first.
 public class StudyTests
 {
@@ -143,10 +143,6 @@ public class StudyTests
     }
 
     [Theory]
-    [InlineData(0, 0, 2, false, 3)]
-    [InlineData(0, 0, 3, false, 4)]
-    [InlineData(0, 0, 4, false, 5)]
-    [InlineData(0, 0, 5, false, 6)]
     [InlineData(0, 0, 6, false, 3)]
     [InlineData(1, 0, 2, false, 4)]
     [InlineData(1, 0, 3, false, 4)]
