@@ -39,7 +39,7 @@ namespace UnityEngine
                 foreach (var entry in Words(add))
                 {
                     var p = entry.Split(':');
-                    var go = Resolve(p[0], objects) ?? new GameObject(p[0]);
+                    var go = Resolve(p[0], objects).FirstOrDefault() ?? new GameObject(p[0]);
                     foreach (var c in p[1].Split(',')) Dress(go, TypeOf(c));
                 }
                 foreach (var entry in Words(nest))
@@ -61,26 +61,32 @@ namespace UnityEngine
 
         internal static void Register(GameObject g) { if (!template) { objects.Add(g); g.inScene = true; } }
         internal static List<GameObject> Live() { return objects.Where(g => !g.destroyed && g.activeInHierarchy).ToList(); }
-        public static GameObject FindLive(string path) { return Resolve(path, Live()); }
+        // "name#N": the N-th of the active objects of that name, in the order `show` prints them
+        public static GameObject FindLive(string path)
+        {
+            int cut = path.LastIndexOf('#'), n;
+            if (cut < 0 || !int.TryParse(path.Substring(cut + 1), out n)) { n = 1; cut = path.Length; }
+            var live = Roots().SelectMany(r => r.transform.SelfAndDescendants()).Where(g => !g.destroyed && g.activeInHierarchy);
+            return Resolve(path.Substring(0, cut), live).ElementAtOrDefault(n - 1);
+        }
         public static IEnumerable<GameObject> Roots() { return objects.Where(g => g.transform.parent == null).ToList(); }
 
         static GameObject Must(string path, IEnumerable<GameObject> within)
         {
-            var go = Resolve(path, within);
+            var go = Resolve(path, within).FirstOrDefault();
             if (go == null) throw new ArgumentException("scene table: no object " + path);
             return go;
         }
 
         // "name", or "owner.name" / "parent/child" for a descendant
-        static GameObject Resolve(string path, IEnumerable<GameObject> within)
+        static List<GameObject> Resolve(string path, IEnumerable<GameObject> within)
         {
             var list = within.ToList();
-            var exact = list.FirstOrDefault(g => g.name == path);
-            if (exact != null) return exact;
+            var exact = list.Where(g => g.name == path).ToList();
             int cut = path.IndexOfAny(new[] { '.', '/' });
-            if (cut < 0) return null;
+            if (exact.Count > 0 || cut < 0) return exact;
             var head = list.FirstOrDefault(g => g.name == path.Substring(0, cut));
-            return head == null ? null : Resolve(path.Substring(cut + 1), head.transform.SelfAndDescendants().Skip(1).Where(list.Contains));
+            return head == null ? exact : Resolve(path.Substring(cut + 1), head.transform.SelfAndDescendants().Skip(1).Where(list.Contains));
         }
 
         static Dictionary<string, Type> types = new Dictionary<string, Type>();

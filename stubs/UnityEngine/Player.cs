@@ -84,7 +84,7 @@ namespace UnityEngine
         {
             var s = Control(name);
             if (s is Button b) b.onClick.Invoke();
-            else if (s is Toggle t) t.isOn = true;
+            else if (s is Toggle t) t.isOn = !t.isOn;
         }
 
         static void Type(string name, string text)
@@ -117,6 +117,8 @@ namespace UnityEngine
                 if (c is Behaviour b && !b.enabled) parts.Add("disabled");
                 var sprite = c is Image i ? i.overrideSprite ?? i.sprite : null;
                 if (sprite != null && sprite.name != "") parts.Add("sprite=" + sprite.name);
+                else if (sprite != null && sprite.texture != null) parts.Add("sprite=texture " + sprite.texture.width + "x" + sprite.texture.height + " dark=" + sprite.texture.Dark);
+                if (c is RectTransform r && (r.anchoredPosition.x != 0 || r.anchoredPosition.y != 0)) parts.Add("at=" + r.anchoredPosition);
                 if (c is Animator a && a.state != null) parts.Add("animator=" + a.state);
                 if (c is AudioSource au && au.clip != null) parts.Add("clip=" + au.clip.name + (au.isPlaying ? " playing" : ""));
                 if (c is Graphic g && g.mesh != null) parts.Add("vertices=" + g.mesh.currentVertCount);

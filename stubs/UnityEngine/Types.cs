@@ -19,7 +19,7 @@ namespace UnityEngine
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-        public override string ToString() { return "(" + x + ", " + y + ")"; }
+        public override string ToString() { return FormattableString.Invariant($"({x}, {y})"); }
     }
 
     public struct Vector3
@@ -161,9 +161,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Rect textureRect;
+        internal Texture2D texture;
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { name = texture.name, textureRect = rect };
+            return new Sprite { name = texture.name, textureRect = rect, texture = texture };
         }
     }
 
@@ -178,6 +179,7 @@ namespace UnityEngine
             this.width = width; this.height = height; pixels = new Color[width * height];
         }
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
+        internal int Dark { get { return pixels.Count(p => p.a > 0 && p.r + p.g + p.b < 1.5f); } }
         public void Apply() { }
     }
 

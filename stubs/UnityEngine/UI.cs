@@ -92,7 +92,7 @@ namespace UnityEngine.UI
             get { return _isOn; }
             set
             {
-                if (_group != null && !value && !_group.allowSwitchOff && _group.toggles.All(t => t == this || !t.isOn)) value = true;
+                if (_group != null && !value && _group.toggles.All(t => t == this || !t.isOn)) value = true;
                 if (_isOn == value) return;
                 _isOn = value;
                 if (value && _group != null) _group.NotifyToggleOn(this);
@@ -116,7 +116,6 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        public bool allowSwitchOff;
         internal List<Toggle> toggles = new List<Toggle>();
         public void NotifyToggleOn(Toggle toggle)
         {

@@ -91,15 +91,8 @@ public static class Store
     {
         if (mnemonicsLoaded) return;
         mnemonicsLoaded = true;
-        string path = Path.Combine(Path.GetDirectoryName(typeof(Store).Assembly.Location) ?? AppContext.BaseDirectory, "mnemonics.txt");
-        if (!File.Exists(path)) path = Path.Combine(AppContext.BaseDirectory, "mnemonics.txt");
-        if (!File.Exists(path))
-        {
-            Console.WriteLine("mnemonics.txt not found: no system mnemonics");
-            return;
-        }
         DateTime loaded = DateTime.Now;
-        foreach (string raw in File.ReadAllLines(path, Encoding.UTF8))
+        foreach (string raw in File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "mnemonics.txt"), Encoding.UTF8))
         {
             string line = raw.Trim();
             if (line.Length == 0 || line.StartsWith('#')) continue;

@@ -34,10 +34,12 @@ public class LoginTests
         using var client = new Client();
         client.Send("wait 1\nclick bReg\ntype iRegName login09\ntype iRegPhone 13700000009\nclick bRegVcode\nwait 2\nshow");
         string code = Client.Code("13700000009");
-        var shows = Client.Shows(client.End("click yesButton\ntype iRegVcode " + code + "\ntype iRegPwd secret09\ntype iRegPwd2 secret09\n" +
-            "click toTerm\nclick bRegOk\nshow"));
+        var output = client.End("click yesButton\ntype iRegVcode " + code + "\ntype iRegPwd secret09\ntype iRegPwd2 secret09\n" +
+            "click toTerm\nclick toTerm\nclick bRegOk\nclick toTerm\nclick bRegOk\nshow");
+        var shows = Client.Shows(output);
         Assert.Contains(Message("验证码发送成功"), shows[0]);
         Assert.Matches("bRegVcode \\[button\\] not-interactable\\s+Text \"5\\d\"", shows[0]);
+        Assert.Contains("bRegOk is not interactable", output);
         Assert.Contains(Message("注册成功！请登录"), shows[1]);
         Assert.DoesNotContain("pReg", shows[1]);
     }

@@ -176,7 +176,7 @@ public class MainTests
             "您今日掌握单词为<Color=#20a1e1ff>7</Color>个\\n\\n您今日专注度为<Color=#20a1e1ff>50</Color>", shows[0]);
         Assert.Contains("tQuit2 \"您总计学习时间为<Color=#20a1e1ff>10</Color>分\\n\\n您总计有效学习时间为<Color=#20a1e1ff>5</Color>分\\n\\n" +
             "您总计掌握单词为<Color=#20a1e1ff>7</Color>个\\n\\n您总计专注度为<Color=#20a1e1ff>50</Color>", shows[0]);
-        Assert.Contains("iQcode\n", shows[0]);
+        Assert.Matches("iQcode sprite=texture 150x150 dark=[1-9]", shows[0]);
         Assert.DoesNotContain("Exception", output);
         Assert.DoesNotContain("pQuit", shows[1]);
     }

@@ -146,26 +146,20 @@ public class ScreenTests
         Assert.DoesNotContain("Exception", output);
         Assert.Contains("\n  aWord\n", Client.LastShow(output));
     }
+
+    [Fact]
+    public void PanelDragsByTheMouseUntilRelease()
+    {
+        var shows = Client.Shows(new Client("test").End("show\nmouse move 10 20\nmouse down pDrag\nmouse move 50 80\nshow\nmouse up\nmouse move 200 200\nshow"));
+        Assert.EndsWith("\npDrag", shows[0].TrimEnd());
+        Assert.EndsWith("\npDrag at=(40, 60)", shows[1].TrimEnd());
+        Assert.EndsWith("\npDrag at=(40, 60)", shows[2].TrimEnd());
+    }
 }
 
 [Collection("static")]
 public class ScreenPartTests
 {
-    [Fact]
-    public void PanelDragsByTheMouseUntilRelease()
-    {
-        var stdin = Console.In;
-        Engine.Stopped = false;
-        try
-        {
-            Console.SetIn(new StringReader("mouse move 10 20\nmouse down pDrag\nmouse move 50 80\nwait 0.1\nmouse up\nmouse move 200 200\nwait 0.1"));
-            Program.Main(new[] { "test" });
-        }
-        finally { Console.SetIn(stdin); }
-        var at = Engine.FindLive("pDrag").GetComponent<RectTransform>().anchoredPosition;
-        Assert.Equal((40f, 60f), (at.x, at.y));
-    }
-
     [Fact]
     public void CircleBuildsOneQuadPerDegreeFilledOrAsARing()
     {

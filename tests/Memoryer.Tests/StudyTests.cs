@@ -68,12 +68,12 @@ public class StudyTests
     public void DividedWordFallsInLettersUntilAKeyThenTheCountdownShowsTheAnswer()
     {
         var shows = Client.Shows(Start("study02", "13720000002", "bWhite", "2 6, 1,2,3,4,5,", "3000101").End("wait 2\nshow\nkey Space\nshow\nwait 5.1\nshow"));
-        Assert.Contains("  pAnima\n    Anima0 animator=study_character_fall\n", shows[0]);
-        Assert.Contains("    Anima1 animator=study_character_up_fall\n      StudyChar(Clone) \"a\"", shows[0]);
+        Assert.Contains("  pAnima\n    Anima0 at=(-22.5, 0) animator=study_character_fall\n      StudyChar(Clone) \"p\"\n      StudyChar(Clone) at=(9, 0) \"i\"", shows[0]);
+        Assert.Contains("    Anima1 at=(18, 60) animator=study_character_up_fall\n      StudyChar(Clone) \"a\"", shows[0]);
         Assert.DoesNotContain("pShow", shows[0]);
         Assert.DoesNotContain("pAnima", shows[1]);
         Assert.Contains("  tSec \"5\"\n  pShow\n    bYes [button]\n    bNo [button]", shows[1]);
-        Assert.Contains("    Word0\n      StudyChar(Clone) \"p\"\n      StudyChar(Clone) \"i\"", shows[1]);
+        Assert.Contains("    Word0 at=(-22.5, 0)\n      StudyChar(Clone) \"p\"\n      StudyChar(Clone) at=(9, 0) \"i\"", shows[1]);
         Assert.Contains("  pPass\n", shows[2]);
         Assert.Contains("tExplain \"n. 菠萝\"", shows[2]);
     }
@@ -188,11 +188,15 @@ public class StudyTests
     public void MnemonicsPanelShowsEachKindSharedAndOwnAndCountsTheChosenOne()
     {
         Client.Account("study07x", Password, "13720000070");
+        Client.Account("study07y", Password, "13720000071");
         foreach (var word in new[] { "apple", "banana", "orange", "grape", "pear", "pineapple" })
+        {
             Post("study07x", "wordmem.php", "post", "word", word, "context", "shared tip " + word, "is_shared", "1");
+            Post("study07y", "wordmem.php", "post", "word", word, "context", "other tip " + word, "is_shared", "1");
+        }
         var shows = Client.Shows(Start("study07", "13720000007", "bWhite").End("wait 3\nkey LeftArrow\nclick bMem\n" +
-            "click bMemH\nshow\nclick bMemC\nshow\nclick bMemM\nshow\nclick bMemA\nshow\nclick bMemN\nshow\nclick bNUse\nshow\n" +
-            "click bMemU\ntype iMemU my own tip\nclick bUPost\nwait 1\nclick bUUse\nshow\nkey LeftArrow\nwait 1"));
+            "click bMemH\nshow\nclick bMemC\nshow\nclick bMemM\nshow\nclick bMemA\nshow\nclick bMemN\nshow\nclick MemItem(Clone)#2\nclick bNUse\nshow\n" +
+            "click bMemU\ntype iMemU my own tip\nclick toMemU\nclick bUPost\nwait 1\nclick bUUse\nshow\nkey LeftArrow\nwait 1"));
         Assert.Contains("tMem \"隐藏助记法\"\n    aMem animator=study_pmem_up", shows[0]);
         string[][] kinds = { new[] { "H", "谐音法:" }, new[] { "C", "联想法:" }, new[] { "M", "词素法:" }, new[] { "A", "类比法:" } };
         for (int i = 0; i < 4; i++)
@@ -203,7 +207,7 @@ public class StudyTests
         }
         Assert.Matches("  pMemShowN\n    vMem\n      MemItem\\(Clone\\) \\[on\\]\n        User \"贡献者: study07x\"\n" +
             "        Used \"采纳数: 1\"\n        Context \"shared tip \\w+\"", shows[4]);
-        Assert.Matches("tMemTitle \"网友记忆法:\"\n    tMemTip \"shared tip \\w+\"", shows[5]);
+        Assert.Matches("tMemTitle \"网友记忆法:\"\n    tMemTip \"other tip \\w+\"", shows[5]);
         Assert.DoesNotContain("pMemShowN", shows[5]);
         Assert.Contains("tMemTitle \"我的记忆法:\"\n    tMemTip \"my own tip\"", shows[6]);
 
@@ -212,6 +216,7 @@ public class StudyTests
         var own = Enumerable.Range(0, list.Count).Select(i => list[i]).Single(m => m["context"].Value == "my own tip");
         Assert.Equal(5, own["mnemonic_type"].AsInt);
         Assert.Equal(2, own["used"].AsInt);
+        Assert.Equal(0, own["is_shared"].AsInt);
     }
 
     // ---- 6. time and the assistant ----
