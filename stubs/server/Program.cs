@@ -268,9 +268,10 @@ public static class MemoryerServer
     // the account's book; a free book (lexicon 3) that it saves goes into its books
     static void SaveBook(IFormCollection f, User u)
     {
-        if (I(f, "book_id", 0) <= 0) return;
-        u.BookId = I(f, "book_id", u.BookId);
-        if (u.BookId / 10000 == 3 && !u.Books.Contains(u.BookId)) u.Books.Add(u.BookId);
+        int book = I(f, "book_id", 0);
+        if (book <= 0) return;
+        u.BookId = book;
+        if (book / 10000 == 3 && !u.Books.Contains(book)) u.Books.Add(book);
     }
 
     // ---- userstudy.php ----

@@ -71,6 +71,17 @@ public sealed class Client : IDisposable
 
     public static string LastShow(string output) { return Shows(output).Last(); }
 
+    public const string Password = "secret1";
+
+    // An account made through the service (and given study records or settings by `before`, with its
+    // id and salted password), then logged in through the program: it is at the main scene's sign-in panel.
+    public static Client LoggedIn(string name, string phone, Action<string, string> before = null)
+    {
+        Account(name, Password, phone);
+        if (before != null) { var a = Auth(name, Password); before(a[0], a[1]); }
+        return new Client().Send(Login(name, Password));
+    }
+
     // The commands that log an account in from the login screen.
     public static string Login(string name, string password) { return "wait 1\ntype iUserName " + name + "\ntype iPassword " + password + "\nclick bLogin\nwait 3\n"; }
 

@@ -3,11 +3,6 @@ using System.Text.RegularExpressions;
 // The exam scene and its two test screens (exammem, examword), reached from the login as a user would.
 public class ExamTests
 {
-    const string Pw = "exam_pw1";
-
-    static string Login(string name) { return Client.Login(name, Pw); }
-
-
     static string Lines(IEnumerable<string> lines) { return string.Join("\n", lines); }
 
     // ---- memory test (exammem) ----
@@ -42,8 +37,8 @@ public class ExamTests
     [Fact]
     public void MemoryTestOnFirstLoginNamesTheEngineAndEscapeGoesToMain()
     {
-        Client.Account("exam01", Pw, "13730000001", used: false);
-        var shows = Client.Shows(new Client().End(Login("exam01") + "\nshow\n" + MemoryTest(true) + "\nkey Escape\nwait 1\nshow"));
+        Client.Account("exam01", Client.Password, "13730000001", used: false);
+        var shows = Client.Shows(new Client().End(Client.Login("exam01", Client.Password) + "\nshow\n" + MemoryTest(true) + "\nkey Escape\nwait 1\nshow"));
         Assert.StartsWith(" exammem", shows[0]);
         Assert.Contains("第一次使用Memoryer背单词软件的用户", shows[0]);
         Assert.Contains("tAnswer \"cir__\"", shows[1]);
@@ -56,8 +51,7 @@ public class ExamTests
     [Fact]
     public void MemoryTestFromBMemAllTimedOutThenRefusedWithinSixMonths()
     {
-        Client.Account("exam02", Pw, "13730000002");
-        var shows = Client.Shows(new Client().End(Login("exam02") + "\nclick bExam\nclick bMem\nshow\n" + MemoryTest(false) +
+        var shows = Client.Shows(Client.LoggedIn("exam02", "13730000002").End("click bExam\nclick bMem\nshow\n" + MemoryTest(false) +
             "\nkey Escape\nwait 1\nclick bExam\nclick bMem\nshow"));
         Assert.StartsWith(" exammem", shows[0]);
         Assert.Contains("单词正确率为 0.0", shows[1]);
@@ -69,8 +63,7 @@ public class ExamTests
     [Fact]
     public void MemoryTestEscapeAsksToQuitNGoesOnYLeavesUntested()
     {
-        Client.Account("exam03", Pw, "13730000003");
-        var shows = Client.Shows(new Client().End(Login("exam03") + "\nclick bExam\nclick bMem\nkey Space\nkey Space\nkey Space\nwait 2\n" +
+        var shows = Client.Shows(Client.LoggedIn("exam03", "13730000003").End("click bExam\nclick bMem\nkey Space\nkey Space\nkey Space\nwait 2\n" +
             "key Escape\nshow\nwait 20\nshow\nkey N\nwait 1.5\nshow\nkey Escape\nkey Y\nwait 1\nclick bExam\nclick bMem\nshow"));
         string sec = Regex.Match(shows[0], "tSec \"(\\d+)\"").Groups[1].Value;
         Assert.Contains("pQuit", shows[0]);
@@ -92,8 +85,7 @@ public class ExamTests
     [Fact]
     public void BookTestOfAPaidBookIsSavedShownAndNotAllowedAgain()
     {
-        Client.Account("exam04", Pw, "13730000004");
-        var shows = Client.Shows(new Client().End(Login("exam04") + "\nclick bExam\nclick bBook\nwait 1\nshow\nclick bCet4\nshow" + Start +
+        var shows = Client.Shows(Client.LoggedIn("exam04", "13730000004").End("click bExam\nclick bBook\nwait 1\nshow\nclick bCet4\nshow" + Start +
             "\nshow" + Wrong + "\nshow" + Next + string.Concat(Enumerable.Repeat(Wrong + Next, 4)) + "\nshow" +
             Again + "\nclick bCet4\nshow"));
         Assert.Contains("tBook1 \"该课本还没有进行过测试，可以测试！\"", shows[0]);
@@ -116,10 +108,9 @@ public class ExamTests
     [Fact]
     public void EveryLexiconButtonListsItsBook()
     {
-        Client.Account("exam09", Pw, "13730000009");
         var buttons = new[] { "bFree", "bPrimary", "bJunior", "bSenior", "bCet4", "bCet6", "bToefl", "bPost", "bIelts" };
         var books = new[] { "基础英语入门", "小学英语词汇", "初中英语词汇", "高中英语词汇", "大学英语四级词汇", "大学英语六级词汇", "托福词汇", "考研英语词汇", "雅思词汇" };
-        var output = new Client().End(Login("exam09") + "\nclick bExam\nclick bBook\nwait 1" + string.Concat(buttons.Select(b => "\nclick " + b + "\nshow")));
+        var output = Client.LoggedIn("exam09", "13730000009").End("click bExam\nclick bBook\nwait 1" + string.Concat(buttons.Select(b => "\nclick " + b + "\nshow")));
         var shows = Client.Shows(output);
         for (int i = 0; i < buttons.Length; i++) Assert.Contains("item0 [on]\n        Label \"" + books[i] + "\"", shows[i].Replace("\r", ""));
         Assert.DoesNotContain("Exception", output);
@@ -131,8 +122,7 @@ public class ExamTests
         // book 30002's words; a page takes the first of the same length (green before black: black is wrong)
         string page = string.Concat(new[] { "red", "blue", "green", "black" }.Select(w =>
             "\nkeys " + w + string.Concat(Enumerable.Repeat("\nkey Backspace", w.Length)))) + "\nkeys yellow\nwait 3.2";
-        Client.Account("exam05", Pw, "13730000005");
-        var shows = Client.Shows(new Client().End(Login("exam05") + "\nclick bExam\nclick bBook\nwait 1\nclick item1" + Start +
+        var shows = Client.Shows(Client.LoggedIn("exam05", "13730000005").End("click bExam\nclick bBook\nwait 1\nclick item1" + Start +
             string.Concat(Enumerable.Repeat(page, 5)) + "\nshow" + Again + "\nclick item1\nshow"));
         Assert.Contains("总计测试单词数量为：5个\\n其中正确数量为：4个\\n正确率为：80.0", shows[0]);
         Assert.Matches("tBook1 \"第一次测试   时间:[^\"]*正确率:80%\"", shows[1]);
@@ -143,12 +133,12 @@ public class ExamTests
     [Fact]
     public void BookTestOfAGrantedPaidBookIsAllowedAgain()
     {
-        Client.Account("exam06", Pw, "13730000006");
-        var check = SimpleJSON.JSON.Parse(Client.Post("userinfo.php", "act", "check", "name", "exam06"));
-        Client.Post("userexam.php", "act", "savebook", "id", check["id"].Value, "pwd", Global.Md5(Global.Md5(Pw) + check["salt"].Value),
-            "book_id", "40001", "test_id", "0", "test_time", "2026-01-02 03:04:05", "listen_num", "5", "listen_right", "3");
-        Assert.True(MemoryerServer.GrantBook("exam06", 40001));
-        var show = Client.LastShow(new Client().End(Login("exam06") + "\nclick bExam\nclick bBook\nwait 1\nclick bCet4\nshow"));
+        var show = Client.LastShow(Client.LoggedIn("exam06", "13730000006", (id, pwd) =>
+        {
+            Client.Post("userexam.php", "act", "savebook", "id", id, "pwd", pwd,
+                "book_id", "40001", "test_id", "0", "test_time", "2026-01-02 03:04:05", "listen_num", "5", "listen_right", "3");
+            Assert.True(MemoryerServer.GrantBook("exam06", 40001));
+        }).End("click bExam\nclick bBook\nwait 1\nclick bCet4\nshow"));
         Assert.Contains("tBook1 \"第一次测试   时间:2026-01-02 03:04   正确率:60%\"", show);
         Assert.Contains("tBook2 \"您开通了该课本的权限，可以测试\"", show);
         Assert.DoesNotContain("bBookStart [button] not-interactable", show);
@@ -157,8 +147,7 @@ public class ExamTests
     [Fact]
     public void BookTestEscapeAsksToQuitNGoesOnYLeavesUnsaved()
     {
-        Client.Account("exam07", Pw, "13730000007");
-        var shows = Client.Shows(new Client().End(Login("exam07") + "\nclick bExam\nclick bBook\nwait 1" + Start + "\nwait 2\nkey Escape\nshow\n" +
+        var shows = Client.Shows(Client.LoggedIn("exam07", "13730000007").End("click bExam\nclick bBook\nwait 1" + Start + "\nwait 2\nkey Escape\nshow\n" +
             "wait 20\nshow\nkey N\nwait 1.5\nshow\nkey Escape\nkey Y\nwait 1\nclick bExam\nclick bBook\nwait 1\nshow"));
         string sec = Regex.Match(shows[0], "tSec \"(\\d+)\"").Groups[1].Value;
         Assert.Contains("pQuit", shows[0]);
@@ -174,8 +163,7 @@ public class ExamTests
     [Fact]
     public void LessonTestListsTheBooksLessonsAndSavesWithSavelesson()
     {
-        Client.Account("exam08", Pw, "13730000008");
-        var shows = Client.Shows(new Client().End(Login("exam08") + "\nclick bExam\nclick bLesson\nwait 1\nshow\nclick item1\n" +
+        var shows = Client.Shows(Client.LoggedIn("exam08", "13730000008").End("click bExam\nclick bLesson\nwait 1\nshow\nclick item1\n" +
             "click bLessonStart\nwait 2\nkey Space\nshow\nwait 15.1\nshow\nwait 75.5\nshow\nkey Escape\nwait 1\n" +
             "click bExam\nclick bLesson\nwait 1\nshow\nclick item1\nshow"));
         Assert.Contains("item0 [on]\n        Label \"基础英语入门 - 水果\"", shows[0].Replace("\r", ""));

@@ -4,17 +4,6 @@ using SimpleJSON;
 // starting a lesson and quitting with the day's report.
 public class MainTests
 {
-    const string Password = "secret1";
-
-    // An account made through the service (and given study records or settings by `before`), then
-    // logged in through the program: it is at the main scene's sign-in panel.
-    static Client Login(string name, string phone, Action<string, string> before = null)
-    {
-        Client.Account(name, Password, phone);
-        if (before != null) { var a = Client.Auth(name, Password); before(a[0], a[1]); }
-        return new Client().Send(Client.Login(name, Password));
-    }
-
     static void Record(string id, string pwd, string book, string lesson, string box, string complete)
     {
         Client.Post("userstudy.php", "act", "save", "id", id, "pwd", pwd, "book_id", book, "lesson_id", lesson,
@@ -27,7 +16,7 @@ public class MainTests
     [Fact]
     public void SignInPanelThenWhiteBoxListsLessonsAndWords()
     {
-        var shows = Client.Shows(Login("main01", "13710000001").End("show\nclick bCloseTip\nclick bWhite\nshow"));
+        var shows = Client.Shows(Client.LoggedIn("main01", "13710000001").End("show\nclick bCloseTip\nclick bWhite\nshow"));
         Assert.Contains("PanelLogin\n    tLoginTip \"\"\n    tLoginTipDay \"1\"\n    tScore \"1\"", shows[0]);
         Assert.DoesNotContain("pBox", shows[0]);
         Assert.Contains("lesson0 [on]", shows[1]);
@@ -44,7 +33,7 @@ public class MainTests
     [Fact]
     public void ChosenLessonListsItsWordsAndAWordShowsItsCard()
     {
-        var shows = Client.Shows(Login("main02", "13710000002").End("click bCloseTip\nclick bWhite\nclick lesson1\nclick word1/Button\nshow\nclick bWordOk\nshow"));
+        var shows = Client.Shows(Client.LoggedIn("main02", "13710000002").End("click bCloseTip\nclick bWhite\nclick lesson1\nclick word1/Button\nshow\nclick bWordOk\nshow"));
         Assert.Contains("word0 [on]\n        Label \"cat\"", shows[0]);
         Assert.Contains("pWord\n    tWordWord \"dog\"\n    tWordIpa \"[dɒɡ]\"\n    tWordExplain \"n. 狗\"\n" +
             "    tWordSen1 \"My dog wakes me up every morning.\\n我的狗每天早上叫醒我。\"\n" +
@@ -55,7 +44,7 @@ public class MainTests
     [Fact]
     public void BoxButtonsStayDisabledUntilALessonReachesThem()
     {
-        var output = Login("main03", "13710000003", (id, pwd) => Record(id, pwd, "30001", "3000102", "4", "all"))
+        var output = Client.LoggedIn("main03", "13710000003", (id, pwd) => Record(id, pwd, "30001", "3000102", "4", "all"))
             .End("click bCloseTip\nclick bYellow\nclick bGreen\nshow\nclick bMainClose\nshow");
         var shows = Client.Shows(output);
         Assert.Contains("bYellow is not interactable", output);
@@ -71,7 +60,7 @@ public class MainTests
     [Fact]
     public void InterruptedLessonIsListedFirstAndHoldsTheOthers()
     {
-        var shows = Client.Shows(Login("main04", "13710000004", (id, pwd) => Record(id, pwd, "30001", "3000102", "2", "7,8,"))
+        var shows = Client.Shows(Client.LoggedIn("main04", "13710000004", (id, pwd) => Record(id, pwd, "30001", "3000102", "2", "7,8,"))
             .End("click bCloseTip\nclick bWhite\nshow\nclick lesson1\nclick bHelp\nshow\nclick bCloseHelp\nshow"));
         Assert.Contains("lesson0 [on]\n        Background\n          Checkmark\n        Name \"动物\"", shows[0]);
         Assert.Contains("tLesson \"您中断了本课的学习，点击开始继续学习\"\n    bStart [button]", shows[0]);
@@ -84,7 +73,7 @@ public class MainTests
     [Fact]
     public void BoughtBookLessonWaitsForItsDay()
     {
-        var shows = Client.Shows(Login("main05", "13710000005", (id, pwd) =>
+        var shows = Client.Shows(Client.LoggedIn("main05", "13710000005", (id, pwd) =>
         {
             MemoryerServer.GrantBook("main05", 40001);
             Client.Post("userinfo.php", "act", "logout", "id", id, "pwd", pwd, "book_id", "40001");
@@ -100,7 +89,7 @@ public class MainTests
     [Fact]
     public void MenuFoldsAndUnfoldsAndGivesTheWhiteBoxBack()
     {
-        var shows = Client.Shows(Login("main06", "13710000006").End("click bCloseTip\nclick bWhite\nclick bMenu\nshow\nclick bMenu\nshow"));
+        var shows = Client.Shows(Client.LoggedIn("main06", "13710000006").End("click bCloseTip\nclick bWhite\nclick bMenu\nshow\nclick bMenu\nshow"));
         Assert.Contains("aMenu animator=main_menu_unfold", shows[0]);
         Assert.DoesNotContain("pBox", shows[0]);
         Assert.DoesNotContain("pMain", shows[0]);
@@ -111,7 +100,7 @@ public class MainTests
     [Fact]
     public void MenuButtonsLoadTheirScenesAndComeBack()
     {
-        var output = Login("main07", "13710000007").End("click bCloseTip\nclick bExam\nwait 1\nclick exam.bBack\nclick bBook\nwait 1\nclick bCancel\n" +
+        var output = Client.LoggedIn("main07", "13710000007").End("click bCloseTip\nclick bExam\nwait 1\nclick exam.bBack\nclick bBook\nwait 1\nclick bCancel\n" +
             "click bAssistant\nclick bCancel\nclick bUser\nwait 1\nclick user.bBack\nclick bDict\nclick bBack\nclick bSetting\nwait 1\nclick bCancel\nshow");
         var scenes = output.Split('\n').Where(l => l.StartsWith("== scene ")).Select(l => l.Substring(9)).ToArray();
         Assert.Equal(new[] { "login", "main", "exam", "main", "book", "main", "assistant", "main", "user", "main", "dict", "main", "setting", "main" }, scenes);
@@ -123,7 +112,7 @@ public class MainTests
     [Fact]
     public void LinksPrintTheirAddressesAndTipOpensAndCloses()
     {
-        var output = Login("main08", "13710000008").End("click bCloseTip\nclick bLogo\nclick bLink\nclick bTip\nshow\nclick bTipOk\nshow");
+        var output = Client.LoggedIn("main08", "13710000008").End("click bCloseTip\nclick bLogo\nclick bLink\nclick bTip\nshow\nclick bTipOk\nshow");
         Assert.Contains("OpenURL: http://www.belvoto.com\n", output);
         Assert.Contains("OpenURL: http://www.belvoto.com/article-251.html", output);
         var shows = Client.Shows(output);
@@ -136,7 +125,7 @@ public class MainTests
     [Fact]
     public void StartLoadsMnemonicsAndAudioThenStudy()
     {
-        var output = Login("main09", "13710000009").End("click bCloseTip\nclick bWhite\nclick bStart\nshow\nwait 2");
+        var output = Client.LoggedIn("main09", "13710000009").End("click bCloseTip\nclick bWhite\nclick bStart\nshow\nwait 2");
         Assert.Contains("tMsg \"正在加载数据...\"", Client.Shows(output)[0]);
         Assert.Contains("LoadWordMem return - {\"error\":0,\"word_list\":[{\"id\":", output);
         Assert.Equal(2, output.Split("LoadNetAudio ").Length - 1);
@@ -146,7 +135,7 @@ public class MainTests
     [Fact]
     public void StartWithMnemonicsOffGoesStraightToAudio()
     {
-        var output = Login("main10", "13710000010", (id, pwd) => Client.Post("userconfig.php", "act", "save", "id", id, "pwd", pwd, "is_enable_mem", "0"))
+        var output = Client.LoggedIn("main10", "13710000010", (id, pwd) => Client.Post("userconfig.php", "act", "save", "id", id, "pwd", pwd, "is_enable_mem", "0"))
             .End("click bCloseTip\nclick bWhite\nclick bStart\nwait 2");
         Assert.DoesNotContain("LoadWordMem", output);
         Assert.Contains("== scene study", output);
@@ -155,7 +144,7 @@ public class MainTests
     [Fact]
     public void PurpleLessonAsksBeforeStudy()
     {
-        var output = Login("main11", "13710000011", (id, pwd) => Record(id, pwd, "30001", "3000103", "6", "all"))
+        var output = Client.LoggedIn("main11", "13710000011", (id, pwd) => Record(id, pwd, "30001", "3000103", "6", "all"))
             .End("click bCloseTip\nclick bPurple\nclick bStart\nshow\nclick bContinueNo\nshow\nclick bStart\nclick bContinueYes\nwait 2");
         var shows = Client.Shows(output);
         Assert.Contains("tLesson \"该课已进入紫盒子，点击开始学习第2遍\\n", shows[0]);
@@ -169,7 +158,7 @@ public class MainTests
     [Fact]
     public void QuitShowsTodaysReportAndNoClosesIt()
     {
-        var output = Login("main12", "13710000012", (id, pwd) => Client.Post("userstatistic.php", "act", "save", "day", "today", "id", id, "pwd", pwd,
+        var output = Client.LoggedIn("main12", "13710000012", (id, pwd) => Client.Post("userstatistic.php", "act", "save", "day", "today", "id", id, "pwd", pwd,
             "study_sec", "600", "valid_sec", "300", "complete_word", "7")).End("click bCloseTip\nclick bQuit\nshow\nclick bQuitNo\nshow");
         var shows = Client.Shows(output);
         Assert.Contains("tQuit1 \"您今日学习时间为<Color=#20a1e1ff>10</Color>分\\n\\n您今日有效学习时间为<Color=#20a1e1ff>5</Color>分\\n\\n" +
@@ -184,7 +173,7 @@ public class MainTests
     [Fact]
     public void QuitReportHasTheTotalsOnADayWithNoStudyYet()
     {
-        var output = Login("main14", "13710000014", (id, pwd) =>
+        var output = Client.LoggedIn("main14", "13710000014", (id, pwd) =>
         {
             Client.Post("userstatistic.php", "act", "save", "day", "oldday", "id", id, "pwd", pwd, "study_sec", "1200", "valid_sec", "600");
             Client.Post("userstatistic.php", "act", "save_total", "id", id, "pwd", pwd);
@@ -196,14 +185,14 @@ public class MainTests
     [Fact]
     public void QuitYesSavesAndLogsOut()
     {
-        var output = Login("main13", "13710000013", (id, pwd) => Client.Post("userstatistic.php", "act", "save", "day", "today", "id", id, "pwd", pwd, "study_sec", "600"))
+        var output = Client.LoggedIn("main13", "13710000013", (id, pwd) => Client.Post("userstatistic.php", "act", "save", "day", "today", "id", id, "pwd", pwd, "study_sec", "600"))
             .End("click bCloseTip\nclick bQuit\nclick bQuitYes\nshow\nwait 2\nshow\nwait 1");
         var shows = Client.Shows(output);
         Assert.Contains("tMsg \"正在保存数据.....\"", shows[0]);
         Assert.DoesNotContain("pQuit", shows[0]);
         Assert.True(output.IndexOf("Application.Quit") > output.LastIndexOf("== show"));
         Assert.Equal(0, JSON.Parse(Client.Post("userinfo.php", "act", "check", "name", "main13"))["online"].AsInt);
-        var a = Client.Auth("main13", Password);
+        var a = Client.Auth("main13", Client.Password);
         var login = JSON.Parse(Client.Post("userinfo.php", "act", "login", "id", a[0], "pwd", a[1]));
         Assert.Equal(600, login["statistic_total"]["study_sec"].AsInt);
     }

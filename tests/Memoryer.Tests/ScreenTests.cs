@@ -4,23 +4,13 @@ using UnityEngine;
 // user page's ring and the sprite-hiding animator state.
 public class ScreenTests
 {
-    // Logs an account made for the test in, from the login screen, to main.
-    static Client LoggedIn(string name, string phone)
-    {
-        Client.Account(name, "secret1", phone);
-        return new Client().Send(Client.Login(name, "secret1"));
-    }
-
     // ---- book ----
     [Fact]
     public void BookChosenLoadsItsLessonsInMainAndIsTheBookAtTheNextLogin()
     {
         // a paid book that is not bought, saved as the account's book, is replaced by 30001 at the login
-        Client.Account("screen01", "secret1", "13740000001");
-        var a = Client.Auth("screen01", "secret1");
-        Client.Post("userconfig.php", "act", "save", "id", a[0], "pwd", a[1], "book_id", "40001");
-        var first = new Client();
-        var output = first.Send(Client.Login("screen01", "secret1")).End("click bCloseTip\nclick bWhite\nshow\n" +
+        var first = Client.LoggedIn("screen01", "13740000001", (id, pwd) => Client.Post("userconfig.php", "act", "save", "id", id, "pwd", pwd, "book_id", "40001"));
+        var output = first.End("click bCloseTip\nclick bWhite\nshow\n" +
             "click bBook\nshow\nclick item1\nclick bOk\nwait 1\nclick bWhite\nshow\nclick bQuit\nclick bQuitYes\nwait 5");
         var shows = Client.Shows(output);
         Assert.Contains("Name \"水果\"", shows[0]);
@@ -36,9 +26,7 @@ public class ScreenTests
     [Fact]
     public void BoughtLexiconOpensAndCancelKeepsTheBook()
     {
-        Client.Account("screen02", "secret1", "13740000002");
-        Assert.True(MemoryerServer.GrantBook("screen02", 40001));
-        var output = new Client().End("wait 1\ntype iUserName screen02\ntype iPassword secret1\nclick bLogin\nwait 2\n" +
+        var output = Client.LoggedIn("screen02", "13740000002", (id, pwd) => Assert.True(MemoryerServer.GrantBook("screen02", 40001))).End(
             "click bBook\nclick bCet4\nshow\nclick bCancel\nclick bCloseTip\nclick bWhite\nshow");
         var book = output.Substring(output.IndexOf("== show book"));
         Assert.Contains("bCet4 [button] sprite=book/bookcet4_select", book);
@@ -51,7 +39,7 @@ public class ScreenTests
     [Fact]
     public void AssistantOkKeepsTheChoiceAndCancelDoesNot()
     {
-        var show = Client.LastShow(LoggedIn("screen03", "13740000003").End(
+        var show = Client.LastShow(Client.LoggedIn("screen03", "13740000003").End(
             "click bAssistant\nclick b3\nclick bOK\nclick bAssistant\nclick b2\nclick bCancel\nclick bAssistant\nshow"));
         Assert.Contains("tAssistantName \"Lily\"", show);
         Assert.Contains("iMain sprite=assistant/LilyBig", show);
@@ -61,7 +49,7 @@ public class ScreenTests
     [Fact]
     public void SettingsSavedComeBackAtTheNextLogin()
     {
-        var first = LoggedIn("screen04", "13740000004");
+        var first = Client.LoggedIn("screen04", "13740000004");
         var output = first.End("click bSetting\nclick bSound\nclick bDivide\nclick toIpaUs\nclick to2\nshow\n" +
             "click bOk\nwait 1\nclick bQuit\nclick bQuitYes\nwait 5");
         var before = Client.LastShow(output);
@@ -80,7 +68,7 @@ public class ScreenTests
     [Fact]
     public void SettingsCancelKeepsTheOldValuesAndAboutShowsTheVersion()
     {
-        var output = LoggedIn("screen05", "13740000005").End(
+        var output = Client.LoggedIn("screen05", "13740000005").End(
             "click bSetting\nclick bAbout\nshow\nclick bAboutOk\nclick bMem\nclick to1\nclick bCancel\nclick bSetting\nshow");
         Assert.Contains("tAboutSen1 \"记忆者 v4.9.10 / Memoryer v4.9.10 DEBUG MODE\"", output);
         var show = Client.LastShow(output);
@@ -94,7 +82,7 @@ public class ScreenTests
     [Fact]
     public void UserPageShowsTheAccountAndLoadsItsData()
     {
-        var output = LoggedIn("screen06", "13740000006").End("click bUser\nwait 1\nshow\nclick bBack\nshow");
+        var output = Client.LoggedIn("screen06", "13740000006").End("click bUser\nwait 1\nshow\nclick bBack\nshow");
         var user = output.Substring(output.IndexOf("== show user"));
         Assert.Contains("tName \"screen06\"", user);
         Assert.Contains("tNick \"screen06\"", user);
@@ -109,7 +97,7 @@ public class ScreenTests
     [Fact]
     public void DictFindsAWordInAnyCase()
     {
-        var show = Client.LastShow(LoggedIn("screen07", "13740000007").End("click bDict\ntype iWord Apple\nclick bSearch\nshow"));
+        var show = Client.LastShow(Client.LoggedIn("screen07", "13740000007").End("click bDict\ntype iWord Apple\nclick bSearch\nshow"));
         Assert.Contains("tWord \"apple\"", show);
         Assert.Contains("tIpa \"[ˈæpl] [ˈæpl]\"", show);
         Assert.Contains("tExplain \"n. 苹果\"", show);
@@ -120,7 +108,7 @@ public class ScreenTests
     [Fact]
     public void DictReturnOnAnUnknownWordSaysNotFound()
     {
-        var show = Client.LastShow(LoggedIn("screen08", "13740000008").End(
+        var show = Client.LastShow(Client.LoggedIn("screen08", "13740000008").End(
             "click bDict\ntype iWord apple\nkey Return\ntype iWord zzzz\nkey Return\nshow"));
         Assert.Contains("tTip \"没有找到\"", show);
         Assert.DoesNotContain("pWord", show);

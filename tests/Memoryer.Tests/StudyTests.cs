@@ -6,24 +6,20 @@ using SimpleJSON;
 // that a test needs (a lesson in a later box, or one word left) are saved through userstudy.php first.
 public class StudyTests
 {
-    const string Password = "secret1";
     const string Cat = "7,", Others = "8,9,10,11,";     // lesson 3000102: cat, dog, bird, fish, horse
 
     // `open` picks the box (and lesson) on the main screen; `record` ("box queue complete") is saved first.
     static Client Start(string name, string phone, string open, string record = null, string lesson = "3000102")
     {
-        Client.Account(name, Password, phone);
-        if (record != null)
-        {
-            var r = record.Split(' ');
-            Post(name, "userstudy.php", "save", "book_id", "30001", "lesson_id", lesson, "box_id", r[0], "study_loop", "0", "word_queue", r[1], "complete_word", r[2]);
-        }
-        return new Client().Send(Client.Login(name, Password) + "click bCloseTip\nclick " + open + "\nclick bStart");
+        var r = (record ?? "").Split(' ');
+        Action<string, string> save = (id, pwd) => Client.Post("userstudy.php", "act", "save", "id", id, "pwd", pwd, "book_id", "30001", "lesson_id", lesson,
+            "box_id", r[0], "study_loop", "0", "word_queue", r[1], "complete_word", r[2]);
+        return Client.LoggedIn(name, phone, record == null ? null : save).Send("click bCloseTip\nclick " + open + "\nclick bStart");
     }
 
     static JSONNode Post(string name, string page, string act, params string[] pairs)
     {
-        var a = Client.Auth(name, Password);
+        var a = Client.Auth(name, Client.Password);
         var all = new List<string> { "act", act, "id", a[0], "pwd", a[1] };
         all.AddRange(pairs);
         return JSON.Parse(Client.Post(page, all.ToArray()));
@@ -187,8 +183,8 @@ public class StudyTests
     [Fact]
     public void MnemonicsPanelShowsEachKindSharedAndOwnAndCountsTheChosenOne()
     {
-        Client.Account("study07x", Password, "13720000070");
-        Client.Account("study07y", Password, "13720000071");
+        Client.Account("study07x", Client.Password, "13720000070");
+        Client.Account("study07y", Client.Password, "13720000071");
         foreach (var word in new[] { "apple", "banana", "orange", "grape", "pear", "pineapple" })
         {
             Post("study07x", "wordmem.php", "post", "word", word, "context", "shared tip " + word, "is_shared", "1");
