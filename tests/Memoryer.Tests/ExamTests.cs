@@ -3,8 +3,6 @@ using System.Text.RegularExpressions;
 // The exam scene and its two test screens (exammem, examword), reached from the login as a user would.
 public class ExamTests
 {
-    static string Lines(IEnumerable<string> lines) { return string.Join("\n", lines); }
-
     // ---- memory test (exammem) ----
 
     // each group of words: the seconds of its timed pages, then the answer of its spelling or choice page
@@ -31,7 +29,7 @@ public class ExamTests
         if (answer) foreach (char a in "2231") { c.Add("keys " + a); c.Add("wait 2.1"); }
         else c.Add("wait 40.5");
         c.AddRange(new[] { "show", "key Space", "show" });
-        return Lines(c);
+        return string.Join("\n", c);
     }
 
     [Fact]
