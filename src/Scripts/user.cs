@@ -81,14 +81,14 @@ public class user : MonoBehaviour {
 
     IEnumerator LoadUserData() {
         WWW www = Global.SaveUserTotalStatistic();
+        yield return www;
         if(!string.IsNullOrEmpty(www.error))
         {
             Global.Log (www.error);
         }
 
-        yield return www;
         var SaveJson = JSON.Parse(www.text.Trim());
-        var error = SaveJson ["error"].AsInt;
+        var error = SaveJson == null ? -1 : SaveJson ["error"].AsInt;
         if(error != 0)
         {
             Global.Log("SaveUserTotalStatistic error - " + www.text.Trim());
@@ -103,13 +103,12 @@ public class user : MonoBehaviour {
         string url = Global.Server + "data.php";
         Global.Log("Load Today UserData:" + url);
         www = AppData.POST(url, para);
+        yield return www;
         if(!string.IsNullOrEmpty(www.error)) {
             modalWaitting.ClosePanel();
             yield break;
         }
 
-
-        yield return www;
 
         Global.Log("Load Today UserData return : " + www.text.Trim());
         if (www.text.Trim() == string.Empty || www.text == null) {

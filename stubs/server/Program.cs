@@ -135,12 +135,11 @@ public static class MemoryerServer
 
     static Dictionary<string, object> RegSend(IFormCollection f)
     {
-        string phone = F(f, "phone"), code = F(f, "vcode");
+        string phone = F(f, "phone");
         if (!PhoneRule.IsMatch(phone)) return Err(-24);
         if (Store.ByPhone(phone) != null) return Err(-25);
         if (Store.ByName(D(f, "username")) != null) return Err(-26);
-        if (code == "") return Err(-2);
-        Store.SendSms(phone, code);
+        Store.SendSms(phone);
         return Ok(("send_ret", 1));
     }
 
@@ -158,12 +157,11 @@ public static class MemoryerServer
 
     static Dictionary<string, object> GetVcode(IFormCollection f)
     {
-        string phone = F(f, "phone"), code = F(f, "vcode");
+        string phone = F(f, "phone");
         if (!PhoneRule.IsMatch(phone)) return Err(-24);
         if (Store.ByPhone(phone) == null) return Err(-25);
         if (Store.Codes.TryGetValue(phone, out var c) && DateTime.Now - c.Sent < TimeSpan.FromSeconds(60)) return Err(-27);
-        if (code == "") return Err(-2);
-        Store.SendSms(phone, code);
+        Store.SendSms(phone);
         return Ok(("send_ret", 1));
     }
 
@@ -222,9 +220,7 @@ public static class MemoryerServer
     {
         var u = Store.ByName(D(f, "username"));
         if (u == null) return Err(-3);
-        string code = F(f, "vcode");
-        if (code == "") return Err(-2);
-        Store.SendSms(u.Phone, code);
+        Store.SendSms(u.Phone);
         return Ok(("send_ret", 1));
     }
 

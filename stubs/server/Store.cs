@@ -80,8 +80,10 @@ public static class Store
         return new string(Enumerable.Range(0, 6).Select(_ => chars[RandomNumberGenerator.GetInt32(chars.Length)]).ToArray());
     }
 
-    public static void SendSms(string phone, string code)
+    // a new code of six digits, made here and known only to the phone it is sent to
+    public static void SendSms(string phone)
     {
+        string code = RandomNumberGenerator.GetInt32(100000, 1000000).ToString();
         Codes[phone] = (code, DateTime.Now);
         Console.WriteLine($"SMS to {phone}: {code}");
     }

@@ -98,11 +98,12 @@ public sealed class Client : IDisposable
     // out), unless asked otherwise.
     public static void Account(string name, string password, string phone, bool active = true, bool used = true)
     {
-        Post("userreg.php", "act", "send", "username", name, "vcode", "123456", "phone", phone);
-        Post("userreg.php", "act", "reg", "username", name, "pwd", password, "phone", phone, "vcode", "123456", "from", "soft");
+        Post("userreg.php", "act", "send", "username", name, "phone", phone);
+        string code = MemoryerServer.LastCode(phone);
+        Post("userreg.php", "act", "reg", "username", name, "pwd", password, "phone", phone, "vcode", code, "from", "soft");
         var a = Auth(name, password);
         string id = a[0], pwd = a[1];
-        if (active) Post("userreg.php", "act", "active", "id", id, "username", name, "phone", phone, "vcode", "123456");
+        if (active) Post("userreg.php", "act", "active", "id", id, "username", name, "phone", phone, "vcode", code);
         if (used)
         {
             Post("userinfo.php", "act", "login", "id", id, "pwd", pwd);

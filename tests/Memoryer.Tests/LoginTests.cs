@@ -37,6 +37,7 @@ public class LoginTests
         var output = client.End("click yesButton\ntype iRegVcode " + code + "\ntype iRegPwd secret09\ntype iRegPwd2 secret09\n" +
             "click toTerm\nclick toTerm\nclick bRegOk\nclick toTerm\nclick bRegOk\nshow");
         var shows = Client.Shows(output);
+        Assert.DoesNotContain("vcode=" + code, output.Remove(output.IndexOf("> type iRegVcode")));
         Assert.Contains(Message("验证码发送成功"), shows[0]);
         Assert.Matches("bRegVcode \\[button\\] not-interactable\\s+Text \"5\\d\"", shows[0]);
         Assert.Contains("bRegOk is not interactable", output);
@@ -64,9 +65,12 @@ public class LoginTests
         var wait = TimeSpan.FromSeconds(61) - inactiveMade.Elapsed;
         if (wait > TimeSpan.Zero) Thread.Sleep(wait);
         using var client = new Client();
+        string before = MemoryerServer.LastCode("13700000003");
         client.Send("wait 1\ntype iUserName login03\ntype iPassword secret03\nclick bLogin\nshow\nclick bActiveSend\nwait 1");
-        string code = Client.Code("13700000003", "123456");
-        var shows = Client.Shows(client.End("click yesButton\ntype iCode " + code + "\nclick bActiveOk\nshow"));
+        string code = Client.Code("13700000003", before);
+        var output = client.End("click yesButton\ntype iCode " + code + "\nclick bActiveOk\nshow");
+        var shows = Client.Shows(output);
+        Assert.DoesNotContain("vcode=" + code, output.Remove(output.IndexOf("> type iCode")));
         Assert.Contains("tPhone \"注册手机号:13700000003\"", shows[0]);
         Assert.Contains(Message("激活成功!"), shows[1]);
     }
@@ -128,11 +132,13 @@ public class LoginTests
     {
         Client.Account("login07", "secret07", "13700000007");
         using var client = new Client();
+        string before = MemoryerServer.LastCode("13700000007");
         client.Send("wait 1\nclick bForget\ntype iForgetName login07\nclick bForgetReg\nwait 1");
-        string code = Client.Code("13700000007", "123456");
+        string code = Client.Code("13700000007", before);
         var output = client.End("click yesButton\ntype iForgetReg " + code + "\ntype iForgetPwd newpw07\ntype iForgetPwd2 newpw07\nclick bForgetOk\nshow\n" +
             "click yesButton\ntype iUserName login07\ntype iPassword secret07\nclick bLogin\nwait 1\nshow\nclick yesButton\ntype iPassword newpw07\nclick bLogin\nwait 1");
         var shows = Client.Shows(output);
+        Assert.DoesNotContain("vcode=" + code, output.Remove(output.IndexOf("> type iForgetReg")));
         Assert.Contains(Message("重置密码成功！"), shows[0]);
         Assert.Contains(Message("密码错误(id:10304)，请重新尝试"), shows[1]);
         Assert.Contains("== scene main", output);

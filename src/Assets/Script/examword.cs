@@ -719,12 +719,12 @@ public class examword : MonoBehaviour {
 
             WWW www;
             www = AppData.POST(Url, frm);
+            yield return www;
             if (!string.IsNullOrEmpty(www.error)) {
                 Global.Log(www.error);
                 Application.LoadLevel("main");
                 yield break;
             }
-            yield return www;
             Global.Log("SaveExamLesson return - " + www.text);
 
             if (www.text.Trim() == string.Empty || www.text == null) {
@@ -777,12 +777,12 @@ public class examword : MonoBehaviour {
 
             WWW www;
             www = AppData.POST(Url, frm);
+            yield return www;
             if (!string.IsNullOrEmpty(www.error)) {
                 Global.Log(www.error);
                 Application.LoadLevel("main");
                 yield break;
             }
-            yield return www;
             Global.Log("SaveExamBook return - " + www.text);
 
             if (www.text.Trim() == string.Empty || www.text == null) {

@@ -529,7 +529,7 @@ public class study : MonoBehaviour
                     currentIndexOfSen--;
                 }
             }
-        }else if(bName.Length ==2) //拼写敲击键盘
+        }else if(bName.Length ==2 && bName[0] == 'k') //拼写敲击键盘
         {
            int ci = bName[1];
            Global.Log("OnClick Studystate " + StudyState +" press board key is not null"+ ci);
@@ -937,34 +937,33 @@ public class study : MonoBehaviour
         Global.Log("SaveLesson: " + isComplete);
 
         WWW www = Global.SaveUserDayStatistic(1);
+        yield return www;
 
         if (!string.IsNullOrEmpty(www.error))
         {
             Global.Log(www.error);
         }
 
-        yield return www;
         Global.Log("SaveUserDayStatistic return - " + www.text);
         JSONNode SaveJson = JSON.Parse(www.text.Trim());
 
-        int error = SaveJson["error"].AsInt;
+        int error = SaveJson == null ? -1 : SaveJson["error"].AsInt;
         if (error != 0)
         {
             Global.Log("SaveUserDayStatistic error - " + www.text.Trim());
         }
 
         www = Global.SaveUserTotalStatistic();
+        yield return www;
 
         if (!string.IsNullOrEmpty(www.error))
         {
             Global.Log(www.error);
         }
 
-        yield return www;
-
         SaveJson = JSON.Parse(www.text.Trim());
 
-        error = SaveJson["error"].AsInt;
+        error = SaveJson == null ? -1 : SaveJson["error"].AsInt;
         if (error != 0)
         {
             Global.Log("SaveUserTotalStatistic error - " + www.text.Trim());
@@ -981,18 +980,18 @@ public class study : MonoBehaviour
         {
             www = Global.SaveLessonRecord(0, 0);
         }
+        yield return www;
 
         if (!string.IsNullOrEmpty(www.error))
         {
             Global.Log(www.error);
         }
 
-        yield return www;
         Global.Log("SaveLessonRecord return - " + www.text);
 
         JSONNode SaveLessonJson = JSON.Parse(www.text.Trim());
 
-        error = SaveLessonJson["error"].AsInt;
+        error = SaveLessonJson == null ? -1 : SaveLessonJson["error"].AsInt;
 
         AppData.LessonInBox.Clear();
         string url = Global.Server + "userstudy.php";
@@ -2717,7 +2716,7 @@ public class study : MonoBehaviour
         ClickMemButton(4);
         SetMemByType(4);
         UserClickMemType = 4;
-        SelectMemId = memTmp.Id;
+        SelectMemId = memTmp == null ? 0 : memTmp.Id;
     }
 
     void OnMemCClick()
@@ -2738,7 +2737,7 @@ public class study : MonoBehaviour
         ClickMemButton(2);
         SetMemByType(2);
         UserClickMemType = 2;
-        SelectMemId = memTmp.Id;
+        SelectMemId = memTmp == null ? 0 : memTmp.Id;
     }
 
     void OnMemHClick()
@@ -2759,7 +2758,7 @@ public class study : MonoBehaviour
         ClickMemButton(1);
         SetMemByType(1);
         UserClickMemType = 1;
-        SelectMemId = memTmp.Id;
+        SelectMemId = memTmp == null ? 0 : memTmp.Id;
     }
 
     void OnMemMClick()
@@ -2780,7 +2779,7 @@ public class study : MonoBehaviour
         ClickMemButton(3);
         SetMemByType(3);
         UserClickMemType = 3;
-        SelectMemId = memTmp.Id;
+        SelectMemId = memTmp == null ? 0 : memTmp.Id;
     }
 
     void OnMemNClick()
@@ -2957,7 +2956,7 @@ public class study : MonoBehaviour
         pMemShowU.SetActive(false);
         UserClickMemType = 5;
         AppData.Mnemonic mnemonic = AppData.FindMemPostByCurrentUser();
-        SelectMemId = mnemonic.Id;
+        SelectMemId = mnemonic == null ? 0 : mnemonic.Id;
 
     }
 
@@ -3018,6 +3017,7 @@ public class study : MonoBehaviour
             Global.Log("PostMem :" + url);
 
             WWW www = AppData.POST(url, jsonStr);
+            yield return www;
 
             if (!string.IsNullOrEmpty(www.error))
             {
@@ -3026,7 +3026,6 @@ public class study : MonoBehaviour
                 yield break;
             }
 
-            yield return www;
             Global.Log("PostMem return: " + www.text.Trim());
 
             if (www.text.Trim() == string.Empty || www.text == null)

@@ -291,12 +291,12 @@ public class exam : MonoBehaviour {
 		jsonStr.Add("pwd",Global.User.PassWord);
 		Global.Log("LoadBook:"+url);
 		WWW www = AppData.POST(url,jsonStr); 
+		yield return www;
 		if (!string.IsNullOrEmpty(www.error)){
 			modalPanel.ChoiceOne("网络连接失败(id:2020A)，请检查网络再重新尝试","确定",ClosePanel);
 			modalWaitting.ClosePanel();
 			yield break;
 		}			
-		yield return www;
 		Global.Log("LoadBook return - "+www.text);
 		if (www.text==null || www.text.Trim()==string.Empty) {
 			modalPanel.ChoiceOne("网络连接失败(id:2020B)，请检查网络再重新尝试","确定",ClosePanel);
@@ -374,12 +374,12 @@ public class exam : MonoBehaviour {
 		jsonStr.Add("book",Global.User.CurrentBookId.ToString());
 		Global.Log("LoadLesson:"+url);
 		WWW www = AppData.POST(url,jsonStr); 
+		yield return www;
 		if (!string.IsNullOrEmpty(www.error)){
 			modalPanel.ChoiceOne("网络连接失败(id:2010A)，请检查网络再重新尝试","确定",ClosePanel);
 			modalWaitting.ClosePanel();
 			yield break;
 		}			
-		yield return www;
 		Global.Log("LoadLessonTest return - "+www.text);
 		if (www.text==null || www.text.Trim()==string.Empty) {
 			modalPanel.ChoiceOne("网络连接失败(id:2010B)，请检查网络再重新尝试","确定",ClosePanel);

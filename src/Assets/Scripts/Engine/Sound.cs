@@ -177,7 +177,14 @@ public class Sound
                     logstr += " sen2 : " + url;
                     yield return www;
 
-                    wi.SenAudioClipList.Add(www.GetAudioClip());
+                    try
+                    {
+                        wi.SenAudioClipList.Add(www.GetAudioClip());
+                    }
+                    catch (System.Exception ex)
+                    {
+                        Global.Error(ex);
+                    }
                 }
 
             WordAudioList.Add(wi);
@@ -288,15 +295,15 @@ public class Sound
             }
             else if (Global.User.VoiceEngine == "emily")
             {
-                return "http://fanyi.baidu.com/gettts?lan=uk&text=" + sen + "&spd=5&source=web";
+                return "http://fanyi.baidu.com/gettts?lan=uk&text=" + WWW.EscapeURL(sen) + "&spd=5&source=web";
             }
             else if (Global.User.VoiceEngine == "nancy")
             {
-                return "http://fanyi.baidu.com/gettts?lan=en&text=" + sen + "&spd=5&source=web";
+                return "http://fanyi.baidu.com/gettts?lan=en&text=" + WWW.EscapeURL(sen) + "&spd=5&source=web";
             }
             else if (Global.User.VoiceEngine == "alice")
             {
-                return "http://dict.youdao.com/dictvoice?audio=" + sen;
+                return "http://dict.youdao.com/dictvoice?audio=" + WWW.EscapeURL(sen);
             }
 
 

@@ -181,6 +181,7 @@ public class WordSort
 			{
 				return w;
 			}
+			WordQueue.RemoveAt (0);
 		}
 
 		return 0;
@@ -289,6 +290,7 @@ public class WordSort
 		}
 
 		WordQueue.RemoveAt (0);
+		CurrentLesson.WordQueue = GetWordQueue ();
 
 		return 0;
 	}

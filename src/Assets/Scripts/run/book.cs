@@ -94,6 +94,12 @@ public class book : MonoBehaviour {
 			AddItem (i, "item" + i.ToString () , tmpBookList [i].BookName);
 		}
 
+		if (tmpBookList.Count == 0)
+		{
+			tmpLexiconId = Global.User.CurrentLexiconId;
+			tmpBookId = Global.User.CurrentBookId;
+			return;
+		}
 		AppData.BookInfo b = tmpBookList [0];
 		tmpBookId = b.BookId;
 		Global.Log ("lexicon: " + tmpLexiconId + "  bookId:" + tmpBookId);
@@ -345,30 +351,31 @@ public class book : MonoBehaviour {
 
 	IEnumerator LoadAndQuit()
 	{
-		Global.User.CurrentLexiconId = tmpLexiconId;
-		Global.User.CurrentBookId = tmpBookId;
-		AppData.LessonInBox.Clear ();
-
 		string url = Global.Server + "userstudy.php";
 		SimpleJSON.JSONStr jstr = new SimpleJSON.JSONStr ();
 		jstr.Add ("act", "load");
 		jstr.Add ("id", Global.User.UserId.ToString());
 		jstr.Add ("pwd", Global.User.PassWord);
-		jstr.Add ("book", Global.User.CurrentBookId.ToString());
+		jstr.Add ("book", tmpBookId.ToString());
 		Global.Log ("LoadAndQuit:" + url);
 		WWW www = AppData.POST (url, jstr);
 
 		yield return www;
 		if(!string.IsNullOrEmpty(www.error))
 		{
+			modalPanel.ChoiceOne ("网络连接失败，请检查网络再重新尝试", "确定", ModalFailCloseFunction);
 			yield break;
 		}
 
 		Global.Log ("LoadAndQuit Return:" + www.text);
+		Global.User.CurrentLexiconId = tmpLexiconId;
+		Global.User.CurrentBookId = tmpBookId;
+		AppData.LessonInBox.Clear ();
 		Global.User.CurrentLesson = null;
 		int ret = Global.LoadBookRecord (www.text);
 		if (ret == -1)
 		{
+			modalPanel.ChoiceOne ("加载学习记录失败，请重新尝试", "确定", ModalFailCloseFunction);
 			yield break;
 		}
 

@@ -234,13 +234,13 @@ public class login : MonoBehaviour
         jsonStr.Add("revision", Global.RevisionVer.ToString());
         Global.Log("CheckVersion:" + url + "?" + jsonStr.ToUrlPar());
         var form = AppData.POST(url, jsonStr);
+        yield return form;
         if (!string.IsNullOrEmpty(form.error))
         {
             Global.Log(form.error);
             modalPanel.ChoiceOne("网络连接失败(id:1010A)，请检查网络再重新尝试", "确定",()=> ModalQuitFunction());
             yield break;
         }
-        yield return form;
         Global.Log("version check return - " + form.text);
         if (form.text.Trim() == string.Empty || form.text == null)
         {
@@ -307,13 +307,15 @@ public class login : MonoBehaviour
         }
         Global.Log("url welcome - " + welcome);
         form = new WWW(welcome);
+        yield return form;
         if (!string.IsNullOrEmpty(form.error))
         {
             Global.Log("load png error!");
-            yield break;
         }
-        yield return form;
-        Global.Welcome = form.texture;
+        else
+        {
+            Global.Welcome = form.texture;
+        }
         LoadWordList();
         LoadWord();
         ShowButton();
@@ -546,16 +548,6 @@ public class login : MonoBehaviour
         StartCoroutine(RegVcode());
     }
 
-    int NewVcode()
-    {
-        byte[] bytes = new byte[4];
-        using (var rng = new System.Security.Cryptography.RNGCryptoServiceProvider())
-        {
-            rng.GetBytes(bytes);
-        }
-        return 100000 + (int)(BitConverter.ToUInt32(bytes, 0) % 900000);
-    }
-
     IEnumerator RegVcode()
     {
         string url = Global.Server + "userreg.php";
@@ -565,13 +557,13 @@ public class login : MonoBehaviour
         jsonStr.Add("username", username);
         Global.Log("RegVcode check:" + url + "?" + jsonStr.ToUrlPar());
         var form = AppData.POST(url, jsonStr);
+        yield return form;
         if (!string.IsNullOrEmpty(form.error))
         {
             Global.Log(form.error);
             modalPanel.ChoiceOne("网络连接失败(id:1040A)，请检查网络再重新尝试", "确定", () => ModalClose());
             yield break;
         }
-        yield return form;
         Global.Log("RegVcode check return - " + form.text);
         if (form.text.Trim() == string.Empty || form.text == null)
         {
@@ -594,23 +586,21 @@ public class login : MonoBehaviour
         else if (is_register == 0)
         {
         }
-        int vcode = NewVcode();
         string phone = iRegPhone.text.Trim();
         url = Global.Server + "userreg.php";
         jsonStr = new JSONStr();
         jsonStr.Add("act", "send");
         jsonStr.Add("username", username);
-        jsonStr.Add("vcode", vcode.ToString());
         jsonStr.Add("phone", phone);
         Global.Log("RegVcode send:" + url + "?" + jsonStr.ToUrlPar());
         form = AppData.POST(url, jsonStr);
+        yield return form;
         if (!string.IsNullOrEmpty(form.error))
         {
             Global.Log(form.error);
             modalPanel.ChoiceOne("网络连接失败(id:1050A)，请检查网络再重新尝试", "确定", () => ModalClose());
             yield break;
         }
-        yield return form;
         Global.Log("RegVcode send return - " + form.text);
         if (form.text.Trim() == string.Empty || form.text == null)
         {
@@ -730,13 +720,13 @@ public class login : MonoBehaviour
         jsonStr.Add("from", "soft");
         Global.Log("UserRegister reg:" + url);
         var form = AppData.POST(url, jsonStr);
+        yield return form;
         if (!string.IsNullOrEmpty(form.error))
         {
             Global.Log(form.error);
             modalPanel.ChoiceOne("网络连接失败(id:1060A)，请检查网络再重新尝试", "确定", () => ModalClose());
             yield break;
         }
-        yield return form;
         Global.Log("UserRegister reg return - " + form.text);
         if (form.text.Trim() == string.Empty || form.text == null)
         {
@@ -810,7 +800,7 @@ public class login : MonoBehaviour
             modalPanel.ChoiceOne("两次密码输入请保持一致！", "确定", () => ModalClose());
             return;
         }
-        if (!System.Text.RegularExpressions.Regex.IsMatch(iForgetPwd.text.Trim(), @"[a-zA-Z0-9]+"))
+        if (!System.Text.RegularExpressions.Regex.IsMatch(iForgetPwd.text.Trim(), @"^[a-zA-Z0-9]+$"))
         {
             modalPanel.ChoiceOne("密码只能为字母或者数字！", "确定", () => ModalClose());
             return;
@@ -831,13 +821,13 @@ public class login : MonoBehaviour
         jsonStr.Add("vcode", vcode);
         Global.Log("RestPwd reset:" + url);
         var form = AppData.POST(url, jsonStr);
+        yield return form;
         if (!string.IsNullOrEmpty(form.error))
         {
             Global.Log(form.error);
             modalPanel.ChoiceOne("网络连接失败(id:1070A)，请检查网络再重新尝试", "确定", () => ModalClose());
             yield break;
         }
-        yield return form;
         Global.Log("RestPwd reset return - " + form.text);
         if (form.text.Trim() == string.Empty || form.text == null)
         {
@@ -892,20 +882,18 @@ public class login : MonoBehaviour
     {
         string url = Global.Server + "userinfo.php";
         string username = WWW.EscapeURL(iForgetName.text.Trim());
-        int vcode = NewVcode();
         JSONStr jsonStr = new JSONStr();
         jsonStr.Add("act", "vcode");
         jsonStr.Add("username", username);
-        jsonStr.Add("vcode", vcode.ToString());
         Global.Log("SendVcode vcode:" + url + "?" + jsonStr.ToUrlPar());
         var form = AppData.POST(url, jsonStr);
+        yield return form;
         if (!string.IsNullOrEmpty(form.error))
         {
             Global.Log(form.error);
             modalPanel.ChoiceOne("网络连接失败(id:1080A)，请检查网络再重新尝试", "确定", () => ModalClose());
             yield break;
         }
-        yield return form;
         Global.Log("SendVcode vcode return - " + form.text);
         if (form.text.Trim() == string.Empty || form.text == null)
         {
@@ -983,13 +971,13 @@ public class login : MonoBehaviour
         jsonStr.Add("vcode", vcode);
         Global.Log("UserActive:" + url + "?" + jsonStr.ToUrlPar());
         var form = AppData.POST(url, jsonStr);
+        yield return form;
         if (!string.IsNullOrEmpty(form.error))
         {
             Global.Log(form.error);
             modalPanel.ChoiceOne("网络连接失败(id:1090A)，请检查网络再重新尝试", "确定", () => ModalClose());
             yield break;
         }
-        yield return form;
         Global.Log("UserActive return - " + form.text);
         if (form.text.Trim() == string.Empty || form.text == null)
         {
@@ -1031,22 +1019,20 @@ public class login : MonoBehaviour
 
     IEnumerator ActiveSendVcode()
     {
-        int vcode = NewVcode();
         JSONStr jsonStr = new JSONStr();
         string url = Global.Server + "userreg.php";
         jsonStr = new JSONStr();
         jsonStr.Add("act", "getvcode");
-        jsonStr.Add("vcode", vcode.ToString());
         jsonStr.Add("phone", Global.User.Phone);
         Global.Log("RegVcode send:" + url + "?" + jsonStr.ToUrlPar());
         var form = AppData.POST(url, jsonStr);
+        yield return form;
         if (!string.IsNullOrEmpty(form.error))
         {
             Global.Log(form.error);
             modalPanel.ChoiceOne("网络连接失败(id:1100A)，请检查网络再重新尝试", "确定", () => ModalClose());
             yield break;
         }
-        yield return form;
         Global.Log("RegVcode send return - " + form.text);
         if (form.text.Trim() == string.Empty || form.text == null)
         {
@@ -1120,6 +1106,7 @@ public class login : MonoBehaviour
         jsonStr.Add("client_type", Global.ClinetType.ToString());
         Global.Log("User Login:" + url);
         var form = AppData.POST(url, jsonStr);
+        yield return form;
         if (!string.IsNullOrEmpty(form.error))
         {
             Global.Log(form.error);
@@ -1128,7 +1115,6 @@ public class login : MonoBehaviour
         }
         else
         {
-            yield return form;
             Global.Log("User Login return - " + form.text);
             if (form.text.Trim() == string.Empty || form.text == null)
             {
@@ -1518,6 +1504,7 @@ public class login : MonoBehaviour
         jsonStr.Add("name", WWW.EscapeURL(Global.User.UserName));
         Global.Log("ConnectCheck:" + url + "?" + jsonStr.ToUrlPar());
         var form = AppData.POST(url, jsonStr);
+        yield return form;
         if (!string.IsNullOrEmpty(form.error))
         {
             Global.Log(form.error);
@@ -1526,7 +1513,6 @@ public class login : MonoBehaviour
         }
         else
         {
-            yield return form;
             Global.Log("ConnectCheck return - " + form.text);
             if (form.text.Trim() == string.Empty || form.text == null)
             {

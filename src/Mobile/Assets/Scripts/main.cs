@@ -716,13 +716,13 @@ public class main : MonoBehaviour
 			Global.Log ("LoadWordMem:" + url);
 			
 			www = AppData.POST(url, request);
+			yield return www;
 			if(!string.IsNullOrEmpty(www.error))
 			{
 				Global.Log (www.error);
 				modalWaitting.ClosePanel();
 				yield break;
 			}
-			yield return www;
 			
 			Global.Log ("LoadWordMem return - " + www.text);
 			
@@ -1398,11 +1398,11 @@ public class main : MonoBehaviour
 	private IEnumerator WaitAndQuit()
 	{
 		WWW www = Global.SaveUserDayStatistic(1);
+		yield return www;
 		if(!string.IsNullOrEmpty(www.error))
 		{
 			Global.Log (www.error);
 		}
-		yield return www;
 		if (www.text.Trim() == string.Empty || www.text == null)
 		{
 			
@@ -1418,11 +1418,11 @@ public class main : MonoBehaviour
 		}
 		
 		www = Global.SaveUserTotalStatistic();
+		yield return www;
 		if(!string.IsNullOrEmpty(www.error))
 		{
 			Global.Log (www.error);
 		}
-		yield return www;
 		if (www.text.Trim() == string.Empty || www.text == null)
 		{
 			
@@ -1451,11 +1451,11 @@ public class main : MonoBehaviour
 		Global.Log("WaitAndQuit Logout:" + url);
 
 		www = AppData.POST(url, request);
+		yield return www;
 		if (!string.IsNullOrEmpty(www.error))
 		{
 			Global.Log(www.error);
 		}
-		yield return www;
 		if (www.text.Trim() == string.Empty || www.text == null)
 		{
 			Global.Log ("Logout error return null ");

@@ -371,6 +371,7 @@ public class setting : MonoBehaviour
         string url = Global.Server + "userconfig.php";
         Global.Log("SaveConfig:" + url);
         WWW www = AppData.POST(url, js);
+        yield return www;
         if (!string.IsNullOrEmpty(www.error)) 
         {
             Global.Log(www.error);
@@ -381,10 +382,12 @@ public class setting : MonoBehaviour
             yield break;
         }
 
-        yield return www;
         if (www.text.Trim() == string.Empty || www.text == null)
         {
-            
+            tWaitting.text = "保存失败，请重试";
+            yield return new WaitForSeconds(2);
+            pWaitting.SetActive(false);
+            yield break;
         }
         else
         {
@@ -393,7 +396,10 @@ public class setting : MonoBehaviour
             if (t_error != 0)
             {
                 Global.Log("SaveConfig error - " + www.text.Trim());
-                
+                tWaitting.text = "保存失败，请重试";
+                yield return new WaitForSeconds(2);
+                pWaitting.SetActive(false);
+                yield break;
             }
         }
 
