@@ -2,18 +2,24 @@ using System.Diagnostics;
 using System.Net.Http;
 using System.Reflection;
 using System.Text;
+using Microsoft.AspNetCore.Builder;
 
 // Runs the program as the README starts it, with its own config.txt and settings folder, against
 // the server stand-in started once in this test process.
 public sealed class Client : IDisposable
 {
-    static readonly Lazy<string> server = new Lazy<string>(() =>
+    static readonly Lazy<string> server = new Lazy<string>(() => Address(Own()));
+    public static string Server { get { return server.Value; } }
+
+    // A service of its own, that a test can stop while the program runs; it keeps the same accounts.
+    public static WebApplication Own()
     {
         var app = MemoryerServer.Build(new[] { "--urls", "http://127.0.0.1:0" });
         app.StartAsync().Wait();
-        return app.Urls.First() + "/api/word/";
-    });
-    public static string Server { get { return server.Value; } }
+        return app;
+    }
+
+    public static string Address(WebApplication app) { return app.Urls.First() + "/api/word/"; }
 
     static readonly string Program = typeof(Client).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "Memoryer").Value;
     readonly Process process;
@@ -53,6 +59,17 @@ public sealed class Client : IDisposable
         throw new TimeoutException("no SMS to " + phone);
     }
 
+    // Waits until the program has printed `text`.
+    public Client Until(string text)
+    {
+        for (int i = 0; i < 600; i++)
+        {
+            lock (output) if (output.ToString().Contains(text)) return this;
+            Thread.Sleep(100);
+        }
+        throw new TimeoutException("no " + text);
+    }
+
     // Runs the rest of the commands and returns everything the program printed.
     public string End(string commands = "")
     {
@@ -75,11 +92,11 @@ public sealed class Client : IDisposable
 
     // An account made through the service (and given study records or settings by `before`, with its
     // id and salted password), then logged in through the program: it is at the main scene's sign-in panel.
-    public static Client LoggedIn(string name, string phone, Action<string, string> before = null)
+    public static Client LoggedIn(string name, string phone, Action<string, string> before = null, string webServer = null)
     {
         Account(name, Password, phone);
         if (before != null) { var a = Auth(name, Password); before(a[0], a[1]); }
-        return new Client().Send(Login(name, Password));
+        return new Client(webServer: webServer).Send(Login(name, Password));
     }
 
     // The commands that log an account in from the login screen.

@@ -35,6 +35,29 @@ public class ScreenTests
         Assert.Contains("Name \"水果\"", Client.LastShow(output));
     }
 
+    [Fact]
+    public void LexiconWithNoBookInTheDataKeepsTheBookInUse()
+    {
+        // a bought CET6 book that this program's data does not hold
+        var output = Client.LoggedIn("screen09", "13740000009", (id, pwd) => Assert.True(MemoryerServer.GrantBook("screen09", 60002))).End(
+            "click bBook\nclick bCet6\nshow\nclick bOk\nwait 1\nclick bCloseTip\nclick bWhite\nshow");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("bCet6 [button] sprite=book/bookcet6_select", output);
+        Assert.Contains("Name \"水果\"", Client.LastShow(output));
+    }
+
+    [Fact]
+    public void BookLoadThatFailsSaysSoAndEndsTheWait()
+    {
+        var own = Client.Own();
+        using var client = Client.LoggedIn("screen10", "13740000010", webServer: Client.Address(own));
+        client.Send("click bBook\nshow").Until("== show book");
+        own.StopAsync().Wait();
+        var shows = Client.Shows(client.End("click bOk\nwait 1\nshow\nclick yesButton\nshow"));
+        Assert.Contains("Message \"网络连接失败，请检查网络再重新尝试\"", shows[1]);
+        Assert.DoesNotContain("modalPanelObject", shows[2]);
+    }
+
     // ---- assistant ----
     [Fact]
     public void AssistantOkKeepsTheChoiceAndCancelDoesNot()

@@ -79,8 +79,8 @@ public class StudyTests
     [Fact]
     public void YellowBoxSpellsWithTheBoardAndKeysThenGoesToGreen()
     {
-        // cat: three wrong on the board, then twice right by keys ("ca" fills "__t", else "at" fills "c__")
-        var shows = Client.Shows(Start("study03", "13720000003", "bYellow", "3 " + Cat + " " + Others).End("wait 1.5\nshow\n" +
+        // cat: the up arrow (sound) types nothing; three wrong on the board, then twice right by keys ("ca" fills "__t", else "at" fills "c__")
+        var shows = Client.Shows(Start("study03", "13720000003", "bYellow", "3 " + Cat + " " + Others).End("wait 1.5\nkey UpArrow\nshow\n" +
             Repeat("click bQ\nclick bQ\n", 3) + "show\nkey Space\nwait 1.5\nkeys ca\nkeys at\nshow\nkey Space\nwait 1.5\nkeys ca\nkeys at\n" +
             "key Space\nwait 1\nshow\nclick bEndBack\nwait 2\nclick bGreen\nshow"));
         Assert.Matches("tWord \"(c__|__t)\"", shows[0]);
@@ -190,9 +190,12 @@ public class StudyTests
             Post("study07x", "wordmem.php", "post", "word", word, "context", "shared tip " + word, "is_shared", "1");
             Post("study07y", "wordmem.php", "post", "word", word, "context", "other tip " + word, "is_shared", "1");
         }
-        var shows = Client.Shows(Start("study07", "13720000007", "bWhite").End("wait 3\nkey LeftArrow\nclick bMem\n" +
+        var output = Start("study07", "13720000007", "bWhite").End("wait 3\nkey LeftArrow\nclick bMem\n" +
             "click bMemH\nshow\nclick bMemC\nshow\nclick bMemM\nshow\nclick bMemA\nshow\nclick bMemN\nshow\nclick MemItem(Clone)#2\nclick bNUse\nshow\n" +
-            "click bMemU\ntype iMemU my own tip\nclick toMemU\nclick bUPost\nwait 1\nclick bUUse\nshow\nkey LeftArrow\nwait 1"));
+            "click bMemU\ntype iMemU not posted\nclick bUUse\n" +
+            "click bMemU\ntype iMemU my own tip\nclick toMemU\nclick bUPost\nwait 1\nclick bUUse\nshow\nkey LeftArrow\nwait 1");
+        var shows = Client.Shows(output);
+        Assert.DoesNotContain("Exception", output);
         Assert.Contains("tMem \"隐藏助记法\"\n    aMem animator=study_pmem_up", shows[0]);
         string[][] kinds = { new[] { "H", "谐音法:" }, new[] { "C", "联想法:" }, new[] { "M", "词素法:" }, new[] { "A", "类比法:" } };
         for (int i = 0; i < 4; i++)
@@ -213,6 +216,19 @@ public class StudyTests
         Assert.Equal(5, own["mnemonic_type"].AsInt);
         Assert.Equal(2, own["used"].AsInt);
         Assert.Equal(0, own["is_shared"].AsInt);
+    }
+
+    [Fact]
+    public void MnemonicKindThatTheWordLacksShowsNone()
+    {
+        // book 10001's words have no system mnemonics
+        var output = Client.LoggedIn("study09", "13720000009", (id, pwd) =>
+        {
+            Assert.True(MemoryerServer.GrantBook("study09", 10001));
+            Client.Post("userconfig.php", "act", "save", "id", id, "pwd", pwd, "book_id", "10001");
+        }).End("click bCloseTip\nclick bWhite\nclick bStart\nwait 3\nkey LeftArrow\nclick bMem\nclick bMemH\nshow\nkey LeftArrow\nwait 1");
+        Assert.DoesNotContain("Exception", output);
+        Assert.Contains("tMemTitle \"暂无:\"\n    tMemTip \"暂无\"", Client.LastShow(output));
     }
 
     // ---- 6. time and the assistant ----
