@@ -47,12 +47,12 @@ public class ScreenTests
     }
 
     [Fact]
-    public void BookLoadThatFailsSaysSoAndEndsTheWait()
+    public async Task BookLoadThatFailsSaysSoAndEndsTheWait()
     {
         var own = Client.Own();
         using var client = Client.LoggedIn("screen10", "13740000010", webServer: Client.Address(own));
         client.Send("click bBook\nshow").Until("== show book");
-        own.StopAsync().Wait();
+        await own.StopAsync();
         var shows = Client.Shows(client.End("click bOk\nwait 1\nshow\nclick yesButton\nshow"));
         Assert.Contains("Message \"网络连接失败，请检查网络再重新尝试\"", shows[1]);
         Assert.DoesNotContain("modalPanelObject", shows[2]);
