@@ -22,7 +22,7 @@ public class Global
     public static string Server = "http://203.0.113.10/api/word/";
     public static string VoiceServer = "http://voice.wordstudy.example/";
     public static string Platform = Global.PLATFORM_ANDROID;
-    public static int ClinetType = 0;
+    public static int ClientType = 0;
 
     public const int TIME_SCALE = 20;//时间倍增
     #endregion

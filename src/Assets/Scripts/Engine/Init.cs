@@ -29,7 +29,7 @@ public class Init : MonoBehaviour
         Global.MinorVer = 9;
         Global.RevisionVer = 10;
         bool isWindowsPC = false;
-        Global.ClinetType = 1;
+        Global.ClientType = Global.CLIENT_TYPE_WIN;
         Global.Platform = "win";
         if (!UnityEngine.Application.isEditor)
         {
@@ -42,7 +42,7 @@ public class Init : MonoBehaviour
             Resolution[] resolutions = Screen.resolutions;
             Screen.SetResolution(resolutions[resolutions.Length - 1].width, resolutions[resolutions.Length - 1].height, false);
             SetWindowLong(GetForegroundWindow(), GWL_STYLE, WS_BORDER);
-            bool a = SetWindowPos(GetForegroundWindow(), 0, (int)screenPosition.x, (int)screenPosition.y, Screen.currentResolution.width, Screen.currentResolution.height, SWP_SHOWWINDOW);
+            SetWindowPos(GetForegroundWindow(), 0, (int)screenPosition.x, (int)screenPosition.y, Screen.currentResolution.width, Screen.currentResolution.height, SWP_SHOWWINDOW);
 
         }
         else

@@ -1103,7 +1103,7 @@ public class login : MonoBehaviour
         jsonStr.Add("major_ver", Global.MajorVer.ToString());
         jsonStr.Add("minor_ver", Global.MinorVer.ToString());
         jsonStr.Add("revision_ver", Global.RevisionVer.ToString());
-        jsonStr.Add("client_type", Global.ClinetType.ToString());
+        jsonStr.Add("client_type", Global.ClientType.ToString());
         Global.Log("User Login:" + url);
         var form = AppData.POST(url, jsonStr);
         yield return form;

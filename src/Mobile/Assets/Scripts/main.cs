@@ -1446,7 +1446,7 @@ public class main : MonoBehaviour
 
 		request.Add("book_id", Global.User.CurrentBookId.ToString());
 		request.Add("lexicon_id", Global.User.CurrentLexiconId.ToString());
-		request.Add("client_type", Global.ClinetType.ToString());
+		request.Add("client_type", Global.ClientType.ToString());
 
 		Global.Log("WaitAndQuit Logout:" + url);
 
