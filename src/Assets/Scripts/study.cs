@@ -344,18 +344,18 @@ public class study : MonoBehaviour
         Global.User.TodayValidSec += ValidCountSec;
         Global.User.TotalValidSec += ValidCountSec;
 
-        if(Global.User.CurrentLesson.BoxId == 2)
+        if(Global.User.CurrentLesson.BoxId == Global.WHITEBOX)
         {
             Global.User.TodayWhiteValidSec += ValidCountSec;
-        }else if (Global.User.CurrentLesson.BoxId == 3)
+        }else if (Global.User.CurrentLesson.BoxId == Global.YELLOWBOX)
         {
             Global.User.TodayYellowValidSec += ValidCountSec;
         }
-        else if (Global.User.CurrentLesson.BoxId == 4)
+        else if (Global.User.CurrentLesson.BoxId == Global.GREENBOX)
         {
             Global.User.TodayGreenValidSec += ValidCountSec;
         }
-        else if (Global.User.CurrentLesson.BoxId == 5)
+        else if (Global.User.CurrentLesson.BoxId == Global.BLUEBOX)
         {
             Global.User.TodayBlueValidSec += ValidCountSec;
         }
@@ -776,7 +776,7 @@ public class study : MonoBehaviour
             Global.User.CurrentLesson.CompleteWordList.Add(AppData.CurrentWord.WordId);
             Global.AddConverWord(AppData.CurrentWord.WordId);
 
-            if (Global.User.CurrentBoxId == 5)
+            if (Global.User.CurrentBoxId == Global.BLUEBOX)
             {
                 Global.User.TodayCompleteWord++; //掌握的单词加1
             }
@@ -839,7 +839,7 @@ public class study : MonoBehaviour
 
         HideAll();
 
-        if (Global.User.CurrentBoxId == 2&&Global.User.CurrentLesson.StudyLoop == 0)
+        if (Global.User.CurrentBoxId == Global.WHITEBOX&&Global.User.CurrentLesson.StudyLoop == 0)
         {
             // 学完生词本 上传数据
             modalWaitting.Show("正在保存数据，请稍候...");
@@ -1019,7 +1019,7 @@ public class study : MonoBehaviour
             if (isComplete == 1)
             {
                 Global.User.CurrentLesson = null;
-                Global.User.CurrentBoxId = 0; //防止返回home后进入Todaystudy
+                Global.User.CurrentBoxId = Global.INITBOX; //防止返回home后进入Todaystudy
             }
 
             SceneManager.LoadScene("main");
@@ -1027,7 +1027,7 @@ public class study : MonoBehaviour
         }
 
         // 继续当前课时
-        Global.User.CurrentBoxId = 3;
+        Global.User.CurrentBoxId = Global.YELLOWBOX;
 
         AppData.StudyWordList.Clear();
         if (Global.User.CurrentLesson == null)
@@ -1044,7 +1044,7 @@ public class study : MonoBehaviour
             }
         }
 
-        Global.User.CurrentLesson.BoxId = Global.User.CurrentBoxId = 3;
+        Global.User.CurrentLesson.BoxId = Global.User.CurrentBoxId = Global.YELLOWBOX;
         if (Global.User.CurrentLesson.WordQueue != string.Empty)
         {
             WordSort.InitWord(Global.User.CurrentLesson, false, Global.User.TrueMemoryEngine);
@@ -1115,126 +1115,126 @@ public class study : MonoBehaviour
 
         if (lessonInfo.StudyLoop == 0) //初学阶段
         {
-            if (lessonInfo.BookType == 0) // 固定学习单词书
+            if (lessonInfo.BookType == Global.BOOKTYPE_FOLLOW) // 固定学习单词书
             {
                 switch (lessonInfo.BoxId)
                 {
-                    case 0:
-                    case 1:
-                    case 2:
-                        lessonInfo.BoxId = 3; // 完成本课任何状态的学习 直接进入记忆C复习
+                    case Global.INITBOX:
+                    case Global.ALLBOX:
+                    case Global.WHITEBOX:
+                        lessonInfo.BoxId = Global.YELLOWBOX; // 完成本课任何状态的学习 直接进入记忆C复习
                         break;
-                    case 3:
-                        lessonInfo.BoxId = 4; // 进入记忆D复习
+                    case Global.YELLOWBOX:
+                        lessonInfo.BoxId = Global.GREENBOX; // 进入记忆D复习
                         break;
-                    case 4:
-                        lessonInfo.BoxId = 5; // 进入记忆E测试
+                    case Global.GREENBOX:
+                        lessonInfo.BoxId = Global.BLUEBOX; // 进入记忆E测试
                         break;
-                    case 5:
-                        lessonInfo.BoxId = 6; // 进入记忆F复习
+                    case Global.BLUEBOX:
+                        lessonInfo.BoxId = Global.PURPLEBOX; // 进入记忆F复习
                         break;
-                    case 6:
-                        lessonInfo.BoxId = 3; // 进入记忆C复习
+                    case Global.PURPLEBOX:
+                        lessonInfo.BoxId = Global.YELLOWBOX; // 进入记忆C复习
                         break;
                 }
             }
-            else if (lessonInfo.BookType == 1) // 自动学习词书
+            else if (lessonInfo.BookType == Global.BOOKTYPE_QUICK) // 自动学习词书
             {
                 switch (lessonInfo.BoxId)
                 {
-                    case 0:
-                    case 1:
-                    case 2:
-                        lessonInfo.BoxId = 4; // 进入记忆D复习
+                    case Global.INITBOX:
+                    case Global.ALLBOX:
+                    case Global.WHITEBOX:
+                        lessonInfo.BoxId = Global.GREENBOX; // 进入记忆D复习
                         break;
-                    case 3:
-                        lessonInfo.BoxId = 4; // 进入记忆D复习
+                    case Global.YELLOWBOX:
+                        lessonInfo.BoxId = Global.GREENBOX; // 进入记忆D复习
                         break;
-                    case 4:
+                    case Global.GREENBOX:
                         if (lessonInfo.DifficultVocabulary.Count == 0 && lessonInfo.FocusList.Count == 0)
                         {
-                            lessonInfo.BoxId = 6; // 没有难词、重点词汇的话 进入记忆F复习
+                            lessonInfo.BoxId = Global.PURPLEBOX; // 没有难词、重点词汇的话 进入记忆F复习
                         }
                         else
                         {
-                            lessonInfo.BoxId = 5; // 进入记忆E测试
+                            lessonInfo.BoxId = Global.BLUEBOX; // 进入记忆E测试
                         }
 
                         break;
-                    case 5:
-                        lessonInfo.BoxId = 6; // 进入记忆F复习
+                    case Global.BLUEBOX:
+                        lessonInfo.BoxId = Global.PURPLEBOX; // 进入记忆F复习
                         break;
-                    case 6:
-                        lessonInfo.BoxId = 3; // 进入记忆C复习
+                    case Global.PURPLEBOX:
+                        lessonInfo.BoxId = Global.YELLOWBOX; // 进入记忆C复习
                         break;
                 }
             }
         }
         else//循环阶段
         {
-            if (lessonInfo.BookType == 0) // 固定学习单词书
+            if (lessonInfo.BookType == Global.BOOKTYPE_FOLLOW) // 固定学习单词书
             {
                 switch (lessonInfo.BoxId)
                 {
-                    case 0:
-                    case 1:
-                    case 2:
+                    case Global.INITBOX:
+                    case Global.ALLBOX:
+                    case Global.WHITEBOX:
                         //类似初学阶段，只是如果没有难词、重点词汇的话 跳转至记忆D复习
                         if (lessonInfo.DifficultVocabulary.Count == 0 && lessonInfo.FocusList.Count == 0)
-                            lessonInfo.BoxId = 4;
+                            lessonInfo.BoxId = Global.GREENBOX;
                         else
-                            lessonInfo.BoxId = 3; // 否则跟初学阶段相同
+                            lessonInfo.BoxId = Global.YELLOWBOX; // 否则跟初学阶段相同
                         break;
-                    case 3:
-                        lessonInfo.BoxId = 4; // 进入记忆D复习
+                    case Global.YELLOWBOX:
+                        lessonInfo.BoxId = Global.GREENBOX; // 进入记忆D复习
                         break;
-                    case 4:
+                    case Global.GREENBOX:
                         if (lessonInfo.DifficultVocabulary.Count == 0 && lessonInfo.FocusList.Count == 0)
                         {
-                            lessonInfo.BoxId = 6; // 没有难词、重点词汇的话 进入记忆F复习
+                            lessonInfo.BoxId = Global.PURPLEBOX; // 没有难词、重点词汇的话 进入记忆F复习
                         }
                         else
                         {
-                            lessonInfo.BoxId = 5; // 进入记忆E测试
+                            lessonInfo.BoxId = Global.BLUEBOX; // 进入记忆E测试
                         }
 
                         break;
-                    case 5:
-                        lessonInfo.BoxId = 6; // 进入记忆F复习
+                    case Global.BLUEBOX:
+                        lessonInfo.BoxId = Global.PURPLEBOX; // 进入记忆F复习
                         break;
-                    case 6:
-                        lessonInfo.BoxId = 3; // 进入记忆C复习
+                    case Global.PURPLEBOX:
+                        lessonInfo.BoxId = Global.YELLOWBOX; // 进入记忆C复习
                         break;
                 }
             }
-            else if (lessonInfo.BookType == 1) // 自动学习词书
+            else if (lessonInfo.BookType == Global.BOOKTYPE_QUICK) // 自动学习词书
             {
                 switch (lessonInfo.BoxId)
                 {
-                    case 0:
-                    case 1:
-                    case 2:
-                        lessonInfo.BoxId = 4; // 进入记忆D复习
+                    case Global.INITBOX:
+                    case Global.ALLBOX:
+                    case Global.WHITEBOX:
+                        lessonInfo.BoxId = Global.GREENBOX; // 进入记忆D复习
                         break;
-                    case 3:
-                        lessonInfo.BoxId = 4; // 进入记忆D复习
+                    case Global.YELLOWBOX:
+                        lessonInfo.BoxId = Global.GREENBOX; // 进入记忆D复习
                         break;
-                    case 4:
+                    case Global.GREENBOX:
                         if (lessonInfo.DifficultVocabulary.Count == 0 && lessonInfo.FocusList.Count == 0)
                         {
-                            lessonInfo.BoxId = 6; // 没有难词、重点词汇的话 进入记忆F复习
+                            lessonInfo.BoxId = Global.PURPLEBOX; // 没有难词、重点词汇的话 进入记忆F复习
                         }
                         else
                         {
-                            lessonInfo.BoxId = 5; // 进入记忆E测试
+                            lessonInfo.BoxId = Global.BLUEBOX; // 进入记忆E测试
                         }
 
                         break;
-                    case 5:
-                        lessonInfo.BoxId = 6; // 进入记忆F复习
+                    case Global.BLUEBOX:
+                        lessonInfo.BoxId = Global.PURPLEBOX; // 进入记忆F复习
                         break;
-                    case 6:
-                        lessonInfo.BoxId = 3; // 进入记忆C复习
+                    case Global.PURPLEBOX:
+                        lessonInfo.BoxId = Global.YELLOWBOX; // 进入记忆C复习
                         break;
                 }
             }
@@ -1548,7 +1548,7 @@ public class study : MonoBehaviour
 
     void ShowWord()
     {
-        if (Global.User.CurrentBoxId == 2)
+        if (Global.User.CurrentBoxId == Global.WHITEBOX)
         {
             //不显示
         }
@@ -1612,7 +1612,7 @@ public class study : MonoBehaviour
     void SetIpaExplain()
     {
         float wordWidth = 0;
-        if (Global.User.CurrentBoxId == 2)
+        if (Global.User.CurrentBoxId == Global.WHITEBOX)
         {
             foreach (float wd in WList)
             {
@@ -1820,7 +1820,7 @@ public class study : MonoBehaviour
             if (AppData.CurrentWord.Word.Length == 1)
             {
                 tWord.text = "_";
-            }else if(Global.User.CurrentBoxId == 3)
+            }else if(Global.User.CurrentBoxId == Global.YELLOWBOX)
             {
 
                 int stepnum = 0;
@@ -2435,7 +2435,7 @@ public class study : MonoBehaviour
         string word = AppData.CurrentWord.Word;
 
         UseDivide = 0;
-        if (Global.User.CurrentBoxId == 2) //生词本分割词
+        if (Global.User.CurrentBoxId == Global.WHITEBOX) //生词本分割词
         {
             if (Global.User.EnableDivide == 0)
             {
@@ -3463,7 +3463,7 @@ public class study : MonoBehaviour
         Sound.LoadSen(Sen1Source, AppData.CurrentWord.WordId, 0);
         Sound.LoadSen(Sen2Source, AppData.CurrentWord.WordId, 1);
 
-        if (Global.User.CurrentBoxId == 2)
+        if (Global.User.CurrentBoxId == Global.WHITEBOX)
         {
             if (Global.User.EnableAnima == 0)
             {
@@ -3476,15 +3476,15 @@ public class study : MonoBehaviour
                 yield break;
             }
         }
-        else if (Global.User.CurrentBoxId == 3)
+        else if (Global.User.CurrentBoxId == Global.YELLOWBOX)
         {
             StateSpell();
             yield break;
-        }else if(Global.User.CurrentBoxId == 4)
+        }else if(Global.User.CurrentBoxId == Global.GREENBOX)
         {
             StateGuess();
             yield break;
-        }else if(Global.User.CurrentBoxId == 5)
+        }else if(Global.User.CurrentBoxId == Global.BLUEBOX)
         {
             StateFill();
             yield break;

@@ -617,25 +617,25 @@ public class Global
             {
                 switch (lessonInfo.BoxId)
                 {
-                    case 0:
-                    case 1:
-                    case 2:
+                    case Global.INITBOX:
+                    case Global.ALLBOX:
+                    case Global.WHITEBOX:
                         {
                             return 0;
                         }
-                    case 3:
+                    case Global.YELLOWBOX:
                         {
                             return 0;
                         }
-                    case 4:
+                    case Global.GREENBOX:
                         {
                             return 1 - (int)ts.TotalDays;
                         }
-                    case 5:
+                    case Global.BLUEBOX:
                         {
                             return 2 - (int)ts.TotalDays;
                         }
-                    case 6:
+                    case Global.PURPLEBOX:
                         {
                             return 6 - (int)ts.TotalDays;
                         }
@@ -645,25 +645,25 @@ public class Global
             {
                 switch (lessonInfo.BoxId)
                 {
-                    case 0:
-                    case 1:
-                    case 2:
+                    case Global.INITBOX:
+                    case Global.ALLBOX:
+                    case Global.WHITEBOX:
                         {
                             return 0;
                         }
-                    case 3:
+                    case Global.YELLOWBOX:
                         {
                             return 0;
                         }
-                    case 4:
+                    case Global.GREENBOX:
                         {
                             return 1 - (int)ts.TotalDays;
                         }
-                    case 5:
+                    case Global.BLUEBOX:
                         {
                             return 1 - (int)ts.TotalDays;
                         }
-                    case 6:
+                    case Global.PURPLEBOX:
                         {
                             return 6 - (int)ts.TotalDays;
                         }
@@ -677,25 +677,25 @@ public class Global
             {
                 switch (lessonInfo.BoxId)
                 {
-                    case 0:
-                    case 1:
-                    case 2:
+                    case Global.INITBOX:
+                    case Global.ALLBOX:
+                    case Global.WHITEBOX:
                         {
                             return 0;
                         }
-                    case 3:
+                    case Global.YELLOWBOX:
                         {
                             return 0;
                         }
-                    case 4:
+                    case Global.GREENBOX:
                         {
                             return 1- (int)ts.TotalDays;
                         }
-                    case 5:
+                    case Global.BLUEBOX:
                         {
                             return 2 - (int)ts.TotalDays;
                         }
-                    case 6:
+                    case Global.PURPLEBOX:
                         {
                             return 6 - (int)ts.TotalDays;
                         }
@@ -705,21 +705,21 @@ public class Global
             {
                 switch (lessonInfo.BoxId)
                 {
-                    case 0:
-                    case 1:
-                    case 2:
+                    case Global.INITBOX:
+                    case Global.ALLBOX:
+                    case Global.WHITEBOX:
                         {
                             return 0;
                         }
-                    case 3:
+                    case Global.YELLOWBOX:
                         {
                             return 0;
                         }
-                    case 4:
+                    case Global.GREENBOX:
                         {
                             return 1 - (int)ts.TotalDays;
                         }
-                    case 5:
+                    case Global.BLUEBOX:
                         {
                             return 1 - (int)ts.TotalDays;
                         }

@@ -42,28 +42,28 @@ public class WordSort
 			if (CurrentLesson.StudyLoop > 0) 
 			{
 				//自动化学习课程
-				if (currentLesson.BoxId == 0 || currentLesson.BoxId == 1 || currentLesson.BoxId == 2 || currentLesson.BoxId == 3)  
+				if (currentLesson.BoxId == Global.INITBOX || currentLesson.BoxId == Global.ALLBOX || currentLesson.BoxId == Global.WHITEBOX || currentLesson.BoxId == Global.YELLOWBOX)  
 				{
 					TheSortType = 0;
 				} 
-				else if (currentLesson.BoxId == 4 ||  CurrentLesson.BoxId == 5)
+				else if (currentLesson.BoxId == Global.GREENBOX ||  CurrentLesson.BoxId == Global.BLUEBOX)
 				{
 					TheSortType = 1;
 				} 
 			} 
-			else if (CurrentLesson.BookType == 0) 
+			else if (CurrentLesson.BookType == Global.BOOKTYPE_FOLLOW) 
 			{
 				//原生课程
 				TheSortType = 0;
 			} 
-			else if (CurrentLesson.BookType == 1) 
+			else if (CurrentLesson.BookType == Global.BOOKTYPE_QUICK) 
 			{
 				//复习课程
-				if (CurrentLesson.BoxId == 2 || CurrentLesson.BoxId == 3)
+				if (CurrentLesson.BoxId == Global.WHITEBOX || CurrentLesson.BoxId == Global.YELLOWBOX)
 				{
 					TheSortType = 0;
 				} 
-				else if (CurrentLesson.BoxId == 4 || CurrentLesson.BoxId == 5) 
+				else if (CurrentLesson.BoxId == Global.GREENBOX || CurrentLesson.BoxId == Global.BLUEBOX) 
 				{
 					TheSortType = 1;
 				}

@@ -181,19 +181,19 @@ public class main : MonoBehaviour
 				continue;
 			}
 
-			if (lessonInfo.BoxId == 3)
+			if (lessonInfo.BoxId == Global.YELLOWBOX)
 			{
 				YellowLesson ++;
 			}
-			else if (lessonInfo.BoxId == 4)
+			else if (lessonInfo.BoxId == Global.GREENBOX)
 			{
 				GreenLesson ++;
 			}
-			else if (lessonInfo.BoxId == 5)
+			else if (lessonInfo.BoxId == Global.BLUEBOX)
 			{
 				BlueLesson ++;
 			}
-			else if (lessonInfo.BoxId == 6)
+			else if (lessonInfo.BoxId == Global.PURPLEBOX)
 			{
 				PurpleLesson ++;
 			}
@@ -267,19 +267,19 @@ public class main : MonoBehaviour
 
 		switch (boxId)
 		{
-			case 2:
+			case Global.WHITEBOX:
 				bWhite.interactable = false;
 				break;
-			case 3:
+			case Global.YELLOWBOX:
 				bYellow.interactable = false;
 				break;
-			case 4:
+			case Global.GREENBOX:
 				bGreen.interactable = false;
 				break;
-			case 5:
+			case Global.BLUEBOX:
 				bBlue.interactable = false;
 				break;
-			case 6:
+			case Global.PURPLEBOX:
 				bPurple.interactable = false;
 				break;
 			default:
@@ -337,13 +337,13 @@ public class main : MonoBehaviour
 				}
 			}
 
-			if (tmpCurrentBoxId == 2)
+			if (tmpCurrentBoxId == Global.WHITEBOX)
 			{
 				addToLesson = 1;
-				if (lessonInfo.BoxId != 2 && lessonInfo.BoxId !=0)
+				if (lessonInfo.BoxId != Global.WHITEBOX && lessonInfo.BoxId !=Global.INITBOX)
 				{
 					var studyDays = Global.GetStudyDays(lessonInfo);
-					if (studyDays <= 0 && Global.User.EnableAutoPlan == 1 && lessonInfo.BoxId != 6)
+					if (studyDays <= 0 && Global.User.EnableAutoPlan == 1 && lessonInfo.BoxId != Global.PURPLEBOX)
 					{
 						forceLearn = true;
 						tmpList.Add(lessonInfo);
@@ -355,7 +355,7 @@ public class main : MonoBehaviour
 			{
 				addToLesson = 1;
 				var studyDays = Global.GetStudyDays(lessonInfo);
-				if (studyDays <= 0 && Global.User.EnableAutoPlan == 1 && lessonInfo.BoxId != 6)
+				if (studyDays <= 0 && Global.User.EnableAutoPlan == 1 && lessonInfo.BoxId != Global.PURPLEBOX)
 				{
 					forceLearn = true;
 					tmpList.Add(lessonInfo);
@@ -450,19 +450,19 @@ public class main : MonoBehaviour
 		lessonitem.GetComponent<RectTransform>().SetParent(vLesson.transform.GetComponent<RectTransform>(), false);
 		
 		var images = lessonitem.GetComponentsInChildren<Image>();
-		if (boxId == 3) 
+		if (boxId == Global.YELLOWBOX) 
 		{
 			images[3].color = Color.yellow;
 		}
-		else if(boxId == 4)
+		else if(boxId == Global.GREENBOX)
 		{
 			images[3].color = Color.green;
 		}
-		else if(boxId == 5)
+		else if(boxId == Global.BLUEBOX)
 		{
 			images[3].color = Color.blue;
 		}
-		else if(boxId == 6)
+		else if(boxId == Global.PURPLEBOX)
 		{
 			images[3].color = new Color (0.6f, 0.27f, 0.6f, 1.0f);
 		}
@@ -616,7 +616,7 @@ public class main : MonoBehaviour
 			return;
 		}
 
-		if (lessonInfo.BoxId == 6)
+		if (lessonInfo.BoxId == Global.PURPLEBOX)
 		{
 			pContinue.SetActive(true);
 			return;
@@ -631,11 +631,11 @@ public class main : MonoBehaviour
 		Global.User.CurrentLesson = AppData.GetLessonById(tmpCurrentLessonId);
         Global.User.CurrentBoxId = Global.User.CurrentLesson.BoxId;
 
-        if (Global.User.CurrentBoxId == 6)
+        if (Global.User.CurrentBoxId == Global.PURPLEBOX)
         {
-            Global.User.CurrentLesson.BoxId = 2;
+            Global.User.CurrentLesson.BoxId = Global.WHITEBOX;
             Global.User.CurrentLesson.StudyLoop ++;
-            Global.User.CurrentBoxId = 2;
+            Global.User.CurrentBoxId = Global.WHITEBOX;
         }
 
 		Global.Log ("OnStartClick bookId" + Global.User.CurrentBookId + "LessonId - " + Global.User.CurrentLesson.LessonId + " boxid - " + Global.User.CurrentBoxId);
@@ -650,15 +650,15 @@ public class main : MonoBehaviour
         {
             return;
         }
-        else if (Global.User.CurrentLesson.BoxId == 0 ||
-			Global.User.CurrentLesson.BoxId == 1 ||
-			Global.User.CurrentLesson.BoxId == 6)
+        else if (Global.User.CurrentLesson.BoxId == Global.INITBOX ||
+			Global.User.CurrentLesson.BoxId == Global.ALLBOX ||
+			Global.User.CurrentLesson.BoxId == Global.PURPLEBOX)
         {
-            if (Global.User.CurrentLesson.BoxId == 6)
+            if (Global.User.CurrentLesson.BoxId == Global.PURPLEBOX)
             {
                 Global.User.CurrentLesson.StudyLoop ++;
             }
-            Global.User.CurrentLesson.BoxId =2;
+            Global.User.CurrentLesson.BoxId =Global.WHITEBOX;
         }
 
 		foreach (var tinyWordInfo in Global.User.CurrentLesson.WordList)
@@ -669,9 +669,9 @@ public class main : MonoBehaviour
 			}
 		}
 
-        if (Global.User.CurrentLesson.StudyLoop > 0 && Global.User.CurrentBoxId == 2)
+        if (Global.User.CurrentLesson.StudyLoop > 0 && Global.User.CurrentBoxId == Global.WHITEBOX)
         {
-            Global.User.CurrentLesson.BoxId = 2;
+            Global.User.CurrentLesson.BoxId = Global.WHITEBOX;
         }
 
 		if (Global.User.CurrentLesson.WordQueue != string.Empty)
@@ -800,7 +800,7 @@ public class main : MonoBehaviour
 			}
 		}
 
-		if (Global.User.CurrentBoxId == 2)
+		if (Global.User.CurrentBoxId == Global.WHITEBOX)
 		{
 			var wordList = Global.User.CurrentLesson.WordList; 
 			foreach (var tinyClass in wordList)
@@ -1118,7 +1118,7 @@ public class main : MonoBehaviour
 	/// </summary>
 	private void OnWhiteClick()
 	{
-		ShowBox(2);
+		ShowBox(Global.WHITEBOX);
 	}
 
 	/// <summary>
@@ -1126,7 +1126,7 @@ public class main : MonoBehaviour
 	/// </summary>
 	private void OnYellowClick()
 	{
-		ShowBox(3);
+		ShowBox(Global.YELLOWBOX);
 	}
 
 	/// <summary>
@@ -1134,7 +1134,7 @@ public class main : MonoBehaviour
 	/// </summary>
 	private void OnGreenClick()
 	{
-		ShowBox(4);
+		ShowBox(Global.GREENBOX);
 	}
 
 	/// <summary>
@@ -1142,7 +1142,7 @@ public class main : MonoBehaviour
 	/// </summary>
 	private void OnBlueClick()
 	{
-		ShowBox(5);
+		ShowBox(Global.BLUEBOX);
 	}
 
 	/// <summary>
@@ -1150,7 +1150,7 @@ public class main : MonoBehaviour
 	/// </summary>
 	private void OnPurpleClick()
 	{
-		ShowBox(6);
+		ShowBox(Global.PURPLEBOX);
 	}
 
 	/// <summary>
@@ -1215,19 +1215,19 @@ public class main : MonoBehaviour
 		else if(Global.User.CurrentLexiconId == 3)
 		{
 			var StudyLoop = tmpLesson.StudyLoop + 1;
-			if (tmpLesson.BoxId == 3)
+			if (tmpLesson.BoxId == Global.YELLOWBOX)
 			{
 				tLesson.text = "第" + StudyLoop.ToString () + "遍黄盒子，点击开始随机拼写\n当前为免费课本，为方便用户体验，学完一课当天即可复习，正式课本需按照课程安排进行学习";
 			}
-			else if (tmpLesson.BoxId == 4)
+			else if (tmpLesson.BoxId == Global.GREENBOX)
 			{
 				tLesson.text = "第" + StudyLoop.ToString () + "遍绿盒子，点击开始练习拼写\n当前为免费课本，为方便用户体验，学完一课当天即可复习，正式课本需按照课程安排进行学习";
 			}
-			else if (tmpLesson.BoxId == 5)
+			else if (tmpLesson.BoxId == Global.BLUEBOX)
 			{
 				tLesson.text = "第" + StudyLoop.ToString () +"遍蓝盒子，点击开始句子填空\n当前为免费课本，为方便用户体验，学完一课当天即可复习，正式课本需按照课程安排进行学习";
 			}
-			else if (tmpLesson.BoxId == 6)
+			else if (tmpLesson.BoxId == Global.PURPLEBOX)
 			{
 				StudyLoop++;
 				tLesson.text = "该课已进入紫盒子，点击开始学习第" + StudyLoop.ToString()+ "遍\n当前为免费课本，为方便用户体验，学完一课当天即可复习，正式课本需按照课程安排进行学习";
@@ -1239,20 +1239,20 @@ public class main : MonoBehaviour
 			bStart.gameObject.SetActive(true);
 			bHelp.gameObject.SetActive(false);
 		}
-        else if (tmpLesson.BoxId == 3 || tmpLesson.BoxId == 4 || tmpLesson.BoxId == 5 || tmpLesson.BoxId == 6)
+        else if (tmpLesson.BoxId == Global.YELLOWBOX || tmpLesson.BoxId == Global.GREENBOX || tmpLesson.BoxId == Global.BLUEBOX || tmpLesson.BoxId == Global.PURPLEBOX)
         {
 			if (studyDays <= 0)
             {
                 var StudyLoop = tmpLesson.StudyLoop + 1;
-                if (tmpLesson.BoxId == 3)
+                if (tmpLesson.BoxId == Global.YELLOWBOX)
                 {
                     tLesson.text = "第" + StudyLoop.ToString() + "遍黄盒子，点击开始随机拼写";
                     bStart.gameObject.SetActive(true);
 					bHelp.gameObject.SetActive(false);
                 }
-                else if (tmpLesson.BoxId == 4)
+                else if (tmpLesson.BoxId == Global.GREENBOX)
                 {
-					if (tmpLesson.StudyLoop == 0 && tmpLesson.BookType == 0)
+					if (tmpLesson.StudyLoop == 0 && tmpLesson.BookType == Global.BOOKTYPE_FOLLOW)
 					{
 						tLesson.text = "第" + StudyLoop.ToString() + "遍绿盒子，点击开始练习拼写";
 					}
@@ -1263,9 +1263,9 @@ public class main : MonoBehaviour
                     bStart.gameObject.SetActive(true);
 					bHelp.gameObject.SetActive(false);
                 }
-                else if (tmpLesson.BoxId == 5)
+                else if (tmpLesson.BoxId == Global.BLUEBOX)
                 {
-					if (tmpLesson.StudyLoop == 0 && tmpLesson.BookType == 0)
+					if (tmpLesson.StudyLoop == 0 && tmpLesson.BookType == Global.BOOKTYPE_FOLLOW)
 					{
 						tLesson.text = "第" + StudyLoop.ToString() + "遍蓝盒子，点击开始句子填空";
 					}
@@ -1276,7 +1276,7 @@ public class main : MonoBehaviour
                     bStart.gameObject.SetActive(true);
 					bHelp.gameObject.SetActive(false);
                 }
-                else if (tmpLesson.BoxId == 6)
+                else if (tmpLesson.BoxId == Global.PURPLEBOX)
                 {
 	              	StudyLoop++;
 
@@ -1288,25 +1288,25 @@ public class main : MonoBehaviour
 			else if (studyDays <= 10)
 			{
 				var StudyLoop = tmpLesson.StudyLoop + 1;
-				if (tmpLesson.BoxId == 3)
+				if (tmpLesson.BoxId == Global.YELLOWBOX)
 				{			
 					tLesson.text = "该课在第" + StudyLoop.ToString() + "遍黄盒子，还有" + studyDays.ToString() + "天才可以学习";
 					bStart.gameObject.SetActive(false);
 					bHelp.gameObject.SetActive(true); 
 				}
-				else if (tmpLesson.BoxId == 4)
+				else if (tmpLesson.BoxId == Global.GREENBOX)
 				{	
 					tLesson.text = "该课在第" + StudyLoop.ToString() + "遍绿盒子，还有" + studyDays.ToString() + "天才可以学习";					
 					bStart.gameObject.SetActive(false);
 					bHelp.gameObject.SetActive(true);
 				}
-				else if (tmpLesson.BoxId == 5)
+				else if (tmpLesson.BoxId == Global.BLUEBOX)
 				{
 					tLesson.text = "该课在第" + StudyLoop.ToString() + "遍蓝盒子，还有" + studyDays.ToString() + "天才可以学习";
 					bStart.gameObject.SetActive(false);
 					bHelp.gameObject.SetActive(true);
 				}
-				else if (tmpLesson.BoxId == 6)
+				else if (tmpLesson.BoxId == Global.PURPLEBOX)
 				{
 					StudyLoop++;
 					tLesson.text = "该课已进入紫盒子，还有" + studyDays.ToString() + "天才可以学习第" + StudyLoop.ToString() + "轮";
