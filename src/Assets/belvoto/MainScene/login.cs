@@ -1172,30 +1172,30 @@ public class login : MonoBehaviour
                     Global.User.BookPermissionList.Add(LoginJson["book_list"][i].AsInt);
                     switch (LoginJson["book_list"][i].AsInt / 10000)
                     {
-                        case 1:
+                        case Global.LEXICON_JUNIOR:
                             Global.User.EnableJunior = 1;
                             break;
-                        case 2:
+                        case Global.LEXICON_SENIOR:
                             Global.User.EnableSenior = 1;
                             break;
-                        case 3:
+                        case Global.LEXICON_FREE:
                             break;
-                        case 4:
+                        case Global.LEXICON_CET4:
                             Global.User.EnableCet4 = 1;
                             break;
-                        case 5:
+                        case Global.LEXICON_PRIMARY:
                             Global.User.EnablePrimary = 1;
                             break;
-                        case 6:
+                        case Global.LEXICON_CET6:
                             Global.User.EnableCet6 = 1;
                             break;
-                        case 7:
+                        case Global.LEXICON_POST:
                             Global.User.EnablePost = 1;
                             break;
-                        case 8:
+                        case Global.LEXICON_IELTS:
                             Global.User.EnableIelts = 1;
                             break;
-                        case 9:
+                        case Global.LEXICON_TOEFL:
                             Global.User.EnableToefl = 1;
                             break;
                     }
@@ -1210,8 +1210,8 @@ public class login : MonoBehaviour
             Global.User.CurrentBookId = LoginJson["book_id"].AsInt;
             if (Global.User.CurrentBookId == 0)
             {
-                Global.User.CurrentBookId = 30001;
-                Global.User.CurrentLexiconId = 3;
+                Global.User.CurrentBookId = Global.FREE_BOOK_ID;
+                Global.User.CurrentLexiconId = Global.LEXICON_FREE;
             }
             else
             {
@@ -1219,8 +1219,8 @@ public class login : MonoBehaviour
                 if (Global.User.CurrentBookId < 10000)
                 {
                     Global.Warn("currentBookId" + Global.User.CurrentBookId);
-                    Global.User.CurrentBookId = 30001;
-                    Global.User.CurrentLexiconId = 3;
+                    Global.User.CurrentBookId = Global.FREE_BOOK_ID;
+                    Global.User.CurrentLexiconId = Global.LEXICON_FREE;
                 }
             }
             Global.User.Ipa = LoginJson["ipa"].AsInt;
@@ -1229,8 +1229,8 @@ public class login : MonoBehaviour
             Global.User.EnableAutoPlan = LoginJson["is_enable_autoplan"].AsInt;
             if (!Global.UserPermission(Global.User.CurrentBookId))
             {
-                Global.User.CurrentBookId = 30001;
-                Global.User.CurrentLexiconId = 3;
+                Global.User.CurrentBookId = Global.FREE_BOOK_ID;
+                Global.User.CurrentLexiconId = Global.LEXICON_FREE;
             }
             if (LoginJson["statistic"].Count == 0)
             {
@@ -1682,7 +1682,7 @@ public class login : MonoBehaviour
             b.BookIntro             = strItem[2];
             b.BookTag               = strItem[3];
             b.BookType              = int.Parse(strItem[7]);
-            if(b.LexiconId == 3)
+            if(b.LexiconId == Global.LEXICON_FREE)
             {
                 b.UserPermission    = true;
             }

@@ -1212,7 +1212,7 @@ public class main : MonoBehaviour
 				bHelp.gameObject.SetActive(true);
             }
         }
-		else if(Global.User.CurrentLexiconId == 3)
+		else if(Global.User.CurrentLexiconId == Global.LEXICON_FREE)
 		{
 			var StudyLoop = tmpLesson.StudyLoop + 1;
 			if (tmpLesson.BoxId == Global.YELLOWBOX)
