@@ -203,7 +203,7 @@ public class study : MonoBehaviour
     public Animator aBoard;
     int isBoardUp = 0;
 
-    int CurrentMemButtonId = 4;
+    int CurrentMemButtonType = Global.MEM_ANALOGY;
 
     int SelectMemIndexInList;
 
@@ -2489,8 +2489,8 @@ public class study : MonoBehaviour
         }
         else if (AppData.CurrentWord.UseMemId == -1)
         {
-            SetMemByType(6);
-            ClickMemButton(6);
+            SetMemByType(Global.MEM_USER);
+            ClickMemButton(Global.MEM_USER);
         }
         else
         {
@@ -2505,7 +2505,7 @@ public class study : MonoBehaviour
         }
 
         AppData.Mnemonic memTmp;
-        memTmp = GetMemByType(3);
+        memTmp = GetMemByType(Global.MEM_MORPHEME);
         if (memTmp != null && memTmp.Context != string.Empty)
         {
             tMemM.text = memTmp.Context;
@@ -2514,7 +2514,7 @@ public class study : MonoBehaviour
             tMemM.text = string.Empty;
         }
 
-        memTmp = GetMemByType(1);
+        memTmp = GetMemByType(Global.MEM_HOMOPHONIC);
         if (memTmp != null && memTmp.Context != string.Empty)
         {
             tMemH.text = memTmp.Context;
@@ -2524,7 +2524,7 @@ public class study : MonoBehaviour
             tMemH.text = string.Empty;
         }
 
-        memTmp = GetMemByType(2);
+        memTmp = GetMemByType(Global.MEM_CODING);
         if (memTmp != null && memTmp.Context != string.Empty)
         {
             tMemC.text = memTmp.Context;
@@ -2534,7 +2534,7 @@ public class study : MonoBehaviour
             tMemC.text = string.Empty;
         }
 
-        memTmp = GetMemByType(4);
+        memTmp = GetMemByType(Global.MEM_ANALOGY);
         if (memTmp != null && memTmp.Context != string.Empty)
         {
             tMemA.text = memTmp.Context;
@@ -2549,9 +2549,9 @@ public class study : MonoBehaviour
     void SetMemByType(int memType)
     {
         Global.Log("Mem nums :" + AppData.CurrentWord.MemList.Count);
-        if (memType == 3)
+        if (memType == Global.MEM_MORPHEME)
         {
-            AppData.Mnemonic memTmp = GetMemByType(3);
+            AppData.Mnemonic memTmp = GetMemByType(Global.MEM_MORPHEME);
             if (memTmp != null)
             {
                 AppData.CurrentWord.UseMemId = memTmp.Id;
@@ -2560,9 +2560,9 @@ public class study : MonoBehaviour
                 return;
             }
         }
-        else if (memType == 1)
+        else if (memType == Global.MEM_HOMOPHONIC)
         {
-            AppData.Mnemonic memTmp = GetMemByType(1);
+            AppData.Mnemonic memTmp = GetMemByType(Global.MEM_HOMOPHONIC);
             if (memTmp != null)
             {
                 AppData.CurrentWord.UseMemId = memTmp.Id;
@@ -2571,9 +2571,9 @@ public class study : MonoBehaviour
                 return;
             }
         }
-        else if (memType == 2)
+        else if (memType == Global.MEM_CODING)
         {
-            AppData.Mnemonic memTmp = GetMemByType(2);
+            AppData.Mnemonic memTmp = GetMemByType(Global.MEM_CODING);
             if (memTmp != null)
             {
                 AppData.CurrentWord.UseMemId = memTmp.Id;
@@ -2582,9 +2582,9 @@ public class study : MonoBehaviour
                 return;
             }
         }
-        else if (memType == 4)
+        else if (memType == Global.MEM_ANALOGY)
         {
-            AppData.Mnemonic memTmp = GetMemByType(4);
+            AppData.Mnemonic memTmp = GetMemByType(Global.MEM_ANALOGY);
             if (memTmp != null)
             {
                 AppData.CurrentWord.UseMemId = memTmp.Id;
@@ -2593,7 +2593,7 @@ public class study : MonoBehaviour
                 return;
             }
         }
-        else if(memType == 5)
+        else if(memType == Global.MEM_NET)
         {
             if(AppData.CurrentWord.UseMemId != 0)
             {
@@ -2608,7 +2608,7 @@ public class study : MonoBehaviour
                 }
             }
         }
-        else if (memType == 6)
+        else if (memType == Global.MEM_USER)
         {
             foreach (AppData.Mnemonic mnemonic in AppData.CurrentWord.MemList)
             {
@@ -2624,45 +2624,45 @@ public class study : MonoBehaviour
         {
             // 没有指定助记法类型，则按照优先级进行选择
             //词素法 -》 类比法 -》 联想法 -》 谐音法
-            AppData.Mnemonic memTmp = GetMemByType(3);
+            AppData.Mnemonic memTmp = GetMemByType(Global.MEM_MORPHEME);
             if (memTmp != null)
             {
                 AppData.CurrentWord.UseMemId = memTmp.Id;
                 tMemTitle.text = "词素法:";
                 tMemTip.text = memTmp.Context;
-                ClickMemButton(3);
+                ClickMemButton(Global.MEM_MORPHEME);
 
                 return;
 
             }
-            memTmp = GetMemByType(4);
+            memTmp = GetMemByType(Global.MEM_ANALOGY);
             if (memTmp != null)
             {
                 AppData.CurrentWord.UseMemId = memTmp.Id;
                 tMemTitle.text = "类比法:";
                 tMemTip.text = memTmp.Context;
-                ClickMemButton(4);
+                ClickMemButton(Global.MEM_ANALOGY);
 
                 return;
             }
-            memTmp = GetMemByType(2);
+            memTmp = GetMemByType(Global.MEM_CODING);
             if (memTmp != null)
             {
                 AppData.CurrentWord.UseMemId = memTmp.Id;
                 tMemTitle.text = "联想法:";
                 tMemTip.text = memTmp.Context;
-                ClickMemButton(2);
+                ClickMemButton(Global.MEM_CODING);
 
                 return;
             }
 
-            memTmp = GetMemByType(1);
+            memTmp = GetMemByType(Global.MEM_HOMOPHONIC);
             if (memTmp != null)
             {
                 AppData.CurrentWord.UseMemId = memTmp.Id;
                 tMemTitle.text = "谐音法:";
                 tMemTip.text = memTmp.Context;
-                ClickMemButton(1);
+                ClickMemButton(Global.MEM_HOMOPHONIC);
 
                 return;
             }
@@ -2674,25 +2674,25 @@ public class study : MonoBehaviour
 
     void ClickMemButton(int memType)
     {
-        NoClickMemButton(CurrentMemButtonId);
-        CurrentMemButtonId = memType;
+        NoClickMemButton(CurrentMemButtonType);
+        CurrentMemButtonType = memType;
         switch (memType)
         {
-            case 4:
+            case Global.MEM_ANALOGY:
                 bMemA.interactable = false;
                 break;
-            case 2:
+            case Global.MEM_CODING:
                 bMemC.interactable = false;
                 break;
-            case 1:
+            case Global.MEM_HOMOPHONIC:
                 bMemH.interactable = false;
                 break;
-            case 3:
+            case Global.MEM_MORPHEME:
                 bMemM.interactable = false;
                 break;
-            case 5:
+            case Global.MEM_NET:
                 break;
-            case 6:
+            case Global.MEM_USER:
                 break;
         }
     }
@@ -2707,15 +2707,15 @@ public class study : MonoBehaviour
         }
 
         AppData.Mnemonic memTmp;
-        memTmp = GetMemByType(4);
+        memTmp = GetMemByType(Global.MEM_ANALOGY);
         if (memTmp != null)
         {
             AppData.CurrentWord.UseMemId = memTmp.Id;
             memTmp.Used++;
         }
-        ClickMemButton(4);
-        SetMemByType(4);
-        UserClickMemType = 4;
+        ClickMemButton(Global.MEM_ANALOGY);
+        SetMemByType(Global.MEM_ANALOGY);
+        UserClickMemType = Global.MEM_ANALOGY;
         SelectMemId = memTmp == null ? 0 : memTmp.Id;
     }
 
@@ -2728,15 +2728,15 @@ public class study : MonoBehaviour
             Global.FirstMem = 1;
         }
         AppData.Mnemonic memTmp;
-        memTmp = GetMemByType(2);
+        memTmp = GetMemByType(Global.MEM_CODING);
         if (memTmp != null)
         {
             AppData.CurrentWord.UseMemId = memTmp.Id;
             memTmp.Used++;
         }
-        ClickMemButton(2);
-        SetMemByType(2);
-        UserClickMemType = 2;
+        ClickMemButton(Global.MEM_CODING);
+        SetMemByType(Global.MEM_CODING);
+        UserClickMemType = Global.MEM_CODING;
         SelectMemId = memTmp == null ? 0 : memTmp.Id;
     }
 
@@ -2749,15 +2749,15 @@ public class study : MonoBehaviour
             Global.FirstMem = 1;
         }
         AppData.Mnemonic memTmp;
-        memTmp = GetMemByType(1);
+        memTmp = GetMemByType(Global.MEM_HOMOPHONIC);
         if (memTmp != null)
         {
             AppData.CurrentWord.UseMemId = memTmp.Id;
             memTmp.Used++;
         }
-        ClickMemButton(1);
-        SetMemByType(1);
-        UserClickMemType = 1;
+        ClickMemButton(Global.MEM_HOMOPHONIC);
+        SetMemByType(Global.MEM_HOMOPHONIC);
+        UserClickMemType = Global.MEM_HOMOPHONIC;
         SelectMemId = memTmp == null ? 0 : memTmp.Id;
     }
 
@@ -2770,15 +2770,15 @@ public class study : MonoBehaviour
             Global.FirstMem = 1;
         }
         AppData.Mnemonic memTmp;
-        memTmp = GetMemByType(3);
+        memTmp = GetMemByType(Global.MEM_MORPHEME);
         if (memTmp != null)
         {
             AppData.CurrentWord.UseMemId = memTmp.Id;
             memTmp.Used++;
         }
-        ClickMemButton(3);
-        SetMemByType(3);
-        UserClickMemType = 3;
+        ClickMemButton(Global.MEM_MORPHEME);
+        SetMemByType(Global.MEM_MORPHEME);
+        UserClickMemType = Global.MEM_MORPHEME;
         SelectMemId = memTmp == null ? 0 : memTmp.Id;
     }
 
@@ -2806,7 +2806,7 @@ public class study : MonoBehaviour
 
             if (AppData.CurrentWord.MemList[i].IsShared || AppData.CurrentWord.MemList[i].UserId == Global.User.UserId)
             {
-                if (AppData.CurrentWord.MemList[i].MemType == 5)
+                if (AppData.CurrentWord.MemList[i].MemType == Global.MEM_NET)
                 {
                     MemNList.Add(AppData.CurrentWord.MemList[i]);
 
@@ -2875,15 +2875,15 @@ public class study : MonoBehaviour
     {
         OnClick("memn");
         MemNList[SelectMemIndexInList].Used++;
-        ClickMemButton(5);
+        ClickMemButton(Global.MEM_NET);
         if (Global.FirstNetMem == 0)
         {
             Global.FirstNetMem = 1;
         }
-        SetMemByType(5);
+        SetMemByType(Global.MEM_NET);
         ShowMemWin = 0;
         pMemShowN.SetActive(false);
-        UserClickMemType = 5;
+        UserClickMemType = Global.MEM_NET;
         SelectMemId = MemNList[SelectMemIndexInList].Id;
     }
 
@@ -2946,12 +2946,12 @@ public class study : MonoBehaviour
             return;
         }
 
-        ClickMemButton(6);
+        ClickMemButton(Global.MEM_USER);
         if (Global.FirstUserMem == 0)
         {
             Global.FirstUserMem = 1;
         }
-        SetMemByType(6);
+        SetMemByType(Global.MEM_USER);
         ShowMemWin = 0;
         pMemShowU.SetActive(false);
         UserClickMemType = 5;
@@ -2974,7 +2974,7 @@ public class study : MonoBehaviour
             tmpMem.UserId = Global.User.UserId;
             tmpMem.Used = 1;
             tmpMem.OldUsed = 1;
-            tmpMem.MemType = 5; //默认为网上共享
+            tmpMem.MemType = Global.MEM_NET; //默认为网上共享
             tmpMem.UserName = Global.User.UserName;
             tmpMem.NickName = Global.User.NickName;
             AppData.CurrentWord.MemList.Add(tmpMem);
@@ -3058,22 +3058,22 @@ public class study : MonoBehaviour
     {
         switch (memType)
         {
-            case 4:
+            case Global.MEM_ANALOGY:
                 bMemA.interactable = true;
                 break;
-            case 2:
+            case Global.MEM_CODING:
                 bMemC.interactable = true;
                 break;
-            case 1:
+            case Global.MEM_HOMOPHONIC:
                 bMemH.interactable = true;
                 break;
-            case 3:
+            case Global.MEM_MORPHEME:
                 bMemM.interactable = true;
                 break;
-            case 5:
+            case Global.MEM_NET:
                 bMemN.interactable = true;
                 break;
-            case 6:
+            case Global.MEM_USER:
                 bMemU.interactable = true;
                 break;
         }
