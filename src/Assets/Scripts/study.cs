@@ -153,7 +153,7 @@ public class study : MonoBehaviour
 
     private int StudyState;
 
-    int RemainMS ;
+    int RemainSec ;
 
 
     int UseDivide = 0; //学习动画文字是否分割
@@ -286,7 +286,7 @@ public class study : MonoBehaviour
                 sA.GetComponent<Animator>().runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("assistant/FuziAnima/fuzi");
             }
 
-            SpriteAct.AddEvent("Welcome", 1);
+            SpriteAct.AddEvent("Welcome", SpriteAct.COLOR_BLACK);
         }
 
         bA.onClick.AddListener(() => { OnClick("ka"); });
@@ -329,7 +329,7 @@ public class study : MonoBehaviour
 
         Global.User.CurrentBoxId = Global.User.CurrentLesson.BoxId;
 
-        Global.UserStatus.BackTimerStatus = 1;
+        Global.UserStatus.BackTimerStatus = Global.UserStatus.BACK_TIMER_VALID;
 
         Global.Log("=================before Sound.LoadNetAudio() ");
 
@@ -1311,8 +1311,8 @@ public class study : MonoBehaviour
         pWord.SetActive(true);
         pShow.SetActive(true);
 
-        RemainMS = 5;
-        tSec.text = RemainMS.ToString();
+        RemainSec = Global.TIME_TO_SHOW;
+        tSec.text = RemainSec.ToString();
 
         tSec.gameObject.SetActive(true);
     }
@@ -1354,9 +1354,9 @@ public class study : MonoBehaviour
 
         ValidCountSec++;
 
-        if (ValidCountSec >= 60)
+        if (ValidCountSec >= Global.UserStatus.ASSISTANT_BREAK_TIME)
         {
-            Global.UserStatus.BackTimerStatus = 0;
+            Global.UserStatus.BackTimerStatus = Global.UserStatus.BACK_TIMER_PAUSE;
 
             Global.UserStatus.AssistantTotalTimesInLoop = 0;
             Global.UserStatus.AssistantErrorTimesInLoop = 0;
@@ -1365,22 +1365,22 @@ public class study : MonoBehaviour
             // 长时间不操作助手说明
             if (Global.UserStatus.AssistantBreakTimes == 0)
             {
-                SpriteAct.AddEvent("Break1", 1); //长时间不操作
+                SpriteAct.AddEvent("Break1", SpriteAct.COLOR_BLACK); //长时间不操作
                 Global.UserStatus.AssistantBreakTimes = 1;
             }
             else if (Global.UserStatus.AssistantBreakTimes == 1)
             {
-                SpriteAct.AddEvent("Break2", 1); //长时间不操作
+                SpriteAct.AddEvent("Break2", SpriteAct.COLOR_BLACK); //长时间不操作
                 Global.UserStatus.AssistantBreakTimes = 2;
             }
             else if (Global.UserStatus.AssistantBreakTimes == 2)
             {
-                SpriteAct.AddEvent("Break3", 1); //长时间不操作
+                SpriteAct.AddEvent("Break3", SpriteAct.COLOR_BLACK); //长时间不操作
                 Global.UserStatus.AssistantBreakTimes = 3;
             }
             else if (Global.UserStatus.AssistantBreakTimes == 3)
             {
-                SpriteAct.AddEvent("Break4", 1); //长时间不操作
+                SpriteAct.AddEvent("Break4", SpriteAct.COLOR_BLACK); //长时间不操作
                 Global.UserStatus.AssistantBreakTimes = 0;
             }
 
@@ -1390,53 +1390,53 @@ public class study : MonoBehaviour
         else
         {
 
-            if (Global.UserStatus.BackTimerValidSec >= 300)
+            if (Global.UserStatus.BackTimerValidSec >= Global.UserStatus.ASSISTANT_VALID_LOOP)
             {
                 Global.UserStatus.BackTimerValidSec = 0;
 
                 // 如果计数大于15，且错误次数达到60%，助手进行提示
                 // 但是这里并未进行暂停
-                if (Global.UserStatus.AssistantTotalTimesInLoop < 15)
+                if (Global.UserStatus.AssistantTotalTimesInLoop < Global.UserStatus.ASSISTANT_LOOP_CLICK)
                 {
                     if (Global.UserStatus.AssistantTiredTimes == 0)
                     {
-                        SpriteAct.AddEvent("Tired1", 1); //长时间不休息
+                        SpriteAct.AddEvent("Tired1", SpriteAct.COLOR_BLACK); //长时间不休息
                         Global.UserStatus.AssistantTiredTimes = 1;
                     }
                     else if (Global.UserStatus.AssistantTiredTimes == 1)
                     {
-                        SpriteAct.AddEvent("Tired2", 1); //长时间不休息
+                        SpriteAct.AddEvent("Tired2", SpriteAct.COLOR_BLACK); //长时间不休息
                         Global.UserStatus.AssistantTiredTimes = 2;
                     }
                     else if (Global.UserStatus.AssistantTiredTimes == 2)
                     {
-                        SpriteAct.AddEvent("Tired3", 1); //长时间不休息
+                        SpriteAct.AddEvent("Tired3", SpriteAct.COLOR_BLACK); //长时间不休息
                         Global.UserStatus.AssistantTiredTimes = 3;
                     }
                     else if (Global.UserStatus.AssistantTiredTimes == 3)
                     {
-                        SpriteAct.AddEvent("Tired4", 1); //长时间不休息
+                        SpriteAct.AddEvent("Tired4", SpriteAct.COLOR_BLACK); //长时间不休息
                         Global.UserStatus.AssistantTiredTimes = 0;
                     }
                 }
                 else
                 {
-                    if ((double)Global.UserStatus.AssistantErrorTimesInLoop / (double)Global.UserStatus.AssistantTotalTimesInLoop > 0.6)
+                    if ((double)Global.UserStatus.AssistantErrorTimesInLoop / (double)Global.UserStatus.AssistantTotalTimesInLoop > Global.UserStatus.ASSISTANT_LOOP_ERROR_PERCENT)
                     {
                         //太累就休息会吧
                         if (Global.UserStatus.AssistantTiredShortTimes == 0)
                         {
-                            SpriteAct.AddEvent("TiredShort1", 1); //长时间不休息
+                            SpriteAct.AddEvent("TiredShort1", SpriteAct.COLOR_BLACK); //长时间不休息
                             Global.UserStatus.AssistantTiredShortTimes = 1;
                         }
                         else if (Global.UserStatus.AssistantTiredShortTimes == 1)
                         {
-                            SpriteAct.AddEvent("TiredShort2", 1); //长时间不休息
+                            SpriteAct.AddEvent("TiredShort2", SpriteAct.COLOR_BLACK); //长时间不休息
                             Global.UserStatus.AssistantTiredShortTimes = 2;
                         }
                         else if (Global.UserStatus.AssistantTiredShortTimes == 2)
                         {
-                            SpriteAct.AddEvent("TiredShort3", 1); //长时间不休息
+                            SpriteAct.AddEvent("TiredShort3", SpriteAct.COLOR_BLACK); //长时间不休息
                             Global.UserStatus.AssistantTiredShortTimes = 0;
                         }
 
@@ -1451,34 +1451,34 @@ public class study : MonoBehaviour
 
             }
 
-            if (Global.UserStatus.BackTimerSec % 20 == 0)
+            if (Global.UserStatus.BackTimerSec % Global.UserStatus.ASSISTANT_ACTION_TIME == 0)
             {
                 ShowAssistant();
             }
 
             if (Global.UserStatus.AssistantStudyHardMode == 0)
             {
-                if (Global.User.TodayValidSec >= 1800)
+                if (Global.User.TodayValidSec >= Global.UserStatus.ASSISTANT_FIRST_REST)
                 {
-                    SpriteAct.AddEvent("StudyHard30", 1); //长时间学习
+                    SpriteAct.AddEvent("StudyHard30", SpriteAct.COLOR_BLACK); //长时间学习
                     Global.UserStatus.AssistantStudyHardMode++;
                     return;
                 }
             }
             else if (Global.UserStatus.AssistantStudyHardMode == 1)
             {
-                if (Global.User.TodayValidSec >= 3600)
+                if (Global.User.TodayValidSec >= Global.UserStatus.ASSISTANT_SECOND_REST)
                 {
-                    SpriteAct.AddEvent("StudyHard60", 1); //长时间学习
+                    SpriteAct.AddEvent("StudyHard60", SpriteAct.COLOR_BLACK); //长时间学习
                     Global.UserStatus.AssistantStudyHardMode++;
                     return;
                 }
             }
             else if (Global.UserStatus.AssistantStudyHardMode == 2)
             {
-                if (Global.User.TodayValidSec >= 7200)
+                if (Global.User.TodayValidSec >= Global.UserStatus.ASSISTANT_THIRD_REST)
                 {
-                    SpriteAct.AddEvent("StudyHard120", 1); //长时间学习
+                    SpriteAct.AddEvent("StudyHard120", SpriteAct.COLOR_BLACK); //长时间学习
                     Global.UserStatus.AssistantStudyHardMode++;
                     return;
                 }
@@ -1486,9 +1486,9 @@ public class study : MonoBehaviour
 
             if (Global.UserStatus.AssistantErrorToMany == 0)
             {
-                if (Global.UserStatus.AssistantTotalErrorTimes >= 500)
+                if (Global.UserStatus.AssistantTotalErrorTimes >= Global.UserStatus.ASSISTANT_TOTAL_ERROR)
                 {
-                    SpriteAct.AddEvent("StudyHard500", 1);
+                    SpriteAct.AddEvent("StudyHard500", SpriteAct.COLOR_BLACK);
                     Global.UserStatus.AssistantErrorToMany = 1;
                 }
             }
@@ -1499,7 +1499,7 @@ public class study : MonoBehaviour
 
     void FixedUpdate()
     {
-        if(Global.UserStatus.BackTimerStatus == 0)
+        if(Global.UserStatus.BackTimerStatus == Global.UserStatus.BACK_TIMER_PAUSE)
         {
             return;
         }
@@ -1518,15 +1518,15 @@ public class study : MonoBehaviour
 
     void CheckRemain()
     {
-        if (RemainMS == 0)
+        if (RemainSec == 0)
         {
             return;
         }
 
-        RemainMS--;
-        tSec.text = RemainMS.ToString();
+        RemainSec--;
+        tSec.text = RemainSec.ToString();
 
-        if (RemainMS == 0)
+        if (RemainSec == 0)
         {
             if (StudyState == STATE_SPELL || StudyState == STATE_FILL || StudyState ==STATE_GUESS)
             {
@@ -1542,7 +1542,7 @@ public class study : MonoBehaviour
     void GoOnStudy()
     {
         modalPanel.ClosePanel();
-        Global.UserStatus.BackTimerStatus = 1;
+        Global.UserStatus.BackTimerStatus = Global.UserStatus.BACK_TIMER_VALID;
         ValidCountSec = 0;
     }
 
@@ -1718,13 +1718,13 @@ public class study : MonoBehaviour
 
         pSpell.SetActive(true);
 
-        RemainMS = 30;
+        RemainSec = Global.TIME_TO_SPELL;
         if (AppData.CurrentWord.Word.Length > 7)
         {
-            RemainMS = 50;
+            RemainSec = 50;
         }
 
-        tSec.text = RemainMS.ToString();
+        tSec.text = RemainSec.ToString();
 
         tSec.gameObject.SetActive(true);
 
@@ -1745,14 +1745,14 @@ public class study : MonoBehaviour
 
         pSpell.SetActive(true);
 
-        RemainMS = 30;
+        RemainSec = Global.TIME_TO_GUESS;
 
         if (AppData.CurrentWord.Word.Length > 7)
         {
-            RemainMS = 50;
+            RemainSec = 50;
         }
 
-        tSec.text = RemainMS.ToString();
+        tSec.text = RemainSec.ToString();
 
         tSec.gameObject.SetActive(true);
 
@@ -1775,13 +1775,13 @@ public class study : MonoBehaviour
 
         pSpell.SetActive(true);
 
-        RemainMS = 30;
+        RemainSec = Global.TIME_TO_FILL;
         if (AppData.CurrentWord.Word.Length > 7)
         {
-            RemainMS = 50;
+            RemainSec = 50;
         }
 
-        tSec.text = RemainMS.ToString();
+        tSec.text = RemainSec.ToString();
 
         tSec.gameObject.SetActive(true);
 
