@@ -1384,7 +1384,7 @@ public class study : MonoBehaviour
                 Global.UserStatus.AssistantBreakTimes = 0;
             }
 
-            modalPanel.ChoiceOne("您长时间没有操作，计时暂停", "确定", new UnityAction(GoOnStudy));
+            modalPanel.ChoiceOne("您长时间没有操作，计时暂停", "确定", GoOnStudy);
 
         }
         else

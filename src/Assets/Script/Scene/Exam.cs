@@ -95,7 +95,7 @@ public class exam : MonoBehaviour {
 	}
 
 	void AddItem(int index,string name,string text){
-		Toggle item=Instantiate(Resources.Load<Toggle>("ListItem")) as Toggle;
+		Toggle item=Instantiate(Resources.Load<Toggle>("ListItem"));
 		item.name=name;
 		item.GetComponentInChildren<Text>().text=text;
 		item.GetComponent<RectTransform>().position=new Vector3(0, index*-42, 0);
@@ -132,8 +132,7 @@ public class exam : MonoBehaviour {
 		for(int i=0;i<tmpBookList.Count;i++) {
 			AddItem(i,"item"+i.ToString(),tmpBookList[i].BookName);
 		} 
-		AppData.BookInfo bi=(AppData.BookInfo)tmpBookList[0];
-		AppData.TestBookId=bi.BookId;
+		AppData.TestBookId=tmpBookList[0].BookId;
 		Global.Log("lexicon: "+AppData.TestLexiconId.ToString()+"  bookId:"+AppData.TestBookId.ToString());	
 	}
 	//将所有词库按钮变更为为选中
@@ -483,13 +482,12 @@ public class exam : MonoBehaviour {
 			}
 			AddLesson(i,"item"+i.ToString(),myName);
 		} 
-		AppData.LessonInfo li=(AppData.LessonInfo)tmpLessonList[0];
-		AppData.TestLessonId=li.LessonId;
+		AppData.TestLessonId=tmpLessonList[0].LessonId;
 		Global.Log("FillListBoxLesson - lexicon: "+Global.User.CurrentLexiconId.ToString()+" - bookid : "+Global.User.CurrentBookId.ToString()+" - LessonId:"+AppData.TestLessonId.ToString());			
 	}
 
 	void AddLesson(int index,string name,string text){
-		Toggle item=Instantiate(Resources.Load<Toggle>("ListItem")) as Toggle;
+		Toggle item=Instantiate(Resources.Load<Toggle>("ListItem"));
 		item.name=name;
 		item.GetComponentInChildren<Text>().text=text;
 		item.GetComponent<RectTransform>().position=new Vector3(0, index*-42, 0);

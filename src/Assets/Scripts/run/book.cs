@@ -107,7 +107,7 @@ public class book : MonoBehaviour {
 
 	void AddItem( int index, string name, string text)
 	{
-		Toggle obj = Instantiate(Resources.Load<Toggle>("ListItem")) as Toggle;
+		Toggle obj = Instantiate(Resources.Load<Toggle>("ListItem"));
 		obj.name = name;
 		obj.GetComponentInChildren<Text> ().text = text;
 		obj.GetComponent<RectTransform>().position = new Vector3(0, index * -42 ,0);

@@ -1272,7 +1272,7 @@ public class login : MonoBehaviour
             ShowMsg("正在配置人工智能教师和助记法");
             LoadLesson();
            
-            AppData.BelvotoNow = DateTime.Parse((string)LoginJson["server_time"]);
+            AppData.BelvotoNow = DateTime.Parse(LoginJson["server_time"]);
             AppData.CurrentUserLoginTime = AppData.BelvotoNow;
             AppData.LessonInBox.Clear();
             Global.User.CurrentLesson = null;

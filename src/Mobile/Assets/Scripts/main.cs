@@ -427,7 +427,7 @@ public class main : MonoBehaviour
 	/// <param name="boxId">Box identifier.</param>
 	private void AddItemToLesson(int index, string name, AppData.LessonInfo tmpLesson,int boxId)
 	{
-		var lessonitem = Instantiate(Resources.Load<Toggle>("LessonItem")) as Toggle;
+		var lessonitem = Instantiate(Resources.Load<Toggle>("LessonItem"));
 		lessonitem.name = name;
 		
 		// description.
@@ -500,7 +500,7 @@ public class main : MonoBehaviour
 	{
 		Global.Log("AddItemToWord - index" + index);
 		
-		var worditem = Instantiate(Resources.Load<Toggle>("WordItem")) as Toggle;
+		var worditem = Instantiate(Resources.Load<Toggle>("WordItem"));
 		worditem.name = name;
 		worditem.GetComponentInChildren<Text>().text = text;
 		

@@ -40,18 +40,18 @@ public class setting : MonoBehaviour
 
     void Start()
     {
-        bOk.onClick.AddListener(new UnityEngine.Events.UnityAction(OnOkClick));
-        bCancel.onClick.AddListener(new UnityEngine.Events.UnityAction(OnCancelClick));
-        bAbout.onClick.AddListener(new UnityEngine.Events.UnityAction(OnAboutClick));
-        bAboutOk.onClick.AddListener(new UnityEngine.Events.UnityAction(OnAboutOkClick));
+        bOk.onClick.AddListener(OnOkClick);
+        bCancel.onClick.AddListener(OnCancelClick);
+        bAbout.onClick.AddListener(OnAboutClick);
+        bAboutOk.onClick.AddListener(OnAboutOkClick);
 
 
-        bAssistant.onClick.AddListener(new UnityEngine.Events.UnityAction(OnAssistantClick));
-        bPlan.onClick.AddListener(new UnityEngine.Events.UnityAction(OnPlanClick));
-        bSound.onClick.AddListener(new UnityEngine.Events.UnityAction(OnSoundClick));
-        bAnima.onClick.AddListener(new UnityEngine.Events.UnityAction(OnAnimaClick));
-        bMem.onClick.AddListener(new UnityEngine.Events.UnityAction(OnMemClick));
-        bDivide.onClick.AddListener(new UnityEngine.Events.UnityAction(OnDivideClick));
+        bAssistant.onClick.AddListener(OnAssistantClick);
+        bPlan.onClick.AddListener(OnPlanClick);
+        bSound.onClick.AddListener(OnSoundClick);
+        bAnima.onClick.AddListener(OnAnimaClick);
+        bMem.onClick.AddListener(OnMemClick);
+        bDivide.onClick.AddListener(OnDivideClick);
 
         pWaitting.SetActive(false);
 
@@ -392,8 +392,8 @@ public class setting : MonoBehaviour
         else
         {
             SimpleJSON.JSONNode jn = SimpleJSON.JSON.Parse(www.text.Trim());
-            Int32 t_error = jn["error"].AsInt;
-            if (t_error != 0)
+            int error = jn["error"].AsInt;
+            if (error != 0)
             {
                 Global.Log("SaveConfig error - " + www.text.Trim());
                 tWaitting.text = "保存失败，请重试";
