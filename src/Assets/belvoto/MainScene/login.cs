@@ -79,8 +79,8 @@ public class login : MonoBehaviour
     const float LIGHT_SPEED = 0.010f;
 
     List<TinyUserInfo> TinyUserList = new List<TinyUserInfo>();
-    int currentUserId;
-    bool loadComplte = false;
+    int currentUserIndex;
+    bool loadComplete = false;
     string tmpMsg = String.Empty;
     int tmpMilliSec;
     int tmpPointNum;
@@ -119,7 +119,7 @@ public class login : MonoBehaviour
             i++;
         }
         SortUserList();
-        currentUserId = 0;
+        currentUserIndex = 0;
     }
 
     void FixedUpdate()
@@ -320,7 +320,7 @@ public class login : MonoBehaviour
         LoadWord();
         ShowButton();
 		aWelcome.Play ();
-        if (currentUserId == TinyUserList.Count)
+        if (currentUserIndex == TinyUserList.Count)
         {
             iUserName.Select();
         }
@@ -372,16 +372,16 @@ public class login : MonoBehaviour
             tUserName.gameObject.SetActive(false);
             iUserName.gameObject.SetActive(true);
         }
-        else if (currentUserId == 0)
+        else if (currentUserIndex == 0)
         {
-            Global.User.UserName = TinyUserList[currentUserId].UserName;
-            tUserName.text = TinyUserList[currentUserId].UserName;
+            Global.User.UserName = TinyUserList[currentUserIndex].UserName;
+            tUserName.text = TinyUserList[currentUserIndex].UserName;
             bRight.gameObject.SetActive(true);
             bLeft.gameObject.SetActive(true);
             tUserName.gameObject.SetActive(true);
             iUserName.gameObject.SetActive(false);
         }
-        else if (currentUserId == TinyUserList.Count)
+        else if (currentUserIndex == TinyUserList.Count)
         {
             bRight.gameObject.SetActive(true);
             bLeft.gameObject.SetActive(true);
@@ -390,8 +390,8 @@ public class login : MonoBehaviour
         }
         else 
         {
-            Global.User.UserName = TinyUserList[currentUserId].UserName;
-            tUserName.text = TinyUserList[currentUserId].UserName;
+            Global.User.UserName = TinyUserList[currentUserIndex].UserName;
+            tUserName.text = TinyUserList[currentUserIndex].UserName;
             bRight.gameObject.SetActive(true);
             bLeft.gameObject.SetActive(true);
             tUserName.gameObject.SetActive(true);
@@ -418,7 +418,7 @@ public class login : MonoBehaviour
         iLight.color = new Color(iLight.color.r, iLight.color.g, iLight.color.b, lightAlpha);
         if (Input.anyKeyDown)     //login            
         {
-            if (currentUserId == TinyUserList.Count)
+            if (currentUserIndex == TinyUserList.Count)
             {
                 if ((iPassword.text.Trim() != string.Empty) && (iUserName.text.Trim() != string.Empty))
                 {
@@ -445,7 +445,7 @@ public class login : MonoBehaviour
 
         if (Input.GetKeyDown(KeyCode.Return))    // login and reg recommend
         {
-            if (currentUserId == TinyUserList.Count)
+            if (currentUserIndex == TinyUserList.Count)
             {
                 if ((iPassword.text.Trim() != string.Empty) && (iUserName.text.Trim() != string.Empty))
                 {
@@ -470,7 +470,7 @@ public class login : MonoBehaviour
 
         if (Input.GetKeyDown(KeyCode.Tab))
         {
-            if (currentUserId == TinyUserList.Count)
+            if (currentUserIndex == TinyUserList.Count)
             {
                 if (iUserName.isFocused)
                 {
@@ -490,26 +490,26 @@ public class login : MonoBehaviour
     
     void OnLeftClick ()
     {
-        if (currentUserId == 0)
+        if (currentUserIndex == 0)
         {
-            currentUserId = TinyUserList.Count;
+            currentUserIndex = TinyUserList.Count;
         }
         else 
         {
-            currentUserId--;
+            currentUserIndex--;
         }
         ShowButton();
     }
 
     void OnRightClick ()
     {
-        if (currentUserId == TinyUserList.Count)
+        if (currentUserIndex == TinyUserList.Count)
         {
-            currentUserId = 0;
+            currentUserIndex = 0;
         }
         else 
         {
-            currentUserId++;
+            currentUserIndex++;
         }
         ShowButton();
     }
@@ -805,10 +805,10 @@ public class login : MonoBehaviour
             modalPanel.ChoiceOne("密码只能为字母或者数字！", "确定", () => ModalClose());
             return;
         }
-        StartCoroutine(RestPwd());
+        StartCoroutine(ResetPwd());
     }
 
-    IEnumerator RestPwd()
+    IEnumerator ResetPwd()
     {
         string url = Global.Server + "userinfo.php";
         string username = WWW.EscapeURL(iForgetName.text.Trim());
@@ -819,7 +819,7 @@ public class login : MonoBehaviour
         jsonStr.Add("username", username);
         jsonStr.Add("pwd", pwd);
         jsonStr.Add("vcode", vcode);
-        Global.Log("RestPwd reset:" + url);
+        Global.Log("ResetPwd reset:" + url);
         var form = AppData.POST(url, jsonStr);
         yield return form;
         if (!string.IsNullOrEmpty(form.error))
@@ -828,7 +828,7 @@ public class login : MonoBehaviour
             modalPanel.ChoiceOne("网络连接失败(id:1070A)，请检查网络再重新尝试", "确定", () => ModalClose());
             yield break;
         }
-        Global.Log("RestPwd reset return - " + form.text);
+        Global.Log("ResetPwd reset return - " + form.text);
         if (form.text.Trim() == string.Empty || form.text == null)
         {
             modalPanel.ChoiceOne("网络连接失败(id:1070B)，请检查网络再重新尝试", "确定", () => ModalClose());
@@ -1284,38 +1284,38 @@ public class login : MonoBehaviour
             }
             else
             {
-                List<JSONNode> tmpBox   = new List<JSONNode>();
+                List<JSONNode> multiInfo   = new List<JSONNode>();
                 for (int i = 0; i < LoginJson["lesson_list"].Count; i++)
                 {
-                    int isAdd = 0;
-                    foreach (JSONNode iter in tmpBox)
+                    int isOldLesson = 0;
+                    foreach (JSONNode iter in multiInfo)
                     {
                         if (iter["book_id"].AsInt == LoginJson["lesson_list"][i]["book_id"].AsInt && iter["lesson_id"].AsInt == LoginJson["lesson_list"][i]["lesson_id"].AsInt)
                         {
                             if(iter["study_loop"].AsInt > LoginJson["lesson_list"][i]["study_loop"].AsInt)
                             {
-                                isAdd = 1;
+                                isOldLesson = 1;
                                 break;
                             }
                             if (iter["box_id"].AsInt > LoginJson["lesson_list"][i]["box_id"].AsInt)
                             {
-                                isAdd = 1;
+                                isOldLesson = 1;
                                 break;
                             }
                             else
                             {
-                                tmpBox.Remove(iter);
+                                multiInfo.Remove(iter);
                                 break;
                             }
                         }
                     }
-                    if (isAdd == 0)
+                    if (isOldLesson == 0)
                     {
-                        tmpBox.Add(LoginJson["lesson_list"][i]);
+                        multiInfo.Add(LoginJson["lesson_list"][i]);
                     }
                 }
 
-                foreach(JSONNode iter in tmpBox)
+                foreach(JSONNode iter in multiInfo)
                 {
                     AppData.LessonInfo lesson = AppData.GetLessonById(iter["lesson_id"].AsInt, 0);
 
@@ -1458,12 +1458,12 @@ public class login : MonoBehaviour
                             }
                         }
                     }
-                    AppData.TinyLessonInfo LessonBoxTmp = new AppData.TinyLessonInfo();
-                    LessonBoxTmp.box_id = lesson.BoxId;
-                    LessonBoxTmp.study_time = lesson.StudyTime;
-                    LessonBoxTmp.book_id = lesson.BookId;
-                    LessonBoxTmp.lesson_id = lesson.LessonId;
-                    AppData.LessonInBox.Add(LessonBoxTmp);
+                    AppData.TinyLessonInfo tinyLesson = new AppData.TinyLessonInfo();
+                    tinyLesson.box_id = lesson.BoxId;
+                    tinyLesson.study_time = lesson.StudyTime;
+                    tinyLesson.book_id = lesson.BookId;
+                    tinyLesson.lesson_id = lesson.LessonId;
+                    AppData.LessonInBox.Add(tinyLesson);
                     Global.Log("LessonList- book_id:" + lesson.BookId + " lesson_id:" + lesson.LessonId + " box_id:" + lesson.BoxId + "study_loop:" + lesson.StudyLoop);
                     if (iter["complete_word"].Value != "all" && iter["complete_word"].Value != string.Empty)
                     {
@@ -1705,15 +1705,15 @@ public class login : MonoBehaviour
                 return;
             }
         }
-        if ((TinyUserList.Count == 0) || (currentUserId == TinyUserList.Count))
+        if ((TinyUserList.Count == 0) || (currentUserIndex == TinyUserList.Count))
         {
-            PlayerPrefs.SetString("user" + currentUserId.ToString() + "_name", Global.User.UserName);
-            PlayerPrefs.SetString("user" + currentUserId.ToString() + "_password", Global.User.PassWord);
-            PlayerPrefs.SetString("user" + currentUserId.ToString() + "_logintime", DateTime.Now.ToString());
+            PlayerPrefs.SetString("user" + currentUserIndex.ToString() + "_name", Global.User.UserName);
+            PlayerPrefs.SetString("user" + currentUserIndex.ToString() + "_password", Global.User.PassWord);
+            PlayerPrefs.SetString("user" + currentUserIndex.ToString() + "_logintime", DateTime.Now.ToString());
         }
         else 
         {
-            PlayerPrefs.SetString("user" + (TinyUserList[currentUserId].UserLoginId).ToString() + "_logintime", DateTime.Now.ToString());
+            PlayerPrefs.SetString("user" + (TinyUserList[currentUserIndex].UserLoginId).ToString() + "_logintime", DateTime.Now.ToString());
         }
     }
 

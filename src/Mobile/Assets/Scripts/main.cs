@@ -534,8 +534,8 @@ public class main : MonoBehaviour
 	{
 		Global.Log("OnLessonClick: " + name);
 
-		var lessonId = int.Parse(name.Substring(6));
-		var lessonInfo = tmpLessonList[lessonId];
+		var lessonIndex = int.Parse(name.Substring(6));
+		var lessonInfo = tmpLessonList[lessonIndex];
 		
 		tmpCurrentLessonId = lessonInfo.LessonId;
 
@@ -752,24 +752,24 @@ public class main : MonoBehaviour
 					{
 						if (wordMemJson["word_list"][i]["word"].Value == wd.Word)
 						{
-							 AppData.Mnemonic memonic = new AppData.Mnemonic ();
-							 memonic.Id = wordMemJson["word_list"][i]["id"].AsInt;
-							 memonic.Word =  wd.Word;
-							 memonic.Context = wordMemJson["word_list"][i]["context"].Value;
-							 memonic.MemType = wordMemJson["word_list"][i]["mnemonic_type"].AsInt;
-							memonic.UserId = wordMemJson["word_list"][i]["user_id"].AsInt;
-							memonic.DateCreate = DateTime.Parse(wordMemJson["word_list"][i]["datecreated"].Value);
-							memonic.UserName = wordMemJson["word_list"][i]["user_name"].Value;
-							memonic.NickName = wordMemJson["word_list"][i]["nick_name"].Value;
+							 AppData.Mnemonic mnemonic = new AppData.Mnemonic ();
+							 mnemonic.Id = wordMemJson["word_list"][i]["id"].AsInt;
+							 mnemonic.Word =  wd.Word;
+							 mnemonic.Context = wordMemJson["word_list"][i]["context"].Value;
+							 mnemonic.MemType = wordMemJson["word_list"][i]["mnemonic_type"].AsInt;
+							mnemonic.UserId = wordMemJson["word_list"][i]["user_id"].AsInt;
+							mnemonic.DateCreate = DateTime.Parse(wordMemJson["word_list"][i]["datecreated"].Value);
+							mnemonic.UserName = wordMemJson["word_list"][i]["user_name"].Value;
+							mnemonic.NickName = wordMemJson["word_list"][i]["nick_name"].Value;
 							if(wordMemJson["word_list"][i]["is_shared"].AsInt == 1)
 							{
-								memonic.IsShared = true;
+								mnemonic.IsShared = true;
 							}else{
-								memonic.IsShared = false;
+								mnemonic.IsShared = false;
 							}
-							memonic.Used = wordMemJson["word_list"][i]["used"].AsInt;
-							memonic.OldUsed = wordMemJson["word_list"][i]["used"].AsInt;
-							wd.MemList.Add(memonic);
+							mnemonic.Used = wordMemJson["word_list"][i]["used"].AsInt;
+							mnemonic.OldUsed = wordMemJson["word_list"][i]["used"].AsInt;
+							wd.MemList.Add(mnemonic);
 						}
 					}
 					
@@ -786,9 +786,9 @@ public class main : MonoBehaviour
 		foreach (var wordId in TmpQueue)
 		{
 			var found = 0;
-			foreach (var wordid in Sound.WordIdQueue)
+			foreach (var queuedId in Sound.WordIdQueue)
 			{
-				if (wordid == wordId)
+				if (queuedId == wordId)
 				{
 					found = 1;
 					break;
@@ -803,12 +803,12 @@ public class main : MonoBehaviour
 		if (Global.User.CurrentBoxId == Global.WHITEBOX)
 		{
 			var wordList = Global.User.CurrentLesson.WordList; 
-			foreach (var tinyClass in wordList)
+			foreach (var tinyWordInfo in wordList)
 			{
 				var found = 0;
 				foreach (var wordId in Sound.WordIdQueue)
 				{
-					if (wordId == tinyClass.WordId)
+					if (wordId == tinyWordInfo.WordId)
 					{
 						found = 1;
 						break;
@@ -816,7 +816,7 @@ public class main : MonoBehaviour
 				}
 				if (found == 0)
 				{
-					Sound.WordIdQueue.Add(tinyClass.WordId);
+					Sound.WordIdQueue.Add(tinyWordInfo.WordId);
 				}
 			}
 		}
@@ -1214,23 +1214,23 @@ public class main : MonoBehaviour
         }
 		else if(Global.User.CurrentLexiconId == Global.LEXICON_FREE)
 		{
-			var StudyLoop = tmpLesson.StudyLoop + 1;
+			var round = tmpLesson.StudyLoop + 1;
 			if (tmpLesson.BoxId == Global.YELLOWBOX)
 			{
-				tLesson.text = "第" + StudyLoop.ToString () + "遍黄盒子，点击开始随机拼写\n当前为免费课本，为方便用户体验，学完一课当天即可复习，正式课本需按照课程安排进行学习";
+				tLesson.text = "第" + round.ToString () + "遍黄盒子，点击开始随机拼写\n当前为免费课本，为方便用户体验，学完一课当天即可复习，正式课本需按照课程安排进行学习";
 			}
 			else if (tmpLesson.BoxId == Global.GREENBOX)
 			{
-				tLesson.text = "第" + StudyLoop.ToString () + "遍绿盒子，点击开始练习拼写\n当前为免费课本，为方便用户体验，学完一课当天即可复习，正式课本需按照课程安排进行学习";
+				tLesson.text = "第" + round.ToString () + "遍绿盒子，点击开始练习拼写\n当前为免费课本，为方便用户体验，学完一课当天即可复习，正式课本需按照课程安排进行学习";
 			}
 			else if (tmpLesson.BoxId == Global.BLUEBOX)
 			{
-				tLesson.text = "第" + StudyLoop.ToString () +"遍蓝盒子，点击开始句子填空\n当前为免费课本，为方便用户体验，学完一课当天即可复习，正式课本需按照课程安排进行学习";
+				tLesson.text = "第" + round.ToString () +"遍蓝盒子，点击开始句子填空\n当前为免费课本，为方便用户体验，学完一课当天即可复习，正式课本需按照课程安排进行学习";
 			}
 			else if (tmpLesson.BoxId == Global.PURPLEBOX)
 			{
-				StudyLoop++;
-				tLesson.text = "该课已进入紫盒子，点击开始学习第" + StudyLoop.ToString()+ "遍\n当前为免费课本，为方便用户体验，学完一课当天即可复习，正式课本需按照课程安排进行学习";
+				round++;
+				tLesson.text = "该课已进入紫盒子，点击开始学习第" + round.ToString()+ "遍\n当前为免费课本，为方便用户体验，学完一课当天即可复习，正式课本需按照课程安排进行学习";
 			}
 			else
 			{
@@ -1243,10 +1243,10 @@ public class main : MonoBehaviour
         {
 			if (studyDays <= 0)
             {
-                var StudyLoop = tmpLesson.StudyLoop + 1;
+                var round = tmpLesson.StudyLoop + 1;
                 if (tmpLesson.BoxId == Global.YELLOWBOX)
                 {
-                    tLesson.text = "第" + StudyLoop.ToString() + "遍黄盒子，点击开始随机拼写";
+                    tLesson.text = "第" + round.ToString() + "遍黄盒子，点击开始随机拼写";
                     bStart.gameObject.SetActive(true);
 					bHelp.gameObject.SetActive(false);
                 }
@@ -1254,11 +1254,11 @@ public class main : MonoBehaviour
                 {
 					if (tmpLesson.StudyLoop == 0 && tmpLesson.BookType == Global.BOOKTYPE_FOLLOW)
 					{
-						tLesson.text = "第" + StudyLoop.ToString() + "遍绿盒子，点击开始练习拼写";
+						tLesson.text = "第" + round.ToString() + "遍绿盒子，点击开始练习拼写";
 					}
 					else
 					{
-						tLesson.text = "第" + StudyLoop.ToString() + "遍绿盒子，点击开始练习难词拼写";
+						tLesson.text = "第" + round.ToString() + "遍绿盒子，点击开始练习难词拼写";
 					}
                     bStart.gameObject.SetActive(true);
 					bHelp.gameObject.SetActive(false);
@@ -1267,49 +1267,49 @@ public class main : MonoBehaviour
                 {
 					if (tmpLesson.StudyLoop == 0 && tmpLesson.BookType == Global.BOOKTYPE_FOLLOW)
 					{
-						tLesson.text = "第" + StudyLoop.ToString() + "遍蓝盒子，点击开始句子填空";
+						tLesson.text = "第" + round.ToString() + "遍蓝盒子，点击开始句子填空";
 					}
 					else
 					{
-						tLesson.text = "第" + StudyLoop.ToString() + "遍蓝盒子，点击开始练习难词填空";
+						tLesson.text = "第" + round.ToString() + "遍蓝盒子，点击开始练习难词填空";
 					}
                     bStart.gameObject.SetActive(true);
 					bHelp.gameObject.SetActive(false);
                 }
                 else if (tmpLesson.BoxId == Global.PURPLEBOX)
                 {
-	              	StudyLoop++;
+	              	round++;
 
-					tLesson.text = "该课已进入紫盒子，点击开始学习第" + StudyLoop.ToString() + "遍";
+					tLesson.text = "该课已进入紫盒子，点击开始学习第" + round.ToString() + "遍";
 	                bStart.gameObject.SetActive(true);
 					bHelp.gameObject.SetActive(false);
 	            }
 			}
 			else if (studyDays <= 10)
 			{
-				var StudyLoop = tmpLesson.StudyLoop + 1;
+				var round = tmpLesson.StudyLoop + 1;
 				if (tmpLesson.BoxId == Global.YELLOWBOX)
 				{			
-					tLesson.text = "该课在第" + StudyLoop.ToString() + "遍黄盒子，还有" + studyDays.ToString() + "天才可以学习";
+					tLesson.text = "该课在第" + round.ToString() + "遍黄盒子，还有" + studyDays.ToString() + "天才可以学习";
 					bStart.gameObject.SetActive(false);
 					bHelp.gameObject.SetActive(true); 
 				}
 				else if (tmpLesson.BoxId == Global.GREENBOX)
 				{	
-					tLesson.text = "该课在第" + StudyLoop.ToString() + "遍绿盒子，还有" + studyDays.ToString() + "天才可以学习";					
+					tLesson.text = "该课在第" + round.ToString() + "遍绿盒子，还有" + studyDays.ToString() + "天才可以学习";					
 					bStart.gameObject.SetActive(false);
 					bHelp.gameObject.SetActive(true);
 				}
 				else if (tmpLesson.BoxId == Global.BLUEBOX)
 				{
-					tLesson.text = "该课在第" + StudyLoop.ToString() + "遍蓝盒子，还有" + studyDays.ToString() + "天才可以学习";
+					tLesson.text = "该课在第" + round.ToString() + "遍蓝盒子，还有" + studyDays.ToString() + "天才可以学习";
 					bStart.gameObject.SetActive(false);
 					bHelp.gameObject.SetActive(true);
 				}
 				else if (tmpLesson.BoxId == Global.PURPLEBOX)
 				{
-					StudyLoop++;
-					tLesson.text = "该课已进入紫盒子，还有" + studyDays.ToString() + "天才可以学习第" + StudyLoop.ToString() + "轮";
+					round++;
+					tLesson.text = "该课已进入紫盒子，还有" + studyDays.ToString() + "天才可以学习第" + round.ToString() + "轮";
 					
 					bStart.gameObject.SetActive(false);
 					bHelp.gameObject.SetActive(true);
