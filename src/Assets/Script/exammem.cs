@@ -424,17 +424,17 @@ public class exammem : MonoBehaviour
 				}
 				if(96 < c && c < 123)
 				{
-					int _num = 0;
+					int blankCount = 0;
 					for(int i=0;i<tAnswer.text.Length;i++)
 					{
 						if(tAnswer.text[i] == '_')
 						{
-							_num ++;
-							if( _num == 1)
+							blankCount ++;
+							if( blankCount == 1)
 								tAnswer.text = tAnswer.text.Substring(0,i) + (char)(c) + tAnswer.text.Substring(i+1,tAnswer.text.Length-i-1);
 						}
 					}
-					if(_num == 1)
+					if(blankCount == 1)
 					{
 						if(tAnswer.text.ToLower() == PageList[PageId].VoiceWord)
 						{

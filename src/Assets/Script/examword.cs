@@ -45,7 +45,7 @@ public class examword : MonoBehaviour {
     int currentIndexOfSen;
     int tmpMilliSec;
     int PageId;
-    int EXAM_HAS_SAVED = 0;
+    int ExamHasSaved = 0;
 
     public AudioSource WordAudio;
     public AudioSource pageAudio;
@@ -55,7 +55,7 @@ public class examword : MonoBehaviour {
 
     public static int WordNum, WordRight, ExplainNum, ExplainRight, ListenNum, ListenRight;
     public static int TestWordId = 0;
-    public static int ContinusRight;
+    public static int ContinuousRight;
 
     const int MODE_PRESS = 0;
     const int MODE_WORD = 1;
@@ -87,7 +87,7 @@ public class examword : MonoBehaviour {
 
         this.PageId = 0;
         TestWordId = 0;
-        EXAM_HAS_SAVED = 0;
+        ExamHasSaved = 0;
 
         InitPage();
         ShowPage();
@@ -251,7 +251,7 @@ public class examword : MonoBehaviour {
 
     PageInfo GenPageInfo(int wordId) {
         string strSen = String.Empty;
-        string word = String.Empty;
+        string sen = String.Empty;
         int senIndex = 0;
 
         PageInfo page = new PageInfo();
@@ -268,26 +268,26 @@ public class examword : MonoBehaviour {
                 GetIndexOfSen(senEndIndex, w.Eng[i], ']');
                 if (senStartIndex.Count > 0) {
                     strSen = w.Chn[i];
-                    word = w.Eng[i];
+                    sen = w.Eng[i];
                     senIndex = i;
                     fillInMode = 2;
                     break;
                 }
 
-                String lowerWord = w.Eng[i].ToLower();
-                int startIndex = (lowerWord.Replace("[", string.Empty).Replace("]", string.Empty)).IndexOf(w.Word.ToLower());
+                String lowerSen = w.Eng[i].ToLower();
+                int startIndex = (lowerSen.Replace("[", string.Empty).Replace("]", string.Empty)).IndexOf(w.Word.ToLower());
                 if (startIndex != -1) {
                     senStartIndex.Add(startIndex);
                     senEndIndex.Add(startIndex + w.Word.Length - 1);
                     strSen = w.Chn[i].Replace("[", string.Empty).Replace("]", string.Empty);
-                    word = w.Eng[i].Replace("[", string.Empty).Replace("]", string.Empty);
+                    sen = w.Eng[i].Replace("[", string.Empty).Replace("]", string.Empty);
                     senIndex = i;
                     fillInMode = 3;
                     break;
                 }
             }
 
-            if (CheckSenBracket(word) < 0) {
+            if (CheckSenBracket(sen) < 0) {
                 fillInMode = 1;
             }
 
@@ -295,45 +295,45 @@ public class examword : MonoBehaviour {
                 currentIndexOfSen = 0;
                 for (int i = 0; i < senStartIndex.Count; i++) {
                     while (currentIndexOfSen < senStartIndex[i]) {
-                        page.Word += word[currentIndexOfSen];
+                        page.Word += sen[currentIndexOfSen];
                         currentIndexOfSen++;
                     }
                     currentIndexOfSen++;
                     while (currentIndexOfSen < senEndIndex[i]) {
-                        if (IsLetter(word[currentIndexOfSen].ToString())) {
+                        if (IsLetter(sen[currentIndexOfSen].ToString())) {
                             page.Word += "_";
                         } else {
-                            page.Word +=  word[currentIndexOfSen];
+                            page.Word +=  sen[currentIndexOfSen];
                         }
                         currentIndexOfSen++;
                     }
                     currentIndexOfSen++;
                 }
-                while (currentIndexOfSen < word.Length) {
-                    page.Word += word[currentIndexOfSen];
+                while (currentIndexOfSen < sen.Length) {
+                    page.Word += sen[currentIndexOfSen];
                     currentIndexOfSen++;
                 }
                 
                 page.Explain = strSen;
-                page.originContent = word.Replace("[", string.Empty).Replace("]", string.Empty);
+                page.originContent = sen.Replace("[", string.Empty).Replace("]", string.Empty);
                 page.fillContent = page.Word;
                 currentIndexOfSen = 0;
             }
             else if (fillInMode == 3) {
-                for (int i = 0; i < word.Length; i++) {
-                    if (IsLetter(word[i].ToString())) {
+                for (int i = 0; i < sen.Length; i++) {
+                    if (IsLetter(sen[i].ToString())) {
                         if (i >= senStartIndex[0] && i <= senEndIndex[0]) {
                             page.Word += "_";
                         } else {
-                            page.Word += word[i];
+                            page.Word += sen[i];
                         }
                     } else {
-                        page.Word += word[i];
+                        page.Word += sen[i];
                     }
                 }
 
                 page.Explain = strSen;
-                page.originContent = word;
+                page.originContent = sen;
                 page.fillContent = page.Word;
                 currentIndexOfSen = 0;
             }
@@ -485,9 +485,9 @@ public class examword : MonoBehaviour {
             if (lesson.BookId != AppData.TestBookId) {
                 continue;
             }
-            foreach (AppData.LessonInfo.TinyWordInfo tWord in lesson.WordList) {
-                if (!FindWordInAllList(tWord.WordId)) {
-                    AllWordList.Add(tWord.WordId);
+            foreach (AppData.LessonInfo.TinyWordInfo tinyWordInfo in lesson.WordList) {
+                if (!FindWordInAllList(tinyWordInfo.WordId)) {
+                    AllWordList.Add(tinyWordInfo.WordId);
                 }
             }
         }
@@ -581,12 +581,12 @@ public class examword : MonoBehaviour {
                 }
 
                 if (96 < key && key < 123) {
-                    int inputEmpty = 0;
+                    int blankCount = 0;
                     currentIndexOfSen = 0;
                     while (currentIndexOfSen < tWord.text.Length) {
                         if (tWord.text[currentIndexOfSen] == '_') {
-                            inputEmpty++;
-                            if (inputEmpty == 1) {
+                            blankCount++;
+                            if (blankCount == 1) {
                                 tWord.text = tWord.text.Substring(0, currentIndexOfSen) + (char)key + tWord.text.Substring(currentIndexOfSen + 1, tWord.text.Length - currentIndexOfSen - 1);
                             }
                         }
@@ -594,7 +594,7 @@ public class examword : MonoBehaviour {
                         currentIndexOfSen++;
                     }
 
-                    if (inputEmpty == 1) {
+                    if (blankCount == 1) {
                         PlaySound(0);
                         if (tWord.text.ToLower() == page.originContent.ToLower()) {
                             tWord.text = page.originContent;
@@ -664,8 +664,8 @@ public class examword : MonoBehaviour {
 
         else if (PageList[PageId].PageMode == MODE_END) {
             if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Space)) {
-                if (EXAM_HAS_SAVED == 0) {
-                    EXAM_HAS_SAVED = 1;
+                if (ExamHasSaved == 0) {
+                    ExamHasSaved = 1;
                     StartCoroutine("SaveExam");
                 }
             }
@@ -805,61 +805,61 @@ public class examword : MonoBehaviour {
     }
 
     void AnswerRight() {
-        if (ContinusRight == 0) {
+        if (ContinuousRight == 0) {
             Sound.LoadLocalAudio(WordAudio, "yes");
             Sound.Play(WordAudio);
-            ContinusRight++;
-        } else if (ContinusRight == 1) {
+            ContinuousRight++;
+        } else if (ContinuousRight == 1) {
             Sound.LoadLocalAudio(WordAudio, "good");
             Sound.Play(WordAudio);
-            ContinusRight++;
-        } else if (ContinusRight == 2) {
+            ContinuousRight++;
+        } else if (ContinuousRight == 2) {
             Sound.LoadLocalAudio(WordAudio, "excellent");
             Sound.Play(WordAudio);
-            ContinusRight++;
-        } else if (ContinusRight > 2) {
+            ContinuousRight++;
+        } else if (ContinuousRight > 2) {
             Sound.LoadLocalAudio(WordAudio, "perfect");
             Sound.Play(WordAudio);
-            ContinusRight++;
+            ContinuousRight++;
         }
 
         ListenRight++;
     }
 
     void AnswerWrong() {
-        ContinusRight = 0;
+        ContinuousRight = 0;
         Sound.LoadLocalAudio(WordAudio, "oh");
         Sound.Play(WordAudio);
     }
 
-    void GetIndexOfSen(List<int> strSenLeftIndex, String strSen, char charBrack) {
+    void GetIndexOfSen(List<int> indexList, String strSen, char charBrack) {
         for (int i = 0; i < strSen.Length; i++) {
             if (strSen[i] == charBrack) {
-                strSenLeftIndex.Add(i);
+                indexList.Add(i);
             }
         }
     }
 
     int CheckSenBracket(String sen) {
-        int leftBrace = 0;
+        int inBracket = 0;
         for (int i = 0; i < sen.Length; i++) {
             char c = sen[i];
             if (c == '[') {
-                if (leftBrace == 0) {
-                    leftBrace = 1;
+                if (inBracket == 0) {
+                    inBracket = 1;
                 } else {
                     return -1;
                 }
             }
             if (c == ']') {
-                if (leftBrace == 1) {
-                    leftBrace = 0;
+                if (inBracket == 1) {
+                    inBracket = 0;
                 } else {
                     return -2;
                 }
             }
         }
-        if (leftBrace == 1) {
+        if (inBracket == 1) {
             return -3;
         }
 

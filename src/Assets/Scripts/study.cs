@@ -2162,14 +2162,14 @@ public class study : MonoBehaviour
                     KeyDownAudio.Play();
                 }
 
-                int backupborad = 0;
+                int blankCount = 0;
                 currentIndexOfSen = 0;
                 while (currentIndexOfSen < tWord.text.Length)
                 {
                     if (tWord.text[currentIndexOfSen] == '_')
                     {
-                        backupborad++;
-                        if (backupborad == 1)
+                        blankCount++;
+                        if (blankCount == 1)
                         {
                             tWord.text = tWord.text.Substring(0, currentIndexOfSen) + (char)ki + tWord.text.Substring(currentIndexOfSen + 1, tWord.text.Length - currentIndexOfSen - 1);
 
@@ -2178,7 +2178,7 @@ public class study : MonoBehaviour
                     currentIndexOfSen++;
                 }
 
-                if (backupborad == 1)
+                if (blankCount == 1)
                 {
 
                     if (tWord.text.ToLower() == originContent.ToLower())
@@ -3645,15 +3645,15 @@ public class study : MonoBehaviour
     private int CheckSenBracket(string sen)
     {
         //检查中括号是否匹配
-        int input = 0;
+        int inBracket = 0;
         for (int i = 0; i < sen.Length; i++)
         {
             char si = sen[i];
             if (si == '[')
             {
-                if (input == 0)
+                if (inBracket == 0)
                 {
-                    input = 1;
+                    inBracket = 1;
                 }
                 else
                 {
@@ -3662,9 +3662,9 @@ public class study : MonoBehaviour
             }
             else if (si == ']')
             {
-                if (input == 1)
+                if (inBracket == 1)
                 {
-                    input = 0;
+                    inBracket = 0;
                 }
                 else
                 {
@@ -3672,7 +3672,7 @@ public class study : MonoBehaviour
                 }
             }
         }
-        if (input == 1)
+        if (inBracket == 1)
         {
             return -3;
         }
@@ -3689,13 +3689,13 @@ public class study : MonoBehaviour
     }
 
     //获取指定字符的下标
-    void GetIndexOfSen(List<int> strSenLeftIndex, string strSen, char charBrack)
+    void GetIndexOfSen(List<int> indexList, string strSen, char charBrack)
     {
         for (int i = 0; i < strSen.Length; i++)
         {
             if (strSen[i] == charBrack)
             {
-                strSenLeftIndex.Add(i);
+                indexList.Add(i);
             }
         }
     }

@@ -116,11 +116,11 @@ public class exam : MonoBehaviour {
 
 	void FillListBoxBook() {
 		tmpBookList.Clear();
-		GameObject[] aps = GameObject.FindGameObjectsWithTag("item");
-		Global.Log(aps.Length);
-		foreach (GameObject ap in aps)
+		GameObject[] items = GameObject.FindGameObjectsWithTag("item");
+		Global.Log(items.Length);
+		foreach (GameObject go in items)
 		{
-			Destroy(ap);
+			Destroy(go);
 		}
 		for(int i=0;i<AppData.BookList.Count;i++) {
 			if (AppData.BookList[i].LexiconId==AppData.TestLexiconId){
@@ -459,11 +459,11 @@ public class exam : MonoBehaviour {
 
 	void FillListBoxLesson() {
 		tmpLessonList.Clear();
-		GameObject[] aps = GameObject.FindGameObjectsWithTag("item");
-		Global.Log(aps.Length);
-		foreach (GameObject ap in aps)
+		GameObject[] items = GameObject.FindGameObjectsWithTag("item");
+		Global.Log(items.Length);
+		foreach (GameObject go in items)
 		{
-			Destroy(ap);
+			Destroy(go);
 		}
 
 		for(int i=0;i<AppData.LessonList.Count;i++) {

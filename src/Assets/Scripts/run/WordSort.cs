@@ -37,39 +37,39 @@ public class WordSort
 
 		if (isFirst)
 		{
-			int TheSortType = 0;
+			int sortType = 0;
 
 			if (CurrentLesson.StudyLoop > 0) 
 			{
 				//自动化学习课程
 				if (currentLesson.BoxId == Global.INITBOX || currentLesson.BoxId == Global.ALLBOX || currentLesson.BoxId == Global.WHITEBOX || currentLesson.BoxId == Global.YELLOWBOX)  
 				{
-					TheSortType = 0;
+					sortType = 0;
 				} 
 				else if (currentLesson.BoxId == Global.GREENBOX ||  CurrentLesson.BoxId == Global.BLUEBOX)
 				{
-					TheSortType = 1;
+					sortType = 1;
 				} 
 			} 
 			else if (CurrentLesson.BookType == Global.BOOKTYPE_FOLLOW) 
 			{
 				//原生课程
-				TheSortType = 0;
+				sortType = 0;
 			} 
 			else if (CurrentLesson.BookType == Global.BOOKTYPE_QUICK) 
 			{
 				//复习课程
 				if (CurrentLesson.BoxId == Global.WHITEBOX || CurrentLesson.BoxId == Global.YELLOWBOX)
 				{
-					TheSortType = 0;
+					sortType = 0;
 				} 
 				else if (CurrentLesson.BoxId == Global.GREENBOX || CurrentLesson.BoxId == Global.BLUEBOX) 
 				{
-					TheSortType = 1;
+					sortType = 1;
 				}
 			}
 
-			if (TheSortType == 1) 
+			if (sortType == 1) 
 			{
 				System.Random rand = new System.Random ();
 				List<int> TmpWordSort = new List<int> ();

@@ -64,19 +64,19 @@ public class book : MonoBehaviour {
 	{
 		tmpBookList.Clear ();
 
-		GameObject[] a = GameObject.FindGameObjectsWithTag ("item");
-		Global.Log (a.Length);
-		foreach (GameObject o in a) 
+		GameObject[] items = GameObject.FindGameObjectsWithTag ("item");
+		Global.Log (items.Length);
+		foreach (GameObject go in items) 
 		{
-			Destroy (o);
+			Destroy (go);
 		}
 
 		if(Global.User.CurrentBookId != 0)
 		{
-			AppData.BookInfo q = AppData.GetBookById (Global.User.CurrentBookId);
-			if(q.LexiconId == tmpLexiconId)
+			AppData.BookInfo currentBook = AppData.GetBookById (Global.User.CurrentBookId);
+			if(currentBook.LexiconId == tmpLexiconId)
 			{
-				tmpBookList.Add (q);
+				tmpBookList.Add (currentBook);
 			}
 		}
 
