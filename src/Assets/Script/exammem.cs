@@ -94,7 +94,7 @@ public class exammem : MonoBehaviour
 			p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = DISTURB_SEC;	PageList.Add(p);
 		}
 
-		p = new PageInfo();;p.Tip = "请在10秒内正确拼写下列单词:\n魔法师";p.PageMode = MODE_SPELL;p.Sec = 10;		p.VoiceWord = "circe";	PageList.Add(p);
+		p = new PageInfo();p.Tip = "请在10秒内正确拼写下列单词:\n魔法师";p.PageMode = MODE_SPELL;p.Sec = 10;		p.VoiceWord = "circe";	PageList.Add(p);
 		p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = 2;p.VoiceWord = "circe";		PageList.Add(p);
 
 
@@ -111,7 +111,7 @@ public class exammem : MonoBehaviour
 			p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = DISTURB_SEC;	PageList.Add(p);
 		}
 		
-		p = new PageInfo();;p.Tip = "请在10秒内正确拼写下列单词:\n水神";p.PageMode = MODE_SPELL;p.Sec = 10;		p.VoiceWord = "oceanus";	PageList.Add(p);
+		p = new PageInfo();p.Tip = "请在10秒内正确拼写下列单词:\n水神";p.PageMode = MODE_SPELL;p.Sec = 10;		p.VoiceWord = "oceanus";	PageList.Add(p);
 		p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = 2;p.VoiceWord = "oceanus";		PageList.Add(p);
 
 		p = new PageInfo();p.Tip = "第三组单词";p.PageMode = MODE_WAIT;	p.Sec = 1;	PageList.Add(p);
@@ -126,7 +126,7 @@ public class exammem : MonoBehaviour
 			p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = DISTURB_SEC;	PageList.Add(p);
 		}
 		
-		p = new PageInfo();;p.Tip = "请在10秒内正确拼写下列单词:\n过剩的，剩余的";p.PageMode = MODE_SPELL;p.Sec = 10;		p.VoiceWord = "surplus";	PageList.Add(p);
+		p = new PageInfo();p.Tip = "请在10秒内正确拼写下列单词:\n过剩的，剩余的";p.PageMode = MODE_SPELL;p.Sec = 10;		p.VoiceWord = "surplus";	PageList.Add(p);
 		p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = 2;p.VoiceWord = "surplus";		PageList.Add(p);
 
 
@@ -143,7 +143,7 @@ public class exammem : MonoBehaviour
 			p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = DISTURB_SEC;	PageList.Add(p);
 		}
 		
-		p = new PageInfo();;p.Tip = "请在10秒内正确拼写下列单词:\n固若金汤的，无法攻破的";p.PageMode = MODE_SPELL;p.Sec = 10;		p.VoiceWord = "impregnable";	PageList.Add(p);
+		p = new PageInfo();p.Tip = "请在10秒内正确拼写下列单词:\n固若金汤的，无法攻破的";p.PageMode = MODE_SPELL;p.Sec = 10;		p.VoiceWord = "impregnable";	PageList.Add(p);
 		p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = 2;p.VoiceWord = "impregnable";		PageList.Add(p);
 
 		p = new PageInfo();p.Tip = "第五组单词";p.PageMode = MODE_WAIT;	p.Sec = 1;	PageList.Add(p);
@@ -157,7 +157,7 @@ public class exammem : MonoBehaviour
 			p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = DISTURB_SEC;	PageList.Add(p);
 		}
 		
-		p = new PageInfo();;p.Tip = "请在10秒内正确拼写下列单词:\n美丽";p.PageMode = MODE_SPELL;p.Sec = 10;		p.VoiceWord = "metis";	PageList.Add(p);
+		p = new PageInfo();p.Tip = "请在10秒内正确拼写下列单词:\n美丽";p.PageMode = MODE_SPELL;p.Sec = 10;		p.VoiceWord = "metis";	PageList.Add(p);
 		p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = 2;p.VoiceWord = "metis";		PageList.Add(p);
 
 		p = new PageInfo();p.Tip = "第六组单词";p.PageMode = MODE_WAIT;	p.Sec = 1;	PageList.Add(p);
@@ -171,7 +171,7 @@ public class exammem : MonoBehaviour
 			p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = DISTURB_SEC;	PageList.Add(p);
 		}
 		
-		p = new PageInfo();;p.Tip = "请在10秒内正确拼写下列单词:\n死神";p.PageMode = MODE_SPELL;p.Sec = 10;		p.VoiceWord = "thanatos";	PageList.Add(p);
+		p = new PageInfo();p.Tip = "请在10秒内正确拼写下列单词:\n死神";p.PageMode = MODE_SPELL;p.Sec = 10;		p.VoiceWord = "thanatos";	PageList.Add(p);
 		p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = 2;p.VoiceWord = "thanatos";		PageList.Add(p);
 
 		p = new PageInfo();p.Tip = "第七组单词";p.PageMode = MODE_WAIT;	p.Sec = 1;	PageList.Add(p);
@@ -184,7 +184,7 @@ public class exammem : MonoBehaviour
 			p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = DISTURB_SEC;	PageList.Add(p);
 		}
 		
-		p = new PageInfo();;p.Tip = "向心的\n请选择拼写正确的一个:\n1.   centripetal\n2.   centrifugal";p.PageMode = MODE_JUDGE;p.Sec = 8;		p.RightKeyList.Add(KeyCode.Alpha1);p.WrongKeyList.Add(KeyCode.Alpha2);	p.VoiceWord = "centripetal";	PageList.Add(p);
+		p = new PageInfo();p.Tip = "向心的\n请选择拼写正确的一个:\n1.   centripetal\n2.   centrifugal";p.PageMode = MODE_JUDGE;p.Sec = 8;		p.RightKeyList.Add(KeyCode.Alpha1);p.WrongKeyList.Add(KeyCode.Alpha2);	p.VoiceWord = "centripetal";	PageList.Add(p);
 		p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = 2;p.VoiceWord = "centripetal";		PageList.Add(p);
 
 
@@ -199,7 +199,7 @@ public class exammem : MonoBehaviour
 			p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = DISTURB_SEC;	PageList.Add(p);
 		}
 		
-		p = new PageInfo();;p.Tip = "谨慎的，小心的\n请选择拼写正确的一个:\n1.   discrete\n2.   discreet";p.PageMode = MODE_JUDGE;p.Sec = 8;		p.RightKeyList.Add(KeyCode.Alpha2);p.WrongKeyList.Add(KeyCode.Alpha1);	p.VoiceWord = "discreet";	PageList.Add(p);
+		p = new PageInfo();p.Tip = "谨慎的，小心的\n请选择拼写正确的一个:\n1.   discrete\n2.   discreet";p.PageMode = MODE_JUDGE;p.Sec = 8;		p.RightKeyList.Add(KeyCode.Alpha2);p.WrongKeyList.Add(KeyCode.Alpha1);	p.VoiceWord = "discreet";	PageList.Add(p);
 		p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = 2;p.VoiceWord = "discreet";		PageList.Add(p);
 
 
@@ -215,7 +215,7 @@ public class exammem : MonoBehaviour
 			p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = DISTURB_SEC;	PageList.Add(p);
 		}
 		
-		p = new PageInfo();;p.Tip = "石笋\n请选择拼写正确的一个:\n1.   stalagmite\n2.   stalactite";p.PageMode = MODE_JUDGE;p.Sec = 8;		p.RightKeyList.Add(KeyCode.Alpha1);p.WrongKeyList.Add(KeyCode.Alpha2);	p.VoiceWord = "stalagmite";	PageList.Add(p);
+		p = new PageInfo();p.Tip = "石笋\n请选择拼写正确的一个:\n1.   stalagmite\n2.   stalactite";p.PageMode = MODE_JUDGE;p.Sec = 8;		p.RightKeyList.Add(KeyCode.Alpha1);p.WrongKeyList.Add(KeyCode.Alpha2);	p.VoiceWord = "stalagmite";	PageList.Add(p);
 		p = new PageInfo();p.PageMode = MODE_RESULT;	p.Sec = 2;p.VoiceWord = "stalagmite";		PageList.Add(p);
 
 

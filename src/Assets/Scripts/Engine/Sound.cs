@@ -264,8 +264,7 @@ public class Sound
                 folderStr = "" + folderid;
 
 
-            string url = Global.VoiceServer + "ogg/" + Global.User.VoiceEngine + "/word/" + folderStr + "/" + wordId + ".ogg";
-            return url;
+            return Global.VoiceServer + "ogg/" + Global.User.VoiceEngine + "/word/" + folderStr + "/" + wordId + ".ogg";
 
         }
         catch (System.Exception ex)
@@ -323,8 +322,7 @@ public class Sound
                 lexiconFolder = Global.LEXICON_LIST[lexiconId];
 
 
-            string url = Global.VoiceServer + "ogg/" + Global.User.VoiceEngine + "/" + lexiconFolder + "/" + folderStr + "/" + wordId + "_" + index + ".ogg";
-            return url;
+            return Global.VoiceServer + "ogg/" + Global.User.VoiceEngine + "/" + lexiconFolder + "/" + folderStr + "/" + wordId + "_" + index + ".ogg";
 
         }
         catch (System.Exception ex)

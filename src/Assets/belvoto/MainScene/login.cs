@@ -1021,7 +1021,6 @@ public class login : MonoBehaviour
     {
         JSONStr jsonStr = new JSONStr();
         string url = Global.Server + "userreg.php";
-        jsonStr = new JSONStr();
         jsonStr.Add("act", "getvcode");
         jsonStr.Add("phone", Global.User.Phone);
         Global.Log("RegVcode send:" + url + "?" + jsonStr.ToUrlPar());

@@ -157,10 +157,9 @@ public class main : MonoBehaviour
             pBox.gameObject.SetActive(false);
             if (Global.User.ContinuousLoginDays < 0)
 			{
-				var Days = -Global.User.ContinuousLoginDays;
 				tLoginTip.text = "尊敬的用户,您已中断签到";
 				tScore.text = Global.User.LoginPoint.ToString();
-				tLoginTipDay.text = Days.ToString ();
+				tLoginTipDay.text = (-Global.User.ContinuousLoginDays).ToString ();
 			}
 			else
 			{
@@ -200,8 +199,7 @@ public class main : MonoBehaviour
 
 		}
 
-		SpriteState spriteState;
-		spriteState = new SpriteState();
+		SpriteState spriteState = new SpriteState();
 		// Disabled State Sprite
 
 		if (YellowLesson == 0)
@@ -1034,9 +1032,7 @@ public class main : MonoBehaviour
 		pQuit.SetActive(false);
 		modalWaitting.Show("正在保存数据.....");
 
-		var SoundObj = GameObject.Find("EndAudio");
-		var SoundComponent = SoundObj.GetComponent<AudioSource>();
-		SoundComponent.Play();
+		GameObject.Find("EndAudio").GetComponent<AudioSource>().Play();
 		StartCoroutine(WaitAndQuit());
 
 	}
