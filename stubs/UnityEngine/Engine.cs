@@ -112,7 +112,7 @@ namespace UnityEngine
                 {
                     var go = new GameObject(f.Name);
                     go.transform.SetParent(m.transform);
-                    f.SetValue(m, f.FieldType == typeof(GameObject) ? (object)go : Dress(go, f.FieldType));
+                    f.SetValue(m, f.FieldType == typeof(GameObject) ? go : Dress(go, f.FieldType));
                 }
                 else f.SetValue(m, own);
             }

@@ -259,7 +259,7 @@ namespace UnityEngine
         public string url, error;
         public byte[] bytes = new byte[0];
 
-        public WWW(string url) : this(url, (WWWForm)null) { }
+        public WWW(string url) : this(url, null) { }
         public WWW(string url, WWWForm form)
         {
             this.url = url;

@@ -201,7 +201,7 @@ public static class MemoryerServer
         }
         u.LoggedIn = true;
         var today = u.Days.TryGetValue(now.Date, out var d) ? new Dictionary<string, object>(d.Select(p => KeyValuePair.Create(p.Key, (object)p.Value))) : new Dictionary<string, object>();
-        var total = Store.TotalFields.ToDictionary(k => k, k => (object)u.Totals.GetValueOrDefault(k));
+        var total = Store.TotalFields.ToDictionary(k => k, k => u.Totals.GetValueOrDefault(k));
         return Ok(("nickname", u.NickName), ("birthday", DateTime.MinValue.ToString(TimeFormat, CultureInfo.InvariantCulture)),
             ("company", ""), ("intro", ""), ("first_login", u.FirstLogin.ToString(TimeFormat, CultureInfo.InvariantCulture)),
             ("memory_test_time", DateTime.MinValue.ToString(TimeFormat, CultureInfo.InvariantCulture)),

@@ -21,7 +21,7 @@ public sealed class Client : IDisposable
 
     public static string Address(WebApplication app) { return app.Urls.First() + "/api/word/"; }
 
-    static readonly string Program = typeof(Client).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "Memoryer").Value;
+    static readonly string ProgramDll = typeof(Client).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().First(a => a.Key == "Memoryer").Value;
     readonly Process process;
     readonly StringBuilder output = new StringBuilder();
     public readonly string Home;
@@ -31,7 +31,7 @@ public sealed class Client : IDisposable
         Home = home ?? Directory.CreateTempSubdirectory("memoryer").FullName;
         File.WriteAllText(Path.Combine(Home, "config.txt"), "DEBUGMODE=1\nWEBSERVER=" + (webServer ?? Server) + "\n");
         var start = new ProcessStartInfo("dotnet") { WorkingDirectory = Home, RedirectStandardInput = true, RedirectStandardOutput = true };
-        start.ArgumentList.Add(Program);
+        start.ArgumentList.Add(ProgramDll);
         if (scene != null) start.ArgumentList.Add(scene);
         start.Environment["HOME"] = Home;
         start.Environment["XDG_CONFIG_HOME"] = Path.Combine(Home, ".config");

@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using System.Text.RegularExpressions;
 
 // The login scene: start, register, activate, log in, remembered accounts, forgotten password.
 public class LoginTests

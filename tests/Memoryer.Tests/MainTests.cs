@@ -11,7 +11,7 @@ public class MainTests
     }
 
 
-    // ---- 1. sign-in panel, boxes, lessons and words ----
+    // ---- sign-in panel, boxes, lessons and words ----
 
     [Fact]
     public void SignInPanelThenWhiteBoxListsLessonsAndWords()
@@ -84,7 +84,7 @@ public class MainTests
         Assert.DoesNotContain("bStart", shows[0]);
     }
 
-    // ---- 2. menu, scenes, addresses and panels ----
+    // ---- menu, scenes, addresses and panels ----
 
     [Fact]
     public void MenuFoldsAndUnfoldsAndGivesTheWhiteBoxBack()
@@ -120,7 +120,7 @@ public class MainTests
         Assert.DoesNotContain("pTip", shows[1]);
     }
 
-    // ---- 3. starting a lesson ----
+    // ---- starting a lesson ----
 
     [Fact]
     public void StartLoadsMnemonicsAndAudioThenStudy()
@@ -153,7 +153,7 @@ public class MainTests
         Assert.True(output.IndexOf("== scene study") > output.LastIndexOf("== show"));
     }
 
-    // ---- 4. quitting ----
+    // ---- quitting ----
 
     [Fact]
     public void QuitShowsTodaysReportAndNoClosesIt()

@@ -1,4 +1,4 @@
-// The rules that the jobs rest on, in-process: WordSort's queue, Global's study days and study
+// The rules that the screens rest on, in-process: WordSort's queue, Global's study days and study
 // records, AppData's lookups and lesson choice. Each test starts from fresh static state.
 [Collection("static")]
 public class RuleTests

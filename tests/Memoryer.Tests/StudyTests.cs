@@ -35,7 +35,7 @@ public class StudyTests
 
     static string Repeat(string commands, int times) { return string.Concat(Enumerable.Repeat(commands, times)); }
 
-    // ---- 1. white box ----
+    // ---- white box ----
 
     [Fact]
     public void WhiteBoxRunsToTheEndSavesTheLessonInYellowAndContinuesThere()
@@ -74,7 +74,7 @@ public class StudyTests
         Assert.Contains("tExplain \"n. 菠萝\"", shows[2]);
     }
 
-    // ---- 2. yellow box ----
+    // ---- yellow box ----
 
     [Fact]
     public void YellowBoxSpellsWithTheBoardAndKeysThenGoesToGreen()
@@ -97,7 +97,7 @@ public class StudyTests
         Assert.Equal(Cat, record["word_array"].Value);
     }
 
-    // ---- 3. green, blue and purple boxes; the spelling's error count ----
+    // ---- green, blue and purple boxes; the spelling's error count ----
 
     [Fact]
     public void GreenBoxBlanksEveryLetterAndOnlyAThirdWrongTryFailsTheWord()
@@ -159,7 +159,7 @@ public class StudyTests
         Assert.Equal("", lesson.WordQueue);
     }
 
-    // ---- 4. interrupt and resume ----
+    // ---- interrupt and resume ----
 
     [Fact]
     public void BackSavesTheInterruptedLessonFirstInMainAndStartResumesItsQueue()
@@ -178,7 +178,7 @@ public class StudyTests
         Assert.Contains("  pShow\n", shows[1]);
     }
 
-    // ---- 5. mnemonics ----
+    // ---- mnemonics ----
 
     [Fact]
     public void MnemonicsPanelShowsEachKindSharedAndOwnAndCountsTheChosenOne()
@@ -231,7 +231,7 @@ public class StudyTests
         Assert.Contains("tMemTitle \"暂无:\"\n    tMemTip \"暂无\"", Client.LastShow(output));
     }
 
-    // ---- 6. time and the assistant ----
+    // ---- time and the assistant ----
 
     [Fact]
     public void AssistantWelcomesThenSixtyIdleSecondsPauseTheTimerUntilOk()

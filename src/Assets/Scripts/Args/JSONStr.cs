@@ -18,7 +18,7 @@ namespace SimpleJSON
             {
                 par.Add(pair.Key + "=" + pair.Value);
             }
-            return string.Join("&", par.ToArray());
+            return string.Join("&", par);
         }
     }
 }
