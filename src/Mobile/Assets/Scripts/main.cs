@@ -316,7 +316,7 @@ public class main : MonoBehaviour
 			Destroy(lessonObj);
 		}
 		
-		List<AppData.LessonInfo>  tmpList = new List<AppData.LessonInfo>();
+		List<AppData.LessonInfo>  dueLessons = new List<AppData.LessonInfo>();
 
 		// add items to lesson list first.
 		foreach (var lessonInfo in AppData.LessonList)
@@ -344,7 +344,7 @@ public class main : MonoBehaviour
 					if (studyDays <= 0 && Global.User.EnableAutoPlan == 1 && lessonInfo.BoxId != Global.PURPLEBOX)
 					{
 						forceLearn = true;
-						tmpList.Add(lessonInfo);
+						dueLessons.Add(lessonInfo);
 						addToLesson = 0;
 					}
 				}
@@ -356,7 +356,7 @@ public class main : MonoBehaviour
 				if (studyDays <= 0 && Global.User.EnableAutoPlan == 1 && lessonInfo.BoxId != Global.PURPLEBOX)
 				{
 					forceLearn = true;
-					tmpList.Add(lessonInfo);
+					dueLessons.Add(lessonInfo);
 					addToLesson = 0;
 				}
 			}
@@ -372,9 +372,9 @@ public class main : MonoBehaviour
 		
 		SortLesson();
 
-		foreach(var SortTmpLesson in tmpList)
+		foreach(var dueLesson in dueLessons)
 		{
-			tmpLessonList.Insert(0,SortTmpLesson);
+			tmpLessonList.Insert(0,dueLesson);
 			
 		}
 
