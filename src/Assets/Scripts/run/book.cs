@@ -73,10 +73,10 @@ public class book : MonoBehaviour {
 
 		if(Global.User.CurrentBookId != 0)
 		{
-			AppData.BookInfo currentBook = AppData.GetBookById (Global.User.CurrentBookId);
-			if(currentBook.LexiconId == tmpLexiconId)
+			AppData.BookInfo q = AppData.GetBookById (Global.User.CurrentBookId);
+			if(q.LexiconId == tmpLexiconId)
 			{
-				tmpBookList.Add (currentBook);
+				tmpBookList.Add (q);
 			}
 		}
 

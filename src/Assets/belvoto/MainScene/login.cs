@@ -1171,30 +1171,30 @@ public class login : MonoBehaviour
                     Global.User.BookPermissionList.Add(LoginJson["book_list"][i].AsInt);
                     switch (LoginJson["book_list"][i].AsInt / 10000)
                     {
-                        case Global.LEXICON_JUNIOR:
+                        case 1:
                             Global.User.EnableJunior = 1;
                             break;
-                        case Global.LEXICON_SENIOR:
+                        case 2:
                             Global.User.EnableSenior = 1;
                             break;
-                        case Global.LEXICON_FREE:
+                        case 3:
                             break;
-                        case Global.LEXICON_CET4:
+                        case 4:
                             Global.User.EnableCet4 = 1;
                             break;
-                        case Global.LEXICON_PRIMARY:
+                        case 5:
                             Global.User.EnablePrimary = 1;
                             break;
-                        case Global.LEXICON_CET6:
+                        case 6:
                             Global.User.EnableCet6 = 1;
                             break;
-                        case Global.LEXICON_POST:
+                        case 7:
                             Global.User.EnablePost = 1;
                             break;
-                        case Global.LEXICON_IELTS:
+                        case 8:
                             Global.User.EnableIelts = 1;
                             break;
-                        case Global.LEXICON_TOEFL:
+                        case 9:
                             Global.User.EnableToefl = 1;
                             break;
                     }
@@ -1209,8 +1209,8 @@ public class login : MonoBehaviour
             Global.User.CurrentBookId = LoginJson["book_id"].AsInt;
             if (Global.User.CurrentBookId == 0)
             {
-                Global.User.CurrentBookId = Global.FREE_BOOK_ID;
-                Global.User.CurrentLexiconId = Global.LEXICON_FREE;
+                Global.User.CurrentBookId = 30001;
+                Global.User.CurrentLexiconId = 3;
             }
             else
             {
@@ -1218,8 +1218,8 @@ public class login : MonoBehaviour
                 if (Global.User.CurrentBookId < 10000)
                 {
                     Global.Warn("currentBookId" + Global.User.CurrentBookId);
-                    Global.User.CurrentBookId = Global.FREE_BOOK_ID;
-                    Global.User.CurrentLexiconId = Global.LEXICON_FREE;
+                    Global.User.CurrentBookId = 30001;
+                    Global.User.CurrentLexiconId = 3;
                 }
             }
             Global.User.Ipa = LoginJson["ipa"].AsInt;
@@ -1228,8 +1228,8 @@ public class login : MonoBehaviour
             Global.User.EnableAutoPlan = LoginJson["is_enable_autoplan"].AsInt;
             if (!Global.UserPermission(Global.User.CurrentBookId))
             {
-                Global.User.CurrentBookId = Global.FREE_BOOK_ID;
-                Global.User.CurrentLexiconId = Global.LEXICON_FREE;
+                Global.User.CurrentBookId = 30001;
+                Global.User.CurrentLexiconId = 3;
             }
             if (LoginJson["statistic"].Count == 0)
             {
@@ -1681,7 +1681,7 @@ public class login : MonoBehaviour
             b.BookIntro             = strItem[2];
             b.BookTag               = strItem[3];
             b.BookType              = int.Parse(strItem[7]);
-            if(b.LexiconId == Global.LEXICON_FREE)
+            if(b.LexiconId == 3)
             {
                 b.UserPermission    = true;
             }

@@ -1208,7 +1208,7 @@ public class main : MonoBehaviour
 				bHelp.gameObject.SetActive(true);
             }
         }
-		else if(Global.User.CurrentLexiconId == Global.LEXICON_FREE)
+		else if(Global.User.CurrentLexiconId == 3)
 		{
 			var round = tmpLesson.StudyLoop + 1;
 			if (tmpLesson.BoxId == Global.YELLOWBOX)
