@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
 using SimpleJSON;
